@@ -1,0 +1,17 @@
+using SQLite;
+namespace DormeTo.Coletor.Model
+{
+    /// <summary>
+    /// Stored as its own table; Tag is an object and so cannot be a SQLite column as typed.
+    /// </summary>
+    public class Attachment
+    { 
+        [PrimaryKey, AutoIncrement]
+        public long Id { get; set; }
+        public string Description { get; set; }
+        public long AttachCode { get; set; }
+        public string Archive { get; set; }
+        public string Link { get; set; }
+        public object Tag { get; set; }
+    }
+}
