@@ -6,12 +6,6 @@ namespace DormeTo.Coletor.Helpers
 {
     public partial class Conversions
     {
-        #region Fields and Properties
-
-        public List<Measurement> Measurements { get; set; }
-
-        #endregion
-
         #region Methods
 
         public decimal Convert(decimal value, string un1, string un2)
@@ -139,7 +133,7 @@ namespace DormeTo.Coletor.Helpers
             }
             else if (relation is string)
             {
-                var formula = new NLinq.FLExpression(System.Convert.ToString(relation));
+                var formula = new FLExpression(System.Convert.ToString(relation));
                 formula.Parameters["value"] = value;
 
                 return System.Convert.ToDecimal(formula.Evaluate().Last().Value);

@@ -75,6 +75,48 @@ namespace DormeTo.Coletor.Helpers
             return Regex.IsMatch(str, pattern, RegexOptions.IgnoreCase);
         }
 
+        public static bool IsNumber(this object obj)
+        {
+            return obj is sbyte || obj is byte || obj is short || obj is ushort || obj is int || obj is uint
+                || obj is long || obj is ulong || obj is float || obj is double || obj is decimal;
+        }
+
+        public static string WithoutAccents(this string str)
+        {
+            if (string.IsNullOrEmpty(str))
+            {
+                return str;
+            }
+            var normalized = str.Normalize(NormalizationForm.FormD);
+            var builder = new StringBuilder();
+            foreach (var c in normalized)
+            {
+                if (System.Globalization.CharUnicodeInfo.GetUnicodeCategory(c) != System.Globalization.UnicodeCategory.NonSpacingMark)
+                {
+                    builder.Append(c);
+                }
+            }
+            return builder.ToString().Normalize(NormalizationForm.FormC);
+        }
+
+        public static string Replace(this string str, string[] oldValues)
+        {
+            if (string.IsNullOrEmpty(str))
+            {
+                return str;
+            }
+            foreach (var oldValue in oldValues.Where(v => !string.IsNullOrEmpty(v)))
+            {
+                str = str.Replace(oldValue, string.Empty);
+            }
+            return str;
+        }
+
+        public static bool ContainsAny(this string str, string[] values)
+        {
+            return !string.IsNullOrEmpty(str) && values.Any(v => str.Contains(v));
+        }
+
         public static string Decode(this string obj)
         {
             if (string.IsNullOrEmpty(obj))

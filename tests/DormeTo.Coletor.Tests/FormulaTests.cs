@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using DormeTo.Coletor.Helpers;
+using Xunit;
+
+namespace DormeTo.Coletor.Tests
+{
+    public class FormulaTests
+    {
+        [Fact]
+        public void ConvertWithinAnAreaUsesTheFactor()
+        {
+            var conversions = new Conversions();
+
+            Assert.Equal(1000m, conversions.Convert(1m, "kPa", "Pa"));
+            Assert.True(conversions.HasConversion("kPa", "Pa"));
+        }
+
+        [Fact]
+        public void ConvertThroughAFormulaRelationRunsTheScript()
+        {
+            var conversions = new Conversions();
+
+            Assert.Equal(212m, conversions.Convert(100m, "°C", "°F"));
+            Assert.Equal("rs = value * (9 / 5) + 32", conversions.GetRelation("Celsius", "Fahrenheit", null));
+        }
+
+        [Fact]
+        public void UnknownOrCrossAreaUnitsHaveNoConversion()
+        {
+            var conversions = new Conversions();
+
+            Assert.False(conversions.HasConversion("kPa", "°C"));
+            Assert.False(conversions.HasConversion("kPa", ""));
+            Assert.Equal(5m, conversions.Convert(5m, "kPa", "no-such-unit"));
+        }
+
+        [Fact]
+        public void ScriptEvaluatesStatementsInOrderWithParameters()
+        {
+            var expression = new FLExpression("a = value * 2\r\nb = a + param('offset', 1)\r\nc = hasparam('missing')");
+            expression.Parameters["value"] = 3m;
+
+            var results = expression.Evaluate();
+
+            Assert.Equal(6d, Convert.ToDouble(results["a"]));
+            Assert.Equal(7d, Convert.ToDouble(results["b"]));
+            Assert.Equal(false, results["c"]);
+        }
+
+        [Fact]
+        public void IfBranchSkipsTheStatementWhenFalse()
+        {
+            var expression = new FLExpression("x = 1\r\nif (value > 10)\r\nx = 2\r\ny = x");
+            expression.Parameters["value"] = 5;
+
+            var results = expression.Evaluate();
+
+            Assert.Equal(1d, Convert.ToDouble(results["y"]));
+        }
+
+        [Fact]
+        public void CombinationOfBandsReachesTheReferenceValue()
+        {
+            var expression = new FLExpression("lst_indexes = getcomb(value, lst) \r\ntotal = sum(at(lst, lst_indexes))");
+            expression.Parameters["value"] = 7m;
+            expression.Parameters["lst"] = new List<decimal> { 1m, 2m, 5m, 10m };
+
+            var results = expression.Evaluate();
+
+            Assert.Equal(new List<int> { 1, 2 }, results["lst_indexes"]);
+            Assert.Equal(7m, Convert.ToDecimal(results["total"]));
+        }
+
+        [Fact]
+        public void BadScriptAndUnknownNamesFail()
+        {
+            Assert.Throws<ArgumentException>(() => new FLExpression(""));
+            var bad = new FLExpression("a = (1 +");
+            Assert.Throws<Exception>(() => bad.Evaluate());
+            var unknown = new FLExpression("a = nosuch + 1");
+            Assert.Throws<Exception>(() => unknown.Evaluate());
+        }
+
+        [Fact]
+        public void DivisionByZeroOfNumbersGivesInfinity()
+        {
+            var expression = new FLExpression("a = 1 / 0");
+
+            var results = expression.Evaluate();
+
+            Assert.True(double.IsInfinity(Convert.ToDouble(results["a"])));
+        }
+    }
+}
