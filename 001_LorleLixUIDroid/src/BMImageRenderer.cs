@@ -10,6 +10,8 @@ using Color = Xamarin.Forms.Color;
 using LorleLix.UI.Controls;
 using Application = Android.App.Application;
 
+[assembly: ExportRenderer(typeof(BMImage), typeof(LorleLix.UI.Droid.BMImageRenderer))]
+
 namespace LorleLix.UI.Droid
 {
     /// <summary>
