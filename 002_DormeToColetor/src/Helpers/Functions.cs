@@ -1,0 +1,6 @@
+namespace DormeTo.Coletor.Helpers
+{
+    public static class Functions
+    {
+    }
+}

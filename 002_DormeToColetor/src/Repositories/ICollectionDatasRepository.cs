@@ -1,0 +1,6 @@
+namespace DormeTo.Coletor.Repositories
+{
+    public interface ICollectionDatasRepository
+    {
+    }
+}
