@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using DormeTo.Coletor.Abstractions;
+using DormeTo.Coletor.Resources;
 
 namespace DormeTo.Coletor.ViewModels
 {
@@ -21,6 +22,11 @@ namespace DormeTo.Coletor.ViewModels
             get { return _isBusy; }
             set { SetProperty(ref _isBusy, value, nameof(IsBusy)); }
         }
+
+        /// <summary>
+        /// The app's texts by key, for bindings such as {Binding Resources[LblDate]}.
+        /// </summary>
+        public TextResources Resources { get; } = new TextResources();
 
         /// <summary>
         /// Pages call it when they appear; view models with work to do on appearing override it.
@@ -45,6 +51,11 @@ namespace DormeTo.Coletor.ViewModels
         protected void OnPropertyChanged([CallerMemberName] string propertyName = "")
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        public class TextResources
+        {
+            public string this[string key] => AppResources.ResourceManager.GetString(key);
         }
     }
 }
