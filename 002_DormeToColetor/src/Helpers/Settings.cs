@@ -42,6 +42,21 @@ namespace DormeTo.Coletor.Helpers
                 Preferences.Set(nameof(NeedFrequencyCalibration), value);
             }
         }
+
+        /// <summary>
+        /// The server's base address; on this machine it defaults to the local stub server.
+        /// </summary>
+        public static string ApiUrl
+        {
+            get
+            {
+                return Preferences.Get(nameof(ApiUrl), "http://127.0.0.1:5080/");
+            }
+            set
+            {
+                Preferences.Set(nameof(ApiUrl), value);
+            }
+        }
     }
 
     /// <summary>
