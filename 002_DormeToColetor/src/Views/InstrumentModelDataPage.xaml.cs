@@ -20,9 +20,9 @@ namespace DormeTo.Coletor.Views
             InitializeComponent();
             this.ViewModel = new ViewModels.InstrumentModelDataViewModel(instrumentType);
             this.BindingContext = this.ViewModel;
-            this.Title = Resources.AppResources.InstrumentModelData;
-            this.lblInstrumentType.Text = Resources.AppResources.InstrumentType;
-            this.lblName.Text = Resources.AppResources.Name;
+            this.Title = DormeTo.Coletor.Resources.AppResources.InstrumentModelData;
+            this.lblInstrumentType.Text = DormeTo.Coletor.Resources.AppResources.InstrumentType;
+            this.lblName.Text = DormeTo.Coletor.Resources.AppResources.Name;
         }
 
         void TapGestureRecognizer_Tapped(object sender, EventArgs e)

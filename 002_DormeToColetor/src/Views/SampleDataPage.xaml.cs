@@ -21,23 +21,23 @@ namespace DormeTo.Coletor.Views
         {
             InitializeComponent();
 
-            lblCode.Text = Resources.AppResources.Code;
-            lblSampleClass.Text = Resources.AppResources.SampleClass;
-            lblSector.Text = Resources.AppResources.Sector;
-            lblServiceOrder.Text = Resources.AppResources.ServiceOrder;
+            lblCode.Text = DormeTo.Coletor.Resources.AppResources.Code;
+            lblSampleClass.Text = DormeTo.Coletor.Resources.AppResources.SampleClass;
+            lblSector.Text = DormeTo.Coletor.Resources.AppResources.Sector;
+            lblServiceOrder.Text = DormeTo.Coletor.Resources.AppResources.ServiceOrder;
             // The view model receives the additional-fields container so it can build the
             // class-specific fields into it.
             ViewModel = new SampleDataViewModel(sample, stlAditionalFields);
             BindingContext = ViewModel;
-            Title = Resources.AppResources.SampleData;
-            cpGeneral.Title = Resources.AppResources.GeneralData;
-            cpAditionalFields.Title = Resources.AppResources.AditionalFields;
-            lblNoAditionalFields.Text = Resources.AppResources.SampleClassHasNoAditionalField;
-            lblAddress.Text = Resources.AppResources.Address;
-            lblPalceName.Text = Resources.AppResources.CollectPlaceName;
-            lblExpirationDate.Text = Resources.AppResources.SampleExpirationDate;
-            lblCollectDate.Text = Resources.AppResources.CollectDate;
-            lblCollectTime.Text = Resources.AppResources.CollectTime;
+            Title = DormeTo.Coletor.Resources.AppResources.SampleData;
+            cpGeneral.Title = DormeTo.Coletor.Resources.AppResources.GeneralData;
+            cpAditionalFields.Title = DormeTo.Coletor.Resources.AppResources.AditionalFields;
+            lblNoAditionalFields.Text = DormeTo.Coletor.Resources.AppResources.SampleClassHasNoAditionalField;
+            lblAddress.Text = DormeTo.Coletor.Resources.AppResources.Address;
+            lblPalceName.Text = DormeTo.Coletor.Resources.AppResources.CollectPlaceName;
+            lblExpirationDate.Text = DormeTo.Coletor.Resources.AppResources.SampleExpirationDate;
+            lblCollectDate.Text = DormeTo.Coletor.Resources.AppResources.CollectDate;
+            lblCollectTime.Text = DormeTo.Coletor.Resources.AppResources.CollectTime;
             // Starts false so the first back press always asks for confirmation.
             CanClose = false;
 
@@ -126,7 +126,7 @@ namespace DormeTo.Coletor.Views
         /// </summary>
         private async void MessageAsync()
         {
-            if (await DisplayAlert(null, Resources.AppResources.DiscardChanges, Resources.AppResources.Discard, Resources.AppResources.Cancel))
+            if (await DisplayAlert(null, DormeTo.Coletor.Resources.AppResources.DiscardChanges, DormeTo.Coletor.Resources.AppResources.Discard, DormeTo.Coletor.Resources.AppResources.Cancel))
             {
                 // Set before re-entering OnBackButtonPressed so that call takes the closing branch
                 // instead of asking again.

@@ -18,7 +18,7 @@ namespace DormeTo.Coletor.Views.CollectionData
         {
             InitializeComponent();
 
-            txtEmpty.Text = Resources.AppResources.LblNoStandardToList;
+            txtEmpty.Text = DormeTo.Coletor.Resources.AppResources.LblNoStandardToList;
 
             // Ligar o viewmodel a a view
             ViewModel = new SelectStandardBandsViewModel(collection, table, columns, rows);
