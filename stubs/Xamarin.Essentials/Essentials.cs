@@ -7,6 +7,7 @@
  * there, the cache in cache/, and each composed e-mail goes to outbox/<time>/ (message.txt and
  * copies of its attachments). Connectivity.NetworkAccess is a switch, Internet until the host or a
  * test sets it otherwise. Launcher.OpenAsync records the address in Launcher.Opened.
+ * Permissions answer with Permissions.Status, Granted unless the host or a test sets it otherwise.
  */
 using System;
 using System.Collections.Generic;
@@ -88,6 +89,36 @@ namespace Xamarin.Essentials
         Local = 2,
         ConstrainedInternet = 3,
         Internet = 4
+    }
+
+    public enum PermissionStatus
+    {
+        Unknown = 0,
+        Denied = 1,
+        Disabled = 2,
+        Granted = 3,
+        Restricted = 4
+    }
+
+    public static class Permissions
+    {
+        public static PermissionStatus Status { get; set; } = PermissionStatus.Granted;
+
+        public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new() => Task.FromResult(Status);
+
+        public static Task<PermissionStatus> RequestAsync<TPermission>() where TPermission : BasePermission, new() => Task.FromResult(Status);
+
+        public abstract class BasePermission
+        {
+        }
+
+        public class Camera : BasePermission
+        {
+        }
+
+        public class StorageWrite : BasePermission
+        {
+        }
     }
 
     public static class Connectivity
