@@ -36,6 +36,9 @@ namespace DormeTo.Coletor.Droid
             // Flags must be set before Forms.Init, or the experimental controls they enable cannot
             // be used.
             Device.SetFlags(new[] { "Expander_Experimental", "Shapes_Experimental", "AppTheme_Experimental", "IndicatorView_Experimental", "CarouselView_Experimental" });
+            // Plugin.Permissions (the location requests below) and Plugin.Geolocator find the
+            // activity through CurrentActivity.
+            Plugin.CurrentActivity.CrossCurrentActivity.Current.Init(this, savedInstanceState);
 
 
             // Both location and camera are asked for at once when location is missing; camera
@@ -57,8 +60,11 @@ namespace DormeTo.Coletor.Droid
             // is constructed.
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
             global::Xamarin.Forms.Forms.Init(this, savedInstanceState);
+            // The popup pages and the QR scanner page need their platform parts.
+            Rg.Plugins.Popup.Popup.Init(this);
+            ZXing.Net.Mobile.Forms.Android.Platform.Init();
 
-            LoadApplication(new App());
+            LoadApplication(new App(DraggableViewCellEvents.Current));
         }
 
         /// <summary>
@@ -77,12 +83,13 @@ namespace DormeTo.Coletor.Droid
             catch { return false; }
         }
         /// <summary>
-        /// Forwards results to the permissions plugin so its pending RequestPermissionsAsync calls
-        /// can complete.
+        /// Forwards results to the permissions plugin and to Xamarin.Essentials, so their pending
+        /// permission requests (RequestPermissionsAsync, Permissions.RequestAsync) can complete.
         /// </summary>
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
         {
             PermissionsImplementation.Current.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            Xamarin.Essentials.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
 
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
