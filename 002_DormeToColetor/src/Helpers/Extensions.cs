@@ -52,6 +52,12 @@ namespace DormeTo.Coletor.Helpers
                 strReturn.Remove(strReturn.Length - separator.Length, separator.Length).ToString() : null;
         }
 
+        public static IEnumerable<T> Distinct<T, TKey>(this IEnumerable<T> lst, Func<T, TKey> keySelector)
+        {
+            // The first item of each key is kept, in the input order.
+            return lst.GroupBy(keySelector).Select(group => group.First());
+        }
+
         public static string SHA256Encrypt(string data)
         {
             byte[] dataBytes = Encoding.UTF8.GetBytes(data);

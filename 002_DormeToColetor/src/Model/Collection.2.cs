@@ -16,7 +16,7 @@ using DormeTo.Coletor.Resources;
 namespace DormeTo.Coletor.Model
 {
     [Table("collections"),Preserve(AllMembers = true)]
-    public class Collection : Base
+    public partial class Collection : Base
     {
         bool _isSelected;
         [Ignore]

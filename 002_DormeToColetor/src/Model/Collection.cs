@@ -9,16 +9,9 @@ namespace DormeTo.Coletor.Model
     /// A collection stores only scalar columns; related lists and objects are [Ignore] and must be
     /// reloaded and attached after reading from SQLite.
     /// </summary>
-    public class Collection
+    public partial class Collection
     {
-        [PrimaryKey, AutoIncrement]
         public long Id { get; set; }
-        /// <summary>
-        /// A fresh GUID on every construction, including when SQLite materialises a row, and then
-        /// overwritten by the stored value.
-        /// </summary>
-        public string Identifier { get; set; } = Guid.NewGuid().ToString();
-        public long Code { get; set; }
         public long CodeInstrument { get; set; }
         public DateTime DataLong { get; set; }
 
@@ -34,9 +27,6 @@ namespace DormeTo.Coletor.Model
             }
         }
 
-        public string InstrumentIdentifier { get; set; }
-        [Ignore]
-        public ServiceOrder ServiceOrder { get; set; }
         public bool IsConcluded { get; set; } = false;
         public bool IsCanceled { get; set; } = false;
         [Ignore]
@@ -49,16 +39,6 @@ namespace DormeTo.Coletor.Model
         public List<Question> Questions { get; set; } = new List<Question>();
         [Ignore]
         public List<Question> AllQuestions { get; set; }
-        public string CodeFormated
-        {
-            get
-            {
-                // Zero-padded to 10 digits: 42 becomes "0000000042".
-                return Code.ToString().PadLeft(10, '0');
-            }
-        }
-        [Ignore]
-        public Instrument Instrument { get; set; }
         [Ignore]
         public Attachment Attachment { get; set; }
 

@@ -6,7 +6,7 @@ namespace DormeTo.Coletor.Model
 {
     [Table("customers")]
     [Preserve(AllMembers = true)]
-    public class Customer:Base
+    public partial class Customer:Base
     {
         public int Id { get; set; }
         public int UnitId { get; set; }

@@ -17,7 +17,7 @@ namespace DormeTo.Coletor.Model
     /// </summary>
     [Table("instruments")]
     [Preserve(AllMembers = true)]
-    public class Instrument : Base
+    public partial class Instrument : Base
     {
         private ServiceOrder _orderService;
         private Sector _currentSector;

@@ -8,7 +8,7 @@ using Xamarin.Forms;
 namespace DormeTo.Coletor.Model
 {
     [Table("sectors"), Preserve(AllMembers = true)]
-    public class Sector : Base
+    public partial class Sector : Base
     {
         public string Name { get; set; }
 

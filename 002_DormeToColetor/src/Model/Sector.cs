@@ -3,13 +3,11 @@ using SQLite;
 namespace DormeTo.Coletor.Model
 {
     /// <summary>
-    /// Local table keyed by Id; Code holds the server code.
+    /// Code holds the server code.
     /// </summary>
-    public class Sector
+    public partial class Sector
     {
-        [PrimaryKey, AutoIncrement]
         public long Id { get; set; }
         public long Code { get; set; }
-        public string Name { get; set; }
     }
 }

@@ -10,7 +10,7 @@ using System.Linq;
 namespace DormeTo.Coletor.Model
 {
     [Table("service_orders"), Preserve(AllMembers = true)]
-    public class ServiceOrder : Base
+    public partial class ServiceOrder : Base
     {
         private bool _isSelected = false;
 

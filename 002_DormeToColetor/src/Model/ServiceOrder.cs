@@ -8,21 +8,14 @@ namespace DormeTo.Coletor.Model
     /// <summary>
     /// Dates are kept as strings as received; only ExpirationDate is parsed, for display.
     /// </summary>
-    public class ServiceOrder
+    public partial class ServiceOrder
     {
-        [PrimaryKey, AutoIncrement]
         public long Id { get; set; }
-        public long Code { get; set; }
         public long CodeEmployee { get; set; }
         public long CodeCustomer { get; set; }
-        [Ignore]
-        public List<Instrument> Instruments { get; set; }
         public String PreconizedStartDate { get; set; }
         public String PreconizedEndDate { get; set; }
         public String ExpirationDate { get; set; }
-        [Ignore]
-        public Customer Customer { get; set; }
-
         [Ignore]
         public Employee Employee { get; set; }
 
@@ -37,16 +30,6 @@ namespace DormeTo.Coletor.Model
         public bool MultipleSelection { get; set; }
 
 
-        [Ignore]
-        [JsonIgnore]
-        public string CodeFormated
-        {
-            get
-            {
-                // Zero-padded to 10 digits for the order picker.
-                return Code.ToString().PadLeft(10, '0');
-            }
-        }
         [Ignore]
         [JsonIgnore]
         public string ExpirationDateFormated

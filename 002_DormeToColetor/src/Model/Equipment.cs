@@ -1,0 +1,6 @@
+namespace DormeTo.Coletor.Model
+{
+    public class Equipment
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+namespace DormeTo.Coletor.Model
+{
+    /// <summary>
+    /// The cells of one table row, headed by the row's reference value.
+    /// </summary>
+    [Preserve(AllMembers = true)]
+    public class GroupColumns : List<ColumnItem>
+    {
+        public string ReferenceId { get; set; }
+        public string Reference { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DormeTo.Coletor.ViewModels
+{
+    public enum ECollectionStatus
+    {
+        All,
+        InProgress,
+        Finished
+    }
+}
