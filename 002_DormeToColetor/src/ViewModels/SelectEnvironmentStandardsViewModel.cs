@@ -85,7 +85,7 @@ namespace DormeTo.Coletor.ViewModels
                 {
                     using (SQLiteConnection conn = new Database().GetConnection())
                     {
-                        StandardBands = StandardBand.GetBands(conn, App.CurrentUser.UnitId);
+                        StandardBands = StandardBand.GetBands(conn, App.CurrentUser.UnitId, null);
                     }
                     // Search runs inside the background task, so VisibleStandardBands is replaced
                     // off the UI thread.

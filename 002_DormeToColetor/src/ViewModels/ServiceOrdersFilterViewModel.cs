@@ -14,7 +14,6 @@ using DormeTo.Coletor.Resources;
 using DormeTo.Coletor.Services;
 using DormeTo.Coletor.Views;
 using DormeTo.Coletor.Views.InstrumentData;
-using Plugin.Permissions.Abstractions;
 using Rg.Plugins.Popup.Extensions;
 using SQLite;
 using Xamarin.Forms;
@@ -297,7 +296,7 @@ namespace DormeTo.Coletor.ViewModels
             {
                 { "ServiceOrder" , SelectItem.Identifier }
             };
-            await _navigationService.PushAsync(new InstrumentDataPage(), parameters);
+            await _navigationService.PushAsync(new InstrumentDataPage(null), parameters);
         }
 
         private async Task ShowAddInstrumentOptions()
