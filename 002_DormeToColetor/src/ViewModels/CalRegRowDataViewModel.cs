@@ -605,6 +605,108 @@ namespace DormeTo.Coletor.ViewModels
             LoadFields();
         }
 
+        /// <summary>
+        /// Builds the current row's fields into StackLayout: the copy, paste and clear buttons of
+        /// the whole row, then per visible column its header and a line whose first child is its
+        /// input (an angle for hexagesimal tables, else a numeric entry) bound to the column's value
+        /// slot, followed by its copy, paste and standard buttons. Text columns show their text.
+        /// Completing an entry focuses the next one.
+        /// </summary>
+        public void LoadFields()
+        {
+            StackLayout.Children.Clear();
+            StandardsButtons.Clear();
+
+            var allFields = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.End };
+            allFields.Children.Add(CreateButton("content_copy", CopyAllFieldsClicked));
+            allFields.Children.Add(CreateButton("content_paste", PasteAllFieldsClicked));
+            allFields.Children.Add(CreateButton("eraser", ClearAllFieldsClicked));
+            StackLayout.Children.Add(allFields);
+            StackLayout.Children.Add(new Label { Text = Row.ReferenceValueHeader, Style = (Style)Application.Current.Resources["LabelTitle"], Margin = new Thickness(16, 0) });
+
+            // Value and text slots are numbered by position among their columns, counting
+            // hidden columns too, as the row stores them.
+            int valueNumber = 0, textNumber = 0;
+            CustomEntry previous = null;
+            foreach (var column in Table.Table.Columns.OrderBy(c => c.Index))
+            {
+                var isValue = column.Type == EColumnType.SMC || column.Type == EColumnType.SMP;
+                if (isValue)
+                    valueNumber++;
+                else if (column.Type == EColumnType.Text)
+                    textNumber++;
+
+                if (!column.Visible || (!isValue && column.Type != EColumnType.Text))
+                    continue;
+
+                StackLayout.Children.Add(new Label { Text = column.Header, Style = (Style)Application.Current.Resources["LabelSubtitle"], Margin = new Thickness(16, 8, 16, 0) });
+
+                if (!isValue)
+                {
+                    var text = new Label { Margin = new Thickness(16, 0), BindingContext = Row };
+                    text.SetBinding(Label.TextProperty, GetFieldText(textNumber));
+                    StackLayout.Children.Add(text);
+                    continue;
+                }
+
+                var line = new StackLayout { Orientation = StackOrientation.Horizontal, Margin = new Thickness(16, 0) };
+                CustomEntry entry = null;
+                AngleText angle = null;
+                if (Table.Table.IsHexagesimal)
+                {
+                    angle = new AngleText { Column = column, HorizontalOptions = LayoutOptions.FillAndExpand, BindingContext = Row };
+                    angle.SetBinding(AngleText.ValueProperty, GetFieldValue(valueNumber));
+                    angle.Focused += AngleFocused;
+                    angle.Unfocused += AngleUnfocused;
+                    line.Children.Add(angle);
+                }
+                else
+                {
+                    entry = new CustomEntry { Column = column, Keyboard = Keyboard.Numeric, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = column.GetBackgroundColor(), TextColor = Color.Black, BindingContext = Row };
+                    entry.SetBinding(Entry.TextProperty, GetFieldValue(valueNumber), BindingMode.TwoWay, new NullableDecimalConverter());
+                    entry.Focused += EntryFocused;
+                    entry.Unfocused += EntryUnfocused;
+                    if (previous != null)
+                    {
+                        var next = entry;
+                        previous.Completed += (s, e) => FocusNextEntry(next, s, e);
+                    }
+                    previous = entry;
+                    line.Children.Add(entry);
+                }
+
+                line.Children.Add(CreateButton("content_copy", (s, e) => CopyFieldValue(column, entry, angle, s, e)));
+                line.Children.Add(CreateButton("content_paste", (s, e) => PasteFieldValue(column, entry, angle, s, e)));
+                var standardButton = CreateButton("ic_weight", (s, e) => StandardButtonClicked(column, s, e));
+                StandardsButtons.Add(standardButton);
+                line.Children.Add(standardButton);
+                StackLayout.Children.Add(line);
+            }
+            SetHasStandards();
+        }
+
+        /// <summary>
+        /// Marks the row and shows each column's standard button highlighted when standard bands
+        /// are chosen for that cell.
+        /// </summary>
+        public void SetHasStandards()
+        {
+            Row.SetHasStandards(Table.StandardBands.ToList());
+            var columns = Table.Table.Columns.Where(c => c.Visible && (c.Type == EColumnType.SMC || c.Type == EColumnType.SMP)).OrderBy(c => c.Index).ToList();
+            for (int i = 0; i < StandardsButtons.Count && i < columns.Count; i++)
+            {
+                var column = columns[i];
+                StandardsButtons[i].Opacity = Table.StandardBands.Any(b => HasRowIndex(b) && IsBandForColumn(column, b)) ? 1 : 0.4;
+            }
+        }
+
+        private static ImageButton CreateButton(string icon, EventHandler clicked)
+        {
+            var button = new ImageButton { Source = icon, BackgroundColor = Color.Transparent, WidthRequest = 32, HeightRequest = 32 };
+            button.Clicked += clicked;
+            return button;
+        }
+
         public StackLayout StackLayout { get; set; }
         public string CopiedValue { get; set; }
         public decimal? CopiedDecimalValue { get; set; }
