@@ -1,0 +1,89 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using DormeTo.Coletor.Helpers;
+using DormeTo.Coletor.Host;
+using Headless;
+using Xamarin.Essentials;
+
+namespace DormeTo.Coletor.Tests
+{
+    /// <summary>
+    /// The app started as the host starts it (Phone.Start), in a fresh data folder, against the
+    /// stub server that the test run starts once on a free port of this machine.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        private static readonly Lazy<string> ServerUrl = new Lazy<string>(StartServer);
+
+        public string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "coletor-" + Guid.NewGuid());
+
+        public HeadlessScreen Screen { get; }
+
+        public AppSession(bool serverUp = true)
+        {
+            Directory.CreateDirectory(DataFolder);
+            FileSystem.AppDataDirectory = DataFolder;
+            Connectivity.NetworkAccess = NetworkAccess.Internet;
+            Settings.ApiUrl = serverUp ? ServerUrl.Value : "http://127.0.0.1:" + FreePort() + "/";
+            Screen = Phone.Start(DataFolder);
+        }
+
+        /// <summary>
+        /// Signs in with a seed user the way a user does, and waits for the download to finish.
+        /// </summary>
+        public string SignIn(string login = "ana@labcal", string password = "ana123")
+        {
+            Screen.Type("username@domain", login);
+            Screen.Type("Password", password);
+            return Screen.Tap("LOG IN");
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(DataFolder, true); } catch (IOException) { }
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static string StartServer()
+        {
+            var url = "http://127.0.0.1:" + FreePort() + "/";
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "DormeTo.Coletor.sln")))
+                dir = dir.Parent;
+            var server = Process.Start(new ProcessStartInfo("dotnet", $"stubs/Server/bin/Debug/net10.0/Server.dll --urls {url}")
+            {
+                WorkingDirectory = dir.FullName,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            });
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
+            using (var client = new HttpClient())
+            {
+                for (int i = 0; i < 100; i++)
+                {
+                    try
+                    {
+                        if (client.GetAsync(url + "api/ping").Result.IsSuccessStatusCode)
+                            return url;
+                    }
+                    catch (AggregateException) { }
+                    Thread.Sleep(100);
+                }
+            }
+            throw new InvalidOperationException("the stub server did not start");
+        }
+    }
+}
