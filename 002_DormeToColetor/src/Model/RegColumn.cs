@@ -1,6 +1,5 @@
 using DormeTo.Coletor.Enums;
 using DormeTo.Coletor.Helpers;
-using DormeTo.Coletor.Views.Components.Collection;
 using SQLite;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using LorleLix.UI.Alerts;
 using DormeTo.Coletor.Abstractions;
 using DormeTo.Coletor.Converters;
 using DormeTo.Coletor.Db;

@@ -1,4 +1,3 @@
-using LorleLix.Tools;
 using Microsoft.AppCenter.Crashes;
 using DormeTo.Coletor.Abstractions;
 using DormeTo.Coletor.Helpers;

@@ -11,20 +11,15 @@ using DormeTo.Coletor.Converters;
 using DormeTo.Coletor.CustomRenderers;
 using DormeTo.Coletor.ViewModels;
 
-using LorleLix.Tools.Commons;
-using LorleLix.Tools.Models;
+using DormeTo.Coletor.Model;
 using LorleLix.UI.Controls;
 
 using Application = Xamarin.Forms.Application;
 using SearchBar = Xamarin.Forms.SearchBar;
 
 namespace DormeTo.Coletor.Views {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
-	[Preserve(AllMembers = true)]
 	public partial class CollectionsPage : ContentPage {
 		#region Variables
-		CollectionsViewModel _viewModel;
-
 		string NotFinish;
 		string NotSync;
 		SearchBar SearchBar;
@@ -34,26 +29,14 @@ namespace DormeTo.Coletor.Views {
 		Label LblSyncCollections;
 		#endregion
 
-		#region Constructor
-		public CollectionsPage() {
-			InitializeComponent();
-
-			On<iOS>().SetUseSafeArea(true);
-
-			// Set after InitializeComponent, so every binding created there resolves against this
-			// view model.
-			BindingContext = _viewModel = new CollectionsViewModel();
-		}
-		#endregion
-
 		#region Methods
-		async void OnItemTapped(object sender, EventArgs e) {
-			if(sender is BorderlessHorizontalListView collections && collections.SelectedItem is Collection item) {
+		void OnItemTapped(object sender, EventArgs e) {
+			if(sender is ListView collections && collections.SelectedItem is Collection item) {
 				// Clearing the selection first lets the same item be tapped again, since selecting
 				// an already selected item raises no change.
 				collections.SelectedItem = null;
 
-				await _viewModel.ItemTappedCommand.ExecuteAsync(item);
+				ViewModel.ItemTappedCommand.Execute(item);
 			}
 		}
 

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using DormeTo.Coletor.Views;
 using DormeTo.Coletor.ViewModels;
 
-using LorleLix.Tools;
 
 namespace DormeTo.Coletor.Views
 {

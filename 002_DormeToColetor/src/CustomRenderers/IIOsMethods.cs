@@ -1,0 +1,10 @@
+namespace DormeTo.Coletor.CustomRenderers
+{
+    /// <summary>
+    /// iOS services reached through DependencyService.
+    /// </summary>
+    public interface IIOsMethods
+    {
+        object GetBuildVersionCode();
+    }
+}
