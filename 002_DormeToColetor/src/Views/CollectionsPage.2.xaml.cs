@@ -31,7 +31,7 @@ namespace DormeTo.Coletor.Views {
 
 		#region Methods
 		void OnItemTapped(object sender, EventArgs e) {
-			if(sender is ListView collections && collections.SelectedItem is Collection item) {
+			if(sender is Xamarin.Forms.ListView collections && collections.SelectedItem is Collection item) {
 				// Clearing the selection first lets the same item be tapped again, since selecting
 				// an already selected item raises no change.
 				collections.SelectedItem = null;
