@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using DormeTo.Coletor.Abstractions;
 using DormeTo.Coletor.Controls;
 using DormeTo.Coletor.Helpers;
-using DormeTo.Coletor.Models;
 using DormeTo.Coletor.ViewModels;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;

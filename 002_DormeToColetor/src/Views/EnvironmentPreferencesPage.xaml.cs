@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DormeTo.Coletor.Views
 {
-    [XamlFilePath("Views/EnvironmentPreferencesPage.xaml")]
     public partial class EnvironmentPreferencesPage : ContentPage
     {
         public EnvironmentPreferencesViewModel ViewModel { get; set; }

@@ -5,7 +5,6 @@
 using DormeTo.Coletor.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using DormeTo.Coletor.Models;
 using DormeTo.Coletor.Helpers;
 
 namespace DormeTo.Coletor.Views.CollectionData

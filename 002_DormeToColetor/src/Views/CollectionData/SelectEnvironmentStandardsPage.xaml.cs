@@ -13,7 +13,7 @@ namespace DormeTo.Coletor.Views.CollectionData
             InitializeComponent();
             // Set in code rather than XAML so the empty-list message follows the app's localized
             // resources.
-            LabelEmpty.Text = Resources.AppResources.NoBands;
+            LabelEmpty.Text = DormeTo.Coletor.Resources.AppResources.NoBands;
             this.ViewModel = new SelectEnvironmentStandardsViewModel(type);
             this.BindingContext = this.ViewModel;
         }
