@@ -33,7 +33,7 @@ namespace DormeTo.Coletor.ViewModels
     /// Clase que representa el ViewModel para página de ejecución del 
     /// </summary>
     [Preserve(AllMembers = true)]
-    public class CollectionDataViewModel : BaseViewModel, IInitialize
+    public partial class CollectionDataViewModel : BaseViewModel, IInitialize
     {
         #region Propiedades
         public ObservableRangeCollection<CalibrationType> CalibrationTypes { get; set; }

@@ -3,7 +3,6 @@ using DormeTo.Coletor.Abstractions;
 using DormeTo.Coletor.Model;
 using DormeTo.Coletor.Repositories;
 using DormeTo.Coletor.Services;
-using DormeTo.Coletor.Services.REST;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 
@@ -13,7 +12,7 @@ namespace DormeTo.Coletor.ViewModels
     /// Only the Collections list is visible to bindings here; HasCollection and CollectionsCount
     /// follow it.
     /// </summary>
-    public class CollectionDataViewModel : BaseViewModel
+    public partial class CollectionDataViewModel : BaseViewModel
     { 
 
         private ICollectionDatasRepository _repository = Xamarin.Forms.DependencyService.Get<ICollectionDatasRepository>();

@@ -19,7 +19,6 @@ using DormeTo.Coletor.Abstractions;
 using DormeTo.Coletor.Db;
 using DormeTo.Coletor.Enums;
 using DormeTo.Coletor.Helpers;
-using DormeTo.Coletor.Helpers.Commands;
 using DormeTo.Coletor.Model;
 using DormeTo.Coletor.Resources;
 using DormeTo.Coletor.Views;

@@ -61,7 +61,7 @@ namespace DormeTo.Coletor.ViewModels
 
         public ReviseInstrumentBandsViewModel(Model.Collection collection)
         {
-            PageName = Resources.AppResources.ActionReview;
+            PageName = DormeTo.Coletor.Resources.AppResources.ActionReview;
             // IsOneBand reads _erpInstrument, so LoadData must run first. IsOneBand is not
             // awaited; its prompts appear after the constructor returns.
             LoadData(collection);
@@ -85,7 +85,7 @@ namespace DormeTo.Coletor.ViewModels
                     items.Add(item);
                 });
 
-                PopUpPicker popupPicker = new PopUpPicker(items, Resources.AppResources.SelectBand);
+                PopUpPicker popupPicker = new PopUpPicker(items, DormeTo.Coletor.Resources.AppResources.SelectBand);
                 popupPicker.SelectionIndexChanged += Page_SelectionIndexChanged;
                 await (Application.Current.MainPage as MainPage).Detail.Navigation.PushPopupAsync(popupPicker);
                 // Pushing the popup returns before the user picks, so this clears the selection
@@ -94,7 +94,7 @@ namespace DormeTo.Coletor.ViewModels
                 TableSelected = null;
             }else
             {
-                if(await Application.Current.MainPage.DisplayAlert(Resources.AppResources.Attention,Resources.AppResources.OneBandERP, Resources.AppResources.Yes, Resources.AppResources.No))
+                if(await Application.Current.MainPage.DisplayAlert(DormeTo.Coletor.Resources.AppResources.Attention,DormeTo.Coletor.Resources.AppResources.OneBandERP, DormeTo.Coletor.Resources.AppResources.Yes, DormeTo.Coletor.Resources.AppResources.No))
                 {
                     SwichOneBandsinTables();
                 }
@@ -123,7 +123,7 @@ namespace DormeTo.Coletor.ViewModels
 
         async void SaveExecute(object obj)
         {
-            if (await Application.Current.MainPage.DisplayAlert(Resources.AppResources.Save, Resources.AppResources.SaveBandsMessage, Resources.AppResources.Yes, Resources.AppResources.No))
+            if (await Application.Current.MainPage.DisplayAlert(DormeTo.Coletor.Resources.AppResources.Save, DormeTo.Coletor.Resources.AppResources.SaveBandsMessage, DormeTo.Coletor.Resources.AppResources.Yes, DormeTo.Coletor.Resources.AppResources.No))
             {
                 if (IsValid())
                 {
@@ -151,7 +151,7 @@ namespace DormeTo.Coletor.ViewModels
                 }
                 else
                 {
-                    await Application.Current.MainPage.DisplayAlert(Resources.AppResources.Attention, Resources.AppResources.AnyTable, Resources.AppResources.Ok);
+                    await Application.Current.MainPage.DisplayAlert(DormeTo.Coletor.Resources.AppResources.Attention, DormeTo.Coletor.Resources.AppResources.AnyTable, DormeTo.Coletor.Resources.AppResources.Ok);
                 }
             }
 
@@ -201,7 +201,7 @@ namespace DormeTo.Coletor.ViewModels
 
             if (_erpInstrument.InstrumentBands.Count() == 1)
             {
-                if (await Application.Current.MainPage.DisplayAlert(Resources.AppResources.Attention, Resources.AppResources.OneBandERP, Resources.AppResources.Yes, Resources.AppResources.No))
+                if (await Application.Current.MainPage.DisplayAlert(DormeTo.Coletor.Resources.AppResources.Attention, DormeTo.Coletor.Resources.AppResources.OneBandERP, DormeTo.Coletor.Resources.AppResources.Yes, DormeTo.Coletor.Resources.AppResources.No))
                 {
                     SwichOneBandsinTables();
                 }
@@ -210,7 +210,7 @@ namespace DormeTo.Coletor.ViewModels
             // InstrumentBands is null.
             if (_erpInstrument.InstrumentBands == null || !_erpInstrument.InstrumentBands.Any())
             {
-                if (await Application.Current.MainPage.DisplayAlert(Resources.AppResources.Attention, Resources.AppResources.EmptyBandERP, Resources.AppResources.Yes, Resources.AppResources.No))
+                if (await Application.Current.MainPage.DisplayAlert(DormeTo.Coletor.Resources.AppResources.Attention, DormeTo.Coletor.Resources.AppResources.EmptyBandERP, DormeTo.Coletor.Resources.AppResources.Yes, DormeTo.Coletor.Resources.AppResources.No))
                 {
                     SwitchBandsToErpInstrument();
                 }

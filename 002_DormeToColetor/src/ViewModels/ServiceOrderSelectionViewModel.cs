@@ -95,176 +95,7 @@ namespace DormeTo.Coletor.ViewModels
 
                 // The download and local writes run off the UI thread; the whole block is awaited,
                 // so REFRESH is only sent after every write and the totals update have finished.
-                await Task.Run(async () =>
-                {
-                    var serviceOrders = await ApiSync.GetServiceOrders(App.Token, identifiers);
-                    var unitId = App.CurrentUser.UnitId;
-
-                    // A null response leaves the local database untouched, but the page still
-                    // sends REFRESH and pops.
-                    if (serviceOrders != null)
-                    {
-                        using (var conn = new Database().GetConnection())
-                        {
-                            foreach (var s in serviceOrders)
-                            {
-                                s.UnitId = unitId;
-                                s.CustomerIdentifier = s.Customer.Identifier;
-                                s.Customer.UnitId = unitId;
-
-                                // The customer is written before the order and each instrument
-                                // type before its instrument, so the referenced rows already exist
-                                // when the row that points at them is written.
-                                conn.InsertOrReplace(s.Customer);
-
-                                conn.InsertOrReplace(s);
-
-                                foreach (var i in s.Instruments)
-                                {
-                                    i.UnitId = unitId;
-                                    i.ServiceOrderIdentifier = s.Identifier;
-                                    i.InstrumentTypeIdentifier = i.InstrumentType.Identifier;
-                                    i.InstrumentType.UnitId = unitId;
-
-                                    conn.InsertOrReplace(i.InstrumentType);
-
-                                    if (i.InstrumentModel != null)
-                                    {
-                                        i.InstrumentModelIdentifier = i.InstrumentModel.Identifier;
-                                        i.InstrumentModel.InstrumentTypeIdentifier = i.InstrumentType.Identifier;
-
-                                        conn.InsertOrReplace(i.InstrumentModel);
-                                    }
-                                    else
-                                    {
-                                        i.InstrumentModelIdentifier = null;
-                                    }
-
-                                    i.CustomerIdentifier = i.Customer.Identifier;
-                                    i.Customer.UnitId = unitId;
-
-                                    if (i.CurrentSector != null)
-                                    {
-                                        i.CurrentSectorIdentifier = i.CurrentSector?.Identifier;
-                                        i.CurrentSector.UnitId = unitId;
-
-                                        conn.InsertOrReplace(i.CurrentSector);
-                                    }
-                                    else
-                                    {
-                                        i.CurrentSectorIdentifier = null;
-                                    }
-
-                                    // This branch is also taken when CustomerSector is null but
-                                    // CustomerSectorIdentifier is set; the body then reads
-                                    // CustomerSector.Identifier.
-                                    if (i.CustomerSector != null || !string.IsNullOrWhiteSpace(i.CustomerSectorIdentifier))
-                                    {
-                                        i.CustomerSectorIdentifier = i.CustomerSector.Identifier;
-
-                                        conn.InsertOrReplace(i.CustomerSector);
-                                    }
-                                    else
-                                    {
-                                        i.CustomerSectorIdentifier = null;
-                                    }
-
-                                    if (i.Supplier != null)
-                                    {
-                                        i.SupplierIdentifier = i.Supplier.Identifier;
-                                        i.Supplier.UnitId = unitId;
-
-                                        conn.InsertOrReplace(i.Supplier);
-                                    }
-                                    else
-                                    {
-                                        i.SupplierIdentifier = null;
-                                    }
-
-                                    // The instrument's customer is only written when it differs
-                                    // from the order's customer, which was already saved above.
-                                    if (i.Customer.Identifier != s.Customer.Identifier)
-                                    {
-                                        conn.InsertOrReplace(i.Customer);
-                                    }
-
-                                    if (i.CollectPlaceNeighborhood != null)
-                                    {
-                                        i.CollectPlaceNeighborhoodIdentifier = i.CollectPlaceNeighborhood.Identifier;
-
-                                        conn.InsertOrReplace(i.CollectPlaceNeighborhood);
-                                    }
-
-                                    if (i.CollectPlaceCity != null)
-                                    {
-                                        i.CollectPlaceCityIdentifier = i.CollectPlaceCity.Identifier;
-
-                                        conn.InsertOrReplace(i.CollectPlaceCity);
-                                    }
-
-                                    if (i.CollectPlaceState != null)
-                                    {
-                                        i.CollectPlaceStateIdentifier = i.CollectPlaceState.Identifier;
-
-                                        conn.InsertOrReplace(i.CollectPlaceState);
-                                    }
-
-                                    conn.InsertOrReplace(i);
-
-                                    // Each band's measurement unit is written before the band that
-                                    // refers to it.
-                                    foreach (var ib in i.InstrumentBands)
-                                    {
-                                        ib.InstrumentIdentifier = i.Identifier;
-                                        ib.MeasurementUnitIdentifier = ib.MeasurementUnit.Identifier;
-
-                                        conn.InsertOrReplace(ib.MeasurementUnit);
-                                        conn.InsertOrReplace(ib);
-
-                                        // Band references are cleared by band before reinserting,
-                                        // for the same reason: InsertOrReplace alone would keep
-                                        // references the server no longer sends.
-                                        conn.Execute($"delete from instruments_bands_references where {nameof(InstrumentBandReference.InstrumentBandIdentifier)}=?", ib.Identifier);
-
-                                        if (ib.References != null)
-                                        {
-                                            foreach (var r in ib.References)
-                                            {
-                                                r.InstrumentBandIdentifier = ib.Identifier;
-                                                conn.InsertOrReplace(r);
-                                            }
-                                        }
-                                    }
-
-                                    // Fields are replaced wholesale per instrument: every row
-                                    // whose FkIdentifier is this instrument is deleted before the
-                                    // fresh list goes in, so fields dropped on the server don't
-                                    // linger locally. The table name is the type name lowercased
-                                    // plus "s", e.g. Field -> "fields".
-                                    conn.Execute($"delete from {nameof(Field).ToLower()}s where {nameof(Field.FkIdentifier)}=?", i.Identifier);
-                                    conn.InsertAll(i.Fields);
-                                }
-
-                                if (s.CustomerSectors != null)
-                                {
-                                    foreach (var cs in s.CustomerSectors)
-                                    {
-                                        conn.InsertOrReplace(cs);
-                                    }
-                                }
-                            }
-
-                            // Totals are recomputed for every row in service_orders, not just the
-                            // downloaded ones, from instruments not marked Removed. IsSample=0
-                            // counts toward TotalInstruments and IsSample=1 toward TotalSamples;
-                            // e.g. three kept instruments with one sample give 2 and 1.
-                            var updateTotalsQuery = $"update service_orders set {nameof(ServiceOrder.TotalInstruments)}=(select count(i.{nameof(Instrument.Identifier)}) from {nameof(Instrument).ToLower()}s i where i.{nameof(Instrument.Removed)}=0 and i.{nameof(Instrument.ServiceOrderIdentifier)}=service_orders.{nameof(ServiceOrder.Identifier)} and i.{nameof(Instrument.IsSample)}=0),\n" +
-                                $"                                                                   {nameof(ServiceOrder.TotalSamples)}=(select count(i.{nameof(Instrument.Identifier)}) from {nameof(Instrument).ToLower()}s i where i.{nameof(Instrument.Removed)}=0 and i.{nameof(Instrument.ServiceOrderIdentifier)}=service_orders.{nameof(ServiceOrder.Identifier)} and i.{nameof(Instrument.IsSample)}=1)";
-
-                            conn.Execute(updateTotalsQuery);
-                        }
-                    }
-                });
+                await Task.Run(() => DownloadServiceOrders(identifiers));
 
                 // The false payload is passed to REFRESH subscribers as-is.
                 MessagingCenter.Send(this, REFRESH, false);
@@ -383,6 +214,181 @@ namespace DormeTo.Coletor.ViewModels
                     OnPropertyChanged(nameof(VisibleServiceOrders));
                 }
             });
+        }
+
+        /// <summary>
+        /// Downloads the orders with these identifiers (joined by "::") with their customers, sectors
+        /// and instruments, and stores them; the schedule's visits download theirs the same way.
+        /// </summary>
+        public static async Task DownloadServiceOrders(string identifiers)
+        {
+            var serviceOrders = await ApiSync.GetServiceOrders(App.Token, identifiers);
+            var unitId = App.CurrentUser.UnitId;
+
+            // A null response leaves the local database untouched, but the page still
+            // sends REFRESH and pops.
+            if (serviceOrders != null)
+            {
+                using (var conn = new Database().GetConnection())
+                {
+                    foreach (var s in serviceOrders)
+                    {
+                        s.UnitId = unitId;
+                        s.CustomerIdentifier = s.Customer.Identifier;
+                        s.Customer.UnitId = unitId;
+
+                        // The customer is written before the order and each instrument
+                        // type before its instrument, so the referenced rows already exist
+                        // when the row that points at them is written.
+                        conn.InsertOrReplace(s.Customer);
+
+                        conn.InsertOrReplace(s);
+
+                        foreach (var i in s.Instruments)
+                        {
+                            i.UnitId = unitId;
+                            i.ServiceOrderIdentifier = s.Identifier;
+                            i.InstrumentTypeIdentifier = i.InstrumentType.Identifier;
+                            i.InstrumentType.UnitId = unitId;
+
+                            conn.InsertOrReplace(i.InstrumentType);
+
+                            if (i.InstrumentModel != null)
+                            {
+                                i.InstrumentModelIdentifier = i.InstrumentModel.Identifier;
+                                i.InstrumentModel.InstrumentTypeIdentifier = i.InstrumentType.Identifier;
+
+                                conn.InsertOrReplace(i.InstrumentModel);
+                            }
+                            else
+                            {
+                                i.InstrumentModelIdentifier = null;
+                            }
+
+                            i.CustomerIdentifier = i.Customer.Identifier;
+                            i.Customer.UnitId = unitId;
+
+                            if (i.CurrentSector != null)
+                            {
+                                i.CurrentSectorIdentifier = i.CurrentSector?.Identifier;
+                                i.CurrentSector.UnitId = unitId;
+
+                                conn.InsertOrReplace(i.CurrentSector);
+                            }
+                            else
+                            {
+                                i.CurrentSectorIdentifier = null;
+                            }
+
+                            // This branch is also taken when CustomerSector is null but
+                            // CustomerSectorIdentifier is set; the body then reads
+                            // CustomerSector.Identifier.
+                            if (i.CustomerSector != null || !string.IsNullOrWhiteSpace(i.CustomerSectorIdentifier))
+                            {
+                                i.CustomerSectorIdentifier = i.CustomerSector.Identifier;
+
+                                conn.InsertOrReplace(i.CustomerSector);
+                            }
+                            else
+                            {
+                                i.CustomerSectorIdentifier = null;
+                            }
+
+                            if (i.Supplier != null)
+                            {
+                                i.SupplierIdentifier = i.Supplier.Identifier;
+                                i.Supplier.UnitId = unitId;
+
+                                conn.InsertOrReplace(i.Supplier);
+                            }
+                            else
+                            {
+                                i.SupplierIdentifier = null;
+                            }
+
+                            // The instrument's customer is only written when it differs
+                            // from the order's customer, which was already saved above.
+                            if (i.Customer.Identifier != s.Customer.Identifier)
+                            {
+                                conn.InsertOrReplace(i.Customer);
+                            }
+
+                            if (i.CollectPlaceNeighborhood != null)
+                            {
+                                i.CollectPlaceNeighborhoodIdentifier = i.CollectPlaceNeighborhood.Identifier;
+
+                                conn.InsertOrReplace(i.CollectPlaceNeighborhood);
+                            }
+
+                            if (i.CollectPlaceCity != null)
+                            {
+                                i.CollectPlaceCityIdentifier = i.CollectPlaceCity.Identifier;
+
+                                conn.InsertOrReplace(i.CollectPlaceCity);
+                            }
+
+                            if (i.CollectPlaceState != null)
+                            {
+                                i.CollectPlaceStateIdentifier = i.CollectPlaceState.Identifier;
+
+                                conn.InsertOrReplace(i.CollectPlaceState);
+                            }
+
+                            conn.InsertOrReplace(i);
+
+                            // Each band's measurement unit is written before the band that
+                            // refers to it.
+                            foreach (var ib in i.InstrumentBands)
+                            {
+                                ib.InstrumentIdentifier = i.Identifier;
+                                ib.MeasurementUnitIdentifier = ib.MeasurementUnit.Identifier;
+
+                                conn.InsertOrReplace(ib.MeasurementUnit);
+                                conn.InsertOrReplace(ib);
+
+                                // Band references are cleared by band before reinserting,
+                                // for the same reason: InsertOrReplace alone would keep
+                                // references the server no longer sends.
+                                conn.Execute($"delete from instruments_bands_references where {nameof(InstrumentBandReference.InstrumentBandIdentifier)}=?", ib.Identifier);
+
+                                if (ib.References != null)
+                                {
+                                    foreach (var r in ib.References)
+                                    {
+                                        r.InstrumentBandIdentifier = ib.Identifier;
+                                        conn.InsertOrReplace(r);
+                                    }
+                                }
+                            }
+
+                            // Fields are replaced wholesale per instrument: every row
+                            // whose FkIdentifier is this instrument is deleted before the
+                            // fresh list goes in, so fields dropped on the server don't
+                            // linger locally. The table name is the type name lowercased
+                            // plus "s", e.g. Field -> "fields".
+                            conn.Execute($"delete from {nameof(Field).ToLower()}s where {nameof(Field.FkIdentifier)}=?", i.Identifier);
+                            conn.InsertAll(i.Fields);
+                        }
+
+                        if (s.CustomerSectors != null)
+                        {
+                            foreach (var cs in s.CustomerSectors)
+                            {
+                                conn.InsertOrReplace(cs);
+                            }
+                        }
+                    }
+
+                    // Totals are recomputed for every row in service_orders, not just the
+                    // downloaded ones, from instruments not marked Removed. IsSample=0
+                    // counts toward TotalInstruments and IsSample=1 toward TotalSamples;
+                    // e.g. three kept instruments with one sample give 2 and 1.
+                    var updateTotalsQuery = $"update service_orders set {nameof(ServiceOrder.TotalInstruments)}=(select count(i.{nameof(Instrument.Identifier)}) from {nameof(Instrument).ToLower()}s i where i.{nameof(Instrument.Removed)}=0 and i.{nameof(Instrument.ServiceOrderIdentifier)}=service_orders.{nameof(ServiceOrder.Identifier)} and i.{nameof(Instrument.IsSample)}=0),\n" +
+                        $"                                                                   {nameof(ServiceOrder.TotalSamples)}=(select count(i.{nameof(Instrument.Identifier)}) from {nameof(Instrument).ToLower()}s i where i.{nameof(Instrument.Removed)}=0 and i.{nameof(Instrument.ServiceOrderIdentifier)}=service_orders.{nameof(ServiceOrder.Identifier)} and i.{nameof(Instrument.IsSample)}=1)";
+
+                    conn.Execute(updateTotalsQuery);
+                }
+            }
         }
     }
 }

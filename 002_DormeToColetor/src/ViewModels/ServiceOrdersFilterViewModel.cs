@@ -8,7 +8,6 @@ using Microsoft.AppCenter.Crashes;
 using DormeTo.Coletor.Abstractions;
 using DormeTo.Coletor.Db;
 using DormeTo.Coletor.Helpers;
-using DormeTo.Coletor.Interfaces;
 using DormeTo.Coletor.Model;
 using DormeTo.Coletor.Resources;
 using DormeTo.Coletor.Services;

@@ -123,37 +123,7 @@ public class StandardSelectionViewModel : BaseViewModel
             await App.ValidateToken();
 
             // Runs the fetch and the database writes off the UI thread.
-            await Task.Run(async () =>
-            {
-                var standards = await ApiSync.GetStandards(App.Token, identifiers);
-                var unitId = App.CurrentUser.UnitId;
-
-                using (var connection = new Database().GetConnection())
-                {
-                    foreach (var standard in standards)
-                    {
-                        standard.UnitId = unitId;
-                        // SQLite-net stores flat columns, so the nested instrument type's key is
-                        // copied onto the standard before the row is written.
-                        standard.InstrumentTypeIdentifier = standard.InstrumentType.Identifier;
-                        standard.InstrumentType.UnitId = unitId;
-                        // InsertOrReplace replaces a row with the same primary key, so downloading
-                        // a standard again overwrites it rather than duplicating it.
-                        connection.InsertOrReplace(standard.InstrumentType);
-                        connection.InsertOrReplace(standard);
-
-                        foreach (var b in standard.Bands)
-                        {
-                            b.StandardIdentifier = standard.Identifier;
-                            // As with the standard, each band keeps its measurement's key. The
-                            // measurement row is written before the band.
-                            b.MeasurementIdentifier = b.Measurement.Identifier;
-                            connection.InsertOrReplace(b.Measurement);
-                            connection.InsertOrReplace(b);
-                        }
-                    }
-                }
-            });
+            await Task.Run(() => DownloadStandards(identifiers));
 
             // Tells subscribers to refresh the local list before the page is closed.
             MessagingCenter.Send(this, REFRESH, false);
@@ -219,5 +189,41 @@ public class StandardSelectionViewModel : BaseViewModel
                 OnPropertyChanged("VisibleStandards");
             }
         });
+    }
+
+    /// <summary>
+    /// Downloads the standards with these identifiers (joined by "::") with their types, bands and
+    /// units, and stores them; the schedule's visits download theirs the same way.
+    /// </summary>
+    public static async Task DownloadStandards(string identifiers)
+    {
+        var standards = await ApiSync.GetStandards(App.Token, identifiers);
+        var unitId = App.CurrentUser.UnitId;
+
+        using (var connection = new Database().GetConnection())
+        {
+            foreach (var standard in standards)
+            {
+                standard.UnitId = unitId;
+                // SQLite-net stores flat columns, so the nested instrument type's key is
+                // copied onto the standard before the row is written.
+                standard.InstrumentTypeIdentifier = standard.InstrumentType.Identifier;
+                standard.InstrumentType.UnitId = unitId;
+                // InsertOrReplace replaces a row with the same primary key, so downloading
+                // a standard again overwrites it rather than duplicating it.
+                connection.InsertOrReplace(standard.InstrumentType);
+                connection.InsertOrReplace(standard);
+
+                foreach (var b in standard.Bands)
+                {
+                    b.StandardIdentifier = standard.Identifier;
+                    // As with the standard, each band keeps its measurement's key. The
+                    // measurement row is written before the band.
+                    b.MeasurementIdentifier = b.Measurement.Identifier;
+                    connection.InsertOrReplace(b.Measurement);
+                    connection.InsertOrReplace(b);
+                }
+            }
+        }
     }
 }
