@@ -623,12 +623,13 @@ namespace DormeTo.Coletor.ViewModels
 
         /// <summary>
         /// Case-insensitive substring search over Name, RangeText and PrecisionText of bands not
-        /// flagged Removed. If the working list has no such bands, the method returns without
-        /// touching InstrumentBands; a search that matches nothing leaves the visible list empty.
+        /// flagged Removed. If the working list has no such bands, or a search matches nothing,
+        /// the visible list is left empty.
         /// </summary>
         private void SearchExecute(string search)
         {
             List<InstrumentBand> allItens = _instrumentBands.Where(i => !i.Removed).ToList();
+            InstrumentBands.Clear();
             if (!allItens.Any())
                 return;
 
@@ -644,8 +645,6 @@ namespace DormeTo.Coletor.ViewModels
             {
                 searchItems = allItens;
             }
-
-            InstrumentBands.Clear();
 
             if (!searchItems.Any())
                 return;
@@ -692,7 +691,7 @@ namespace DormeTo.Coletor.ViewModels
         /// </summary>
         private async void ExecuteAddBandCommand()
         {
-            await Application.Current.MainPage.Navigation.PushAsync(
+            await App.PushAsync(
                     new Views.InstrumentData.InstrumentBandDataPage(_instrumentBands, new InstrumentBand()));
         }
         
@@ -701,7 +700,7 @@ namespace DormeTo.Coletor.ViewModels
         /// </summary>
         private async void ExecuteEditBandCommand()
         {
-            await Application.Current.MainPage.Navigation.PushAsync(
+            await App.PushAsync(
                     new Views.InstrumentData.InstrumentBandDataPage(_instrumentBands, SelectedItem));
 
             SelectedItem = null;
