@@ -95,8 +95,8 @@ namespace DormeTo.Coletor.Helpers
         public static AngleText CreateAngleField(Field field)
         {
             var view = new AngleText();
-            // Binds the same ValueNumeric as the numeric entry, but without a converter.
-            view.SetBinding(AngleText.ValueProperty, nameof(Field.ValueNumeric));
+            // Binds ValueAngle, the value the required-field checks read, without a converter.
+            view.SetBinding(AngleText.ValueProperty, nameof(Field.ValueAngle));
             view.BindingContext = field;
             return view;
         }
