@@ -16,6 +16,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using DormeTo.Coletor.Abstractions;
+using DormeTo.Coletor.Controls;
 using DormeTo.Coletor.Db;
 using DormeTo.Coletor.Enums;
 using DormeTo.Coletor.Helpers;
@@ -231,6 +232,9 @@ namespace DormeTo.Coletor.ViewModels
 
             LoadDataInstrument();
             HasNoAditionalFields = false;
+
+            MessagingCenter.Subscribe<SupplierDataViewModel, Supplier>(this, SupplierDataViewModel.CHANGE_PICKER, (sender, supplier) => Suppliers.Add(supplier));
+            MessagingCenter.Subscribe<InstrumentModelDataViewModel, InstrumentModel>(this, InstrumentModelDataViewModel.CHANGE_PICKER, (sender, model) => InstrumentModels.Add(model));
         }
         
         /// <summary>
@@ -493,9 +497,9 @@ namespace DormeTo.Coletor.ViewModels
         }
 
         /// <summary>
-        /// Only new instruments may change service order. Like every Select command, it pushes
-        /// SelectItemPage with the current id, the options type and the list to choose from; the
-        /// choice returns through GetParameters.
+        /// Only new instruments may change service order. Like the other Select commands but those
+        /// of supplier and model, it pushes SelectItemPage with the current id, the options type
+        /// and the list to choose from; the choice returns through GetParameters.
         /// </summary>
         private async void ExecuteSelectServiceOrder()
         {
@@ -551,15 +555,16 @@ namespace DormeTo.Coletor.ViewModels
             await _navigationService.PushAsync(new SelectItemPage(), parameters);
         }
 
+        /// <summary>
+        /// Suppliers and models are picked in a SearchPicker, whose New label registers a new one
+        /// (SupplierDataPage, InstrumentModelDataPage for the instrument's type); the new one joins
+        /// the list through CHANGE_PICKER.
+        /// </summary>
         private async void ExecuteSelectSupplier()
         {
-            var parameters = new Dictionary<string, object>
-            {
-                { "SelectedItemId", Instrument.SupplierIdentifier },
-                { "OptionsType", "Supplier" },
-                { "ListItems", Suppliers }
-            };
-            await _navigationService.PushAsync(new SelectItemPage(), parameters);
+            var picker = new SearchPicker(new ObservableCollection<PopupItem>(Suppliers.Select(s => new PopupItem { Text = s.Name, Identifier = s.Identifier })), true, typeof(Supplier));
+            picker.SelectionChanged += (item, e) => SetValueForType("Supplier", (item as PopupItem).Identifier);
+            await Application.Current.MainPage.Navigation.PushPopupAsync(picker);
         }
 
         /// <summary>
@@ -572,13 +577,10 @@ namespace DormeTo.Coletor.ViewModels
             if (String.IsNullOrWhiteSpace(Instrument.InstrumentTypeIdentifier))
                 return;
 
-            var parameters = new Dictionary<string, object>
-            {
-                { "SelectedItemId", Instrument.InstrumentModelIdentifier },
-                { "OptionsType", "InstrumentModel" },
-                { "ListItems", InstrumentModels.Where(im => im.InstrumentTypeIdentifier == Instrument.InstrumentTypeIdentifier) }
-            };
-            await _navigationService.PushAsync(new SelectItemPage(), parameters);
+            var models = InstrumentModels.Where(im => im.InstrumentTypeIdentifier == Instrument.InstrumentTypeIdentifier);
+            var picker = new SearchPicker(new ObservableCollection<PopupItem>(models.Select(m => new PopupItem { Text = m.Name, Identifier = m.Identifier })), true, typeof(InstrumentModel), Instrument.InstrumentType);
+            picker.SelectionChanged += (item, e) => SetValueForType("InstrumentModel", (item as PopupItem).Identifier);
+            await Application.Current.MainPage.Navigation.PushPopupAsync(picker);
         }
         
         private async void ExecuteSelectInstrumentType()
