@@ -640,7 +640,7 @@ namespace Headless
                 var xname = NameOf(field);
                 var label = Label(row);
                 var name = !string.IsNullOrEmpty(placeholder) ? placeholder : label ?? xname ?? field.GetType().Name;
-                var item = new Item { Text = $"{name}: {value}", Field = field };
+                var item = new Item { Text = $"{name}: {value}", Field = field, Tap = TapOf(field) };
                 item.Keys.AddRange(new[] { placeholder, label, xname }.Where(k => !string.IsNullOrEmpty(k)));
                 Add(item, indent, row);
             }
