@@ -98,7 +98,7 @@ namespace DormeTo.Coletor.ViewModels
                 await Task.Run(() => DownloadServiceOrders(identifiers));
 
                 // The false payload is passed to REFRESH subscribers as-is.
-                MessagingCenter.Send(this, REFRESH, false);
+                MessagingCenter.Send<BaseViewModel, bool>(this, REFRESH, false);
 
                 // Analytics failures are reported to Crashes and never block navigating back.
                 try

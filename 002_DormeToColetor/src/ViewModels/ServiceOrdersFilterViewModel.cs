@@ -474,7 +474,7 @@ namespace DormeTo.Coletor.ViewModels
                 conn.Execute(sql);
             });
             MessagingCenter.Send(this, DOWNLOADING, false);
-            MessagingCenter.Send(this, REFRESH, true);
+            MessagingCenter.Send<BaseViewModel, bool>(this, REFRESH, true);
             IsRunning = false;
         }
 

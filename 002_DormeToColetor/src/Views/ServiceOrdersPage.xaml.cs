@@ -2,7 +2,7 @@
  * Shows service orders as two bottom tabs, internal and external, bound to a shared view model
  * that initializes each time the page appears. On construction it sends removed codes and
  * subscribes to two messages: one toggles both tabs' busy state during downloads, the other
- * refreshes both tabs after a selection. The back button asks for confirmation before the app
+ * refreshes both tabs after a download. The back button asks for confirmation before the app
  * closes.
  */
 using DormeTo.Coletor.Abstractions;
@@ -52,7 +52,7 @@ namespace DormeTo.Coletor.Views
 
             Collection.SendRemovedCodes();
 
-            MessagingCenter.Subscribe<ServiceOrdersViewModel, bool>(this, DOWNLOADING, (sender, change) =>
+            MessagingCenter.Subscribe<ServiceOrdersFilterViewModel, bool>(this, DOWNLOADING, (sender, change) =>
             {
                 // Guard so the casts only run once both tabs exist; index 0 is the internal tab
                 // and 1 the external one.
@@ -62,7 +62,7 @@ namespace DormeTo.Coletor.Views
                 ((ServiceOrdersFilterViewModel)this.Children[1].BindingContext).IsRunning = change;
             });
 
-            MessagingCenter.Subscribe<ServiceOrderSelectionViewModel, bool>(this, REFRESH, (sender, change) =>
+            MessagingCenter.Subscribe<BaseViewModel, bool>(this, REFRESH, (sender, change) =>
             {
                 if (this.Children == null || this.Children.Count < 2)
                     return;
