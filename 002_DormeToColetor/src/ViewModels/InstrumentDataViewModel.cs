@@ -62,8 +62,8 @@ namespace DormeTo.Coletor.ViewModels
         }
 
         /// <summary>
-        /// Filled by GetParameters from the "ServiceOrder" key and read by LoadDataInstrument to
-        /// preassign a new instrument to that order.
+        /// Filled from the "ServiceOrder" key (in the constructor, and again by GetParameters) and
+        /// read by LoadDataInstrument to preassign a new instrument to that order.
         /// </summary>
         private string ServiceOrderIdentifier { get; set; }
         
@@ -229,6 +229,7 @@ namespace DormeTo.Coletor.ViewModels
             SelectSectorCommand = new Command(ExecuteSelectSector);
             SelectServiceOrderCommand = new Command(ExecuteSelectServiceOrder);
 
+            ServiceOrderIdentifier = navigationService.GetParameters().ContainsKey("ServiceOrder") ? navigationService.GetParameters()["ServiceOrder"] as string : null;
             LoadDataInstrument();
             HasNoAditionalFields = false;
         }

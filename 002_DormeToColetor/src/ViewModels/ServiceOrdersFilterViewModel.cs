@@ -295,6 +295,7 @@ namespace DormeTo.Coletor.ViewModels
             {
                 { "ServiceOrder" , SelectItem.Identifier }
             };
+            _navigationService.SetParameters(parameters);
             await _navigationService.PushAsync(new InstrumentDataPage(null), parameters);
         }
 
