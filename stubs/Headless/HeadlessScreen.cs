@@ -492,8 +492,10 @@ namespace Headless
                         if (text.Length == 0)
                             return;
                         var tap = TapOf(label);
+                        var before = _label;
                         Add(new Item { Text = tap != null && row == null ? $"[{text}]" : text, Keys = { text }, Tap = tap }, indent, row);
-                        _label = text;
+                        // A bare mark such as the required "*" leaves the field named by the label before it.
+                        _label = Norm(text).Length > 0 ? text : before;
                         return;
                     case Button button:
                         var name = Flat(button.Text).Length > 0 ? Flat(button.Text) : ImageName(button.ImageSource);
