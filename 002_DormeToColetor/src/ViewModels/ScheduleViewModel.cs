@@ -95,7 +95,7 @@ namespace DormeTo.Coletor.ViewModels
                 {
                     // Fetches from the new start date onward, with no end date. Each result is
                     // saved into the local store before the week is rebuilt.
-                    List<Schedule> list = await ApiSync.GetSchedule(App.CurrentUser.Token, startDate, null);
+                    List<Schedule> list = await ApiSync.GetSchedule(App.Token, startDate, null);
 
                     using (var conn = new Database().GetConnection())
                     {
@@ -128,7 +128,7 @@ namespace DormeTo.Coletor.ViewModels
 
                 if (TestConnection())
                 {
-                    List<Schedule> list = await ApiSync.GetSchedule(App.CurrentUser.Token, startDate, null);
+                    List<Schedule> list = await ApiSync.GetSchedule(App.Token, startDate, null);
 
                     using (var conn = new Database().GetConnection())
                     {
