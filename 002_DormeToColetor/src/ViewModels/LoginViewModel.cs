@@ -109,8 +109,9 @@ namespace DormeTo.Coletor.ViewModels
                         if (conn.Table<Unit>().Any())
                         {
                             var domain = www[1];
+                            var userLogin = www[0];
                             unit = conn.Table<Unit>().FirstOrDefault(u => u.Domain == domain);
-                            userPrevius = conn.Table<User>().FirstOrDefault(u => u.Login == login);
+                            userPrevius = conn.Table<User>().FirstOrDefault(u => u.Login == userLogin);
                             if (unit != null)
                                 syncOption = await Application.Current.MainPage.DisplayAlert(AppResources.Attention, AppResources.ResyncData, AppResources.Yes, AppResources.No);
                         }
