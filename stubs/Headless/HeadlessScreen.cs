@@ -554,19 +554,31 @@ namespace Headless
                         Header(list.Footer, indent);
                         return;
                     case CollectionView collection:
-                        Header(collection.Header, indent);
+                        Header(collection.Header, indent, collection);
                         var items = collection.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
                         if (items.Count == 0 && collection.EmptyView is string empty)
                             Add(new Item { Text = empty }, indent, row);
+                        else if (items.Count == 0)
+                            Header(collection.EmptyView, indent, collection);
+                        // A grouped list shows each group's header, then the group's items.
+                        var groups = collection.IsGrouped ? items : new List<object>();
+                        if (collection.IsGrouped)
+                            items = groups.SelectMany(g => new[] { g }.Concat(((IEnumerable)g).Cast<object>())).ToList();
                         var views = _screen._rows.GetValue(collection, _ => new Dictionary<object, View>());
                         var kept = new Dictionary<object, View>();
                         for (var i = 0; i < items.Count; i++)
                         {
                             var item = items[i];
+                            var isGroup = groups.Contains(item);
                             if (item == null || !views.TryGetValue(item, out var view))
-                                view = RowView(collection, item);
+                                view = RowView(collection, item, isGroup ? collection.GroupHeaderTemplate : null);
                             if (item != null)
                                 kept[item] = view;
+                            if (isGroup)
+                            {
+                                Walk(view, indent, null);
+                                continue;
+                            }
                             var mode = collection.SelectionMode;
                             var chosen = mode == SelectionMode.Single ? Equals(collection.SelectedItem, item) && item != null : mode == SelectionMode.Multiple && collection.SelectedItems.Contains(item);
                             var line = Row(collection, i, chosen, mode == SelectionMode.None ? (Action)null : () => Select(collection, item), indent);
@@ -576,7 +588,7 @@ namespace Headless
                         views.Clear();
                         foreach (var pair in kept)
                             views[pair.Key] = pair.Value;
-                        Header(collection.Footer, indent);
+                        Header(collection.Footer, indent, collection);
                         return;
                 }
                 var isChecked = element.GetType().GetField("IsCheckedProperty", BindingFlags.Public | BindingFlags.Static)?.GetValue(null) as BindableProperty;
@@ -589,10 +601,15 @@ namespace Headless
                     Walk(child, indent, row);
             }
 
-            private void Header(object header, int indent)
+            private void Header(object header, int indent, ItemsView owner = null)
             {
                 if (header is View view)
+                {
+                    // As the platform does, a list's header or footer view is its logical child.
+                    if (owner != null && view.Parent == null)
+                        owner.AddLogicalChild(view);
                     Walk(view, indent, null);
+                }
                 else if (header is string text)
                     Add(new Item { Text = text }, indent, null);
             }
@@ -640,7 +657,8 @@ namespace Headless
                 var xname = NameOf(field);
                 var label = Label(row);
                 var name = !string.IsNullOrEmpty(placeholder) ? placeholder : label ?? xname ?? field.GetType().Name;
-                var item = new Item { Text = $"{name}: {value}", Field = field };
+                // A disabled field passes a tap on to the view around it that handles taps.
+                var item = new Item { Text = $"{name}: {value}", Field = field, Tap = field.IsEnabled ? null : TapOf(field) };
                 item.Keys.AddRange(new[] { placeholder, label, xname }.Where(k => !string.IsNullOrEmpty(k)));
                 Add(item, indent, row);
             }
@@ -655,9 +673,9 @@ namespace Headless
                 Add(item, indent, row);
             }
 
-            private static View RowView(CollectionView collection, object item)
+            private static View RowView(CollectionView collection, object item, DataTemplate groupHeader)
             {
-                var template = collection.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, collection) : collection.ItemTemplate;
+                var template = groupHeader ?? (collection.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, collection) : collection.ItemTemplate);
                 var content = template?.CreateContent();
                 var view = content as View ?? (content as ViewCell)?.View ?? new Label { Text = item?.ToString() };
                 view.BindingContext = item;

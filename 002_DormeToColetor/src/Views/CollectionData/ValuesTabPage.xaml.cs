@@ -108,7 +108,7 @@ namespace DormeTo.Coletor.Views.CollectionData
 			{
 				viewModel.ExecuteCleanSMCValuesCommand();
 			}
-			else
+			else if (action == AppResources.CleanSMP)
 			{
 				viewModel.ExecuteCleanSMPValuesCommand();
 			}
