@@ -38,9 +38,7 @@
  *   POST /api/collections/removed-codes ["code",..] SendRemoveCodes -> true
  * Instruments come with InstrumentType, InstrumentModel, Customer, OrderService, CurrentSector,
  * Supplier, CustomerSector, CollectPlace*, InstrumentBands (MeasurementUnit,
- * InstrumentBandsReferences) and Fields; lists are [] rather than null. Result columns of the
- * procedures carry "Formula", an FLExpression script over Value01..Value30 (the row's SMC/SMP
- * slots); its last variable is the result.
+ * InstrumentBandsReferences) and Fields; lists are [] rather than null.
  */
 using System.Security.Cryptography;
 using System.Text.Json.Nodes;
