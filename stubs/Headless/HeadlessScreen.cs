@@ -657,8 +657,7 @@ namespace Headless
                 var xname = NameOf(field);
                 var label = Label(row);
                 var name = !string.IsNullOrEmpty(placeholder) ? placeholder : label ?? xname ?? field.GetType().Name;
-                // A disabled field passes a tap on to the view around it that handles taps.
-                var item = new Item { Text = $"{name}: {value}", Field = field, Tap = field.IsEnabled ? null : TapOf(field) };
+                var item = new Item { Text = $"{name}: {value}", Field = field, Tap = TapOf(field) };
                 item.Keys.AddRange(new[] { placeholder, label, xname }.Where(k => !string.IsNullOrEmpty(k)));
                 Add(item, indent, row);
             }
