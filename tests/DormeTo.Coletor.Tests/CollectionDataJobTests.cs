@@ -126,11 +126,11 @@ namespace DormeTo.Coletor.Tests
                 new EnviromentPreferences { TemperatureInitial = 20.5m, TemperatureStandardIdentifier = "sb-th003-tem" }.SetEnviromentPreferences();
                 var screen = Open(session);
                 var page = screen.Tap("Ambiente");
-                Assert.Contains(": 20.5", page);
+                Assert.Contains("Inicial: 20.5", page);
                 Assert.Contains("Select standard: TH-003", page);
 
-                screen.Type("txtHumidityFinal", "48");
-                screen.Tap("txtHumidityStandard");
+                screen.Type("HumidityFinal", "48");
+                screen.Tap("HumidityStandard");
                 screen.Tap("Umidade: 10 a 90%UR");
                 screen.Tap("ic_check");
                 screen.Tap("ic_delete");
