@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DormeTo.Coletor.ViewModels;
 
 namespace DormeTo.Coletor.Model
 {
@@ -10,5 +11,7 @@ namespace DormeTo.Coletor.Model
     {
         public string ReferenceId { get; set; }
         public string Reference { get; set; }
+        // The group header binds the "view point" text as Resources[ViewPoint].
+        public BaseViewModel.TextResources Resources { get; } = new BaseViewModel.TextResources();
     }
 }
