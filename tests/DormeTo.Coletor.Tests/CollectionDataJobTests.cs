@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using DormeTo.Coletor.Db;
-using DormeTo.Coletor.Helpers;
 using DormeTo.Coletor.Model;
 using Headless;
 using Xamarin.Essentials;
@@ -118,27 +117,27 @@ namespace DormeTo.Coletor.Tests
             }
         }
 
+        // The preferences' defaults starting a new collection are PreferencesJobTests' (H4).
         [Fact]
-        public void F4b_AmbientConditionsStartFromThePreferencesAndTakeTheChosenStandards()
+        public void F4b_AmbientConditionsTakeTheChosenEnvironmentStandards()
         {
             using (var session = new AppSession())
             {
-                new EnviromentPreferences { TemperatureInitial = 20.5m, TemperatureStandardIdentifier = "sb-th003-tem" }.SetEnviromentPreferences();
                 var screen = Open(session);
-                var page = screen.Tap("Ambiente");
-                Assert.Contains("Inicial: 20.5", page);
-                Assert.Contains("Select standard: TH-003", page);
-
+                screen.Tap("Ambiente");
                 screen.Type("HumidityFinal", "48");
+                screen.Tap("TemperatureStandard");
+                screen.Tap("Temperatura: 0 a 50°C");
+                screen.Tap("ic_check");
                 screen.Tap("HumidityStandard");
                 screen.Tap("Umidade: 10 a 90%UR");
-                screen.Tap("ic_check");
+                Assert.Contains("Select standard: TH-003", screen.Tap("ic_check"));
                 screen.Tap("ic_delete");
                 screen.Answer("Remove");
                 screen.Tap("ic_check");
 
                 var saved = Stored(c => c.Table<Collection>().Single());
-                Assert.Equal((20.5m, 48m, "sb-th003-umi", null), (saved.TemperatureInitial, saved.HumidityFinal, saved.HumidityStandardIdentifier, saved.TemperatureStandardIdentifier));
+                Assert.Equal((48m, "sb-th003-umi", null), (saved.HumidityFinal, saved.HumidityStandardIdentifier, saved.TemperatureStandardIdentifier));
             }
         }
 

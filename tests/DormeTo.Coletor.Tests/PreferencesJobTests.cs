@@ -80,7 +80,7 @@ namespace DormeTo.Coletor.Tests
                 Assert.Contains("== Service orders ==", session.Screen.Answer("Download"));
                 using (var conn = new Database().GetConnection())
                 {
-                    Assert.Equal(3, conn.ExecuteScalar<int>("select count(*) from standards"));
+                    Assert.Equal(4, conn.ExecuteScalar<int>("select count(*) from standards"));
                 }
                 Assert.True(FrontCamera());
             }
