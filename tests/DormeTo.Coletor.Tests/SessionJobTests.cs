@@ -121,7 +121,7 @@ namespace DormeTo.Coletor.Tests
                 {
                     Assert.True(conn.Table<Configuration>().First().LastSync > firstSync);
                     Assert.Equal("#FFE8A3", conn.Table<Unit>().First().ColorSMC);
-                    foreach (var (table, count) in new[] { ("sectors", 3), ("users", 2), ("schedules", 4), ("instrument_types", 4), ("instrument_types_parameters", 4), ("measurement_units", 4), ("suppliers", 2), ("calibration_types", 2), ("e_procedures_revisions", 2), ("standards", 3) })
+                    foreach (var (table, count) in new[] { ("sectors", 3), ("users", 2), ("schedules", 4), ("instrument_types", 5), ("instrument_types_parameters", 5), ("measurement_units", 4), ("suppliers", 2), ("calibration_types", 2), ("e_procedures_revisions", 2), ("standards", 4) })
                         Assert.Equal((table, count), (table, conn.ExecuteScalar<int>($"select count(*) from {table} where Removed=0")));
                 }
             }
