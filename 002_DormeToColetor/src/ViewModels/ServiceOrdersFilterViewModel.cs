@@ -295,6 +295,7 @@ namespace DormeTo.Coletor.ViewModels
             {
                 { "ServiceOrder" , SelectItem.Identifier }
             };
+            _navigationService.SetParameters(parameters);
             await _navigationService.PushAsync(new InstrumentDataPage(null), parameters);
         }
 
@@ -474,7 +475,7 @@ namespace DormeTo.Coletor.ViewModels
                 conn.Execute(sql);
             });
             MessagingCenter.Send(this, DOWNLOADING, false);
-            MessagingCenter.Send(this, REFRESH, true);
+            MessagingCenter.Send<BaseViewModel, bool>(this, REFRESH, true);
             IsRunning = false;
         }
 
