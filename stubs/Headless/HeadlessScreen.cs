@@ -491,12 +491,6 @@ namespace Headless
                         var text = Flat(label.Text ?? label.FormattedText?.ToString());
                         if (text.Length == 0)
                             return;
-                        // A required marker "*" right after a field's label is shown with that label.
-                        if (text == "*" && _label != null && Items.LastOrDefault()?.Text == _label)
-                        {
-                            Items[Items.Count - 1].Text = _label += " *";
-                            return;
-                        }
                         var tap = TapOf(label);
                         var before = _label;
                         Add(new Item { Text = tap != null && row == null ? $"[{text}]" : text, Keys = { text }, Tap = tap }, indent, row);
