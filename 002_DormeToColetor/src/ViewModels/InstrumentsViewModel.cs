@@ -37,7 +37,7 @@ namespace DormeTo.Coletor.ViewModels
         /// </summary>
         BottomSheetView _bottomSheet;
         /// <summary>
-        /// Passed to Instrument.GetInstruments on every load.
+        /// Passed to Instrument.GetInstruments on every load; true for the samples page.
         /// </summary>
         readonly bool _isSample = false;
 
@@ -51,6 +51,12 @@ namespace DormeTo.Coletor.ViewModels
         /// search.
         /// </summary>
         public ObservableRangeCollection<Instrument> VisibleInstruments { get; set; }
+
+        /// <summary>
+        /// The unit's orders and sectors, read once, for the samples page's pickers.
+        /// </summary>
+        public List<ServiceOrder> ServiceOrders { get; set; }
+        public List<Sector> Sectors { get; set; }
 
         ServiceOrder _selectedServiceOrder;
         public ServiceOrder SelectedServiceOrder
@@ -112,10 +118,13 @@ namespace DormeTo.Coletor.ViewModels
         public System.Windows.Input.ICommand RemoveServiceOrderCommand { get; private set; }
         public System.Windows.Input.ICommand RemoveSectorCommand { get; private set; }
         public System.Windows.Input.ICommand RemoveShowCommand { get; private set; }
+        public System.Windows.Input.ICommand AddSampleCommand { get; private set; }
+        public System.Windows.Input.ICommand ReadInstrument { get; private set; }
 
-        public InstrumentsViewModel(INavigationService navigationService)
+        public InstrumentsViewModel(INavigationService navigationService, bool isSample = false)
         {
             _navigationService = navigationService;
+            _isSample = isSample;
 
             EmptyMessage = AppResources.NoLoadedInstruments;
             VisibleInstruments = new ObservableRangeCollection<Instrument>();
@@ -126,8 +135,15 @@ namespace DormeTo.Coletor.ViewModels
             RemoveServiceOrderCommand = new Command(ExecuteRemoveServiceOrderCommand);
             RemoveSectorCommand = new Command(ExecuteRemoveSectorCommand);
             RemoveShowCommand = new Command(ExecuteRemoveShow);
+            AddSampleCommand = new Command(ExecuteAddSampleCommand);
+            ReadInstrument = new Command(async () => await ReadInstrumentAsync());
 
             Instruments = new List<Instrument>();
+            using (var conn = new Database().GetConnection())
+            {
+                ServiceOrders = ServiceOrder.GetServiceOrders(conn, App.CurrentUser.UnitId);
+                Sectors = Sector.GetSectors(conn, App.CurrentUser.UnitId);
+            }
         }
 
         /// <summary>
@@ -166,7 +182,8 @@ namespace DormeTo.Coletor.ViewModels
                     if (SelectedSector != null)
                         Instruments = Instruments.Where(i => !string.IsNullOrWhiteSpace(i.CurrentSectorIdentifier) && i.CurrentSectorIdentifier == SelectedSector.Identifier).ToList();
 
-                    if (SelectedShow != null)
+                    // The samples page offers no collected / not collected filter.
+                    if (SelectedShow != null && !_isSample)
                     {
                         if (SelectedShow.Id == 1) //NÃO COLETADOS
                             Instruments = Instruments.Where(i => i.Collections == 0).ToList();
@@ -371,7 +388,7 @@ namespace DormeTo.Coletor.ViewModels
         /// <summary>
         /// Samples and ordinary instruments are edited in different pages, chosen by IsSample.
         /// </summary>
-        async Task EditInstrument(Instrument instrument)
+        public async Task EditInstrument(Instrument instrument)
         {
             if (!instrument.IsSample)
                 await ((Application.Current.MainPage as MainPage).Detail as NavigationPage).Navigation.PushAsync(new InstrumentDataPage(instrument));

@@ -28,7 +28,7 @@ namespace DormeTo.Coletor.Views
         }
 
         /// <summary>
-        /// serviceOrder is not used; the view model loads its own data.
+        /// A serviceOrder given (an order's "Samples") is the order the list opens on.
         /// </summary>
         public SamplesPage(ServiceOrder serviceOrder = null)
         {
@@ -36,8 +36,9 @@ namespace DormeTo.Coletor.Views
             Title = AppResources.Samples;
 
             var navigationService = DependencyService.Get<INavigationService>();
-            ViewModel = new InstrumentsViewModel(navigationService);
+            ViewModel = new InstrumentsViewModel(navigationService, true);
             BindingContext = ViewModel;
+            ViewModel.SelectedServiceOrder = ViewModel.ServiceOrders.FirstOrDefault(so => so.Identifier == serviceOrder?.Identifier);
             SampleList.ItemTapped += SampleList_ItemTapped;
             lblNoContent.Text = AppResources.NoLoadedSamples;
 
@@ -68,20 +69,29 @@ namespace DormeTo.Coletor.Views
             });
         }
 
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+
+            await ViewModel.InitializeAsync();
+        }
+
         private void SampleList_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             // Clearing the selection lets the same row be tapped again and removes the highlight.
             SampleList.SelectedItem = null;
         }
 
-        private void BtnNewCollectionOnClicked(object sender, EventArgs e)
+        private async void BtnNewCollectionOnClicked(object sender, EventArgs e)
         {
+            await ViewModel.AddNewCollection((sender as ImageButton).CommandParameter.ToString());
         }
 
-        private void BtnEditItemClicked(object sender, EventArgs e)
+        private async void BtnEditItemClicked(object sender, EventArgs e)
         {
             // First throws if no instrument has the button's Identifier.
             var selectedItem = ViewModel.Instruments.Select(x => x).Where(x => x.Identifier == (sender as ImageButton).CommandParameter.ToString()).First();
+            await ViewModel.EditInstrument(selectedItem);
         }
 
         /// <summary>
