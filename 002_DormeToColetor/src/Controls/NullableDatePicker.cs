@@ -4,8 +4,8 @@ using Xamarin.Forms;
 namespace DormeTo.Coletor.Controls
 {
     /// <summary>
-    /// A DatePicker whose date may be empty: NullableDate null shows a blank field, and picking a
-    /// date sets NullableDate.
+    /// A DatePicker whose date may be empty: NullableDate null shows a blank field (the format
+    /// "''", an empty quoted text), and picking a date sets NullableDate.
     /// </summary>
     public class NullableDatePicker : DatePicker
     {
@@ -21,7 +21,7 @@ namespace DormeTo.Coletor.Controls
 
         public NullableDatePicker()
         {
-            Format = " ";
+            Format = "''";
             DateSelected += (sender, e) => NullableDate = e.NewDate;
         }
 
@@ -31,7 +31,7 @@ namespace DormeTo.Coletor.Controls
             var date = (DateTime?)newValue;
             if (date.HasValue)
                 picker.Date = date.Value;
-            picker.Format = date.HasValue ? "d" : " ";
+            picker.Format = date.HasValue ? "d" : "''";
         }
     }
 }

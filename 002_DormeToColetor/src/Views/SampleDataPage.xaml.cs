@@ -41,9 +41,9 @@ namespace DormeTo.Coletor.Views
             // Starts false so the first back press always asks for confirmation.
             CanClose = false;
 
-            // Lets InstrumentDataViewModel switch tabs: index 0 shows general data, any other
-            // value shows the additional fields tab.
-            MessagingCenter.Subscribe<InstrumentDataViewModel, int>(this, "CHANGE_TAB", (sender, tabIndex) =>
+            // Lets SampleDataViewModel switch tabs: index 0 shows general data, any other value
+            // shows the additional fields tab.
+            MessagingCenter.Subscribe<SampleDataViewModel, int>(this, "CHANGE_TAB", (sender, tabIndex) =>
             {
                 if (tabIndex == 0)
                     CurrentPage = cpGeneral;
