@@ -11,8 +11,8 @@ namespace DormeTo.Coletor.Tests
     /// </summary>
     public class InstrumentJobTests
     {
-        // Signs in, downloads the orders 1052 and 1053 and opens the Instruments page.
-        internal static string OpenInstruments(AppSession session)
+        // Signs in, downloads the orders 1052 and 1053 and opens the menu's `page`.
+        internal static string Open(AppSession session, string page = "Instruments")
         {
             session.SignIn();
             var screen = session.Screen;
@@ -22,7 +22,7 @@ namespace DormeTo.Coletor.Tests
             screen.Tap("1053");
             screen.Tap("ic_check");
             screen.Menu();
-            return screen.Tap("Instruments");
+            return screen.Tap(page);
         }
 
         // The instrument page loads its look-ups on a worker thread: a user looks at the page first.
@@ -58,7 +58,7 @@ namespace DormeTo.Coletor.Tests
         {
             using (var session = new AppSession())
             {
-                var list = OpenInstruments(session);
+                var list = Open(session);
                 Assert.Contains("- MAN-001 • Manômetro | 1052 • Indústria Química Alfa Ltda | Faixa única: 0kPa to 1000kPa Accuracy of 10kPa | No collections yet", list);
                 Assert.Contains("- THG-002 • Termo-higrômetro | 1053 • Usina Beta S.A. | 2 Bands", list);
 
@@ -79,7 +79,7 @@ namespace DormeTo.Coletor.Tests
         {
             using (var session = new AppSession())
             {
-                OpenInstruments(session);
+                Open(session);
                 var screen = session.Screen;
                 screen.Tap("FILTER");
                 screen.Pick("Service orders", "1052");
@@ -101,7 +101,7 @@ namespace DormeTo.Coletor.Tests
         {
             using (var session = new AppSession())
             {
-                OpenInstruments(session);
+                Open(session);
                 var screen = session.Screen;
                 screen.Tap("Add instrument");
                 screen.Tap("Register new");
@@ -132,7 +132,7 @@ namespace DormeTo.Coletor.Tests
         {
             using (var session = new AppSession())
             {
-                OpenInstruments(session);
+                Open(session);
                 var screen = session.Screen;
                 screen.Tap("Add instrument");
                 screen.Tap("Register new");
@@ -159,7 +159,7 @@ namespace DormeTo.Coletor.Tests
         {
             using (var session = new AppSession())
             {
-                OpenInstruments(session);
+                Open(session);
                 var page = Edit(session, "MAN-001");
                 Assert.Contains("Serial number: W123456", page);
                 Assert.Contains("None selected: Caldeiraria", page);
@@ -179,7 +179,7 @@ namespace DormeTo.Coletor.Tests
         {
             using (var session = new AppSession())
             {
-                OpenInstruments(session);
+                Open(session);
                 Edit(session, "MAN-001");
                 var screen = session.Screen;
                 screen.Tap("Bands");
@@ -222,7 +222,7 @@ namespace DormeTo.Coletor.Tests
         {
             using (var session = new AppSession())
             {
-                OpenInstruments(session);
+                Open(session);
                 Edit(session, "MAN-015");
                 var screen = session.Screen;
                 screen.Tap("Bands");
@@ -241,7 +241,7 @@ namespace DormeTo.Coletor.Tests
         {
             using (var session = new AppSession())
             {
-                OpenInstruments(session);
+                Open(session);
                 Edit(session, "MAN-001");
                 var screen = session.Screen;
                 var fields = screen.Tap("Additional fields");
@@ -267,7 +267,7 @@ namespace DormeTo.Coletor.Tests
         {
             using (var session = new AppSession())
             {
-                OpenInstruments(session);
+                Open(session);
                 Edit(session, "THG-002");
                 var screen = session.Screen;
                 screen.Tap("Additional fields");
@@ -287,7 +287,10 @@ namespace DormeTo.Coletor.Tests
         {
             using (var session = new AppSession())
             {
-                OpenInstruments(session);
+                // TER-007 goes back into its own order and sector: the server keeps what it is told.
+                Open(session);
+                using (var conn = new Database().GetConnection())
+                    conn.Execute("delete from instruments where Code='TER-007'");
                 var screen = session.Screen;
                 screen.Tap("Add instrument");
                 screen.Tap("Search in list");
@@ -295,12 +298,11 @@ namespace DormeTo.Coletor.Tests
                 screen.Answer("OK");
                 screen.Tap("FILTER");
                 Choose(session, "Customer", "Alfa");
-                Choose(session, "Instrument types", "Manômetro");
+                Choose(session, "Instrument types", "Termômetro digital");
                 var found = screen.Tap("ic_check");
-                Assert.Contains("- MAN-002 • Manômetro | Faixa única: 0kPa to 600kPa Accuracy of 10kPa", found);
-                Assert.DoesNotContain("TER-007", found);
+                Assert.StartsWith("- TER-007 • Termômetro digital | Faixa única: -50°C to 200°C", found.Split('\n').Single(l => l.StartsWith("- ")));
 
-                screen.Tap("MAN-002");
+                screen.Tap("TER-007");
                 screen.Tap("Download instruments");
                 Assert.Contains("Select the target sector.", screen.Tap("Download"));
                 screen.Answer("OK");
@@ -308,8 +310,8 @@ namespace DormeTo.Coletor.Tests
                 Choose(session, "Target sector", "Temperatura");
                 var list = screen.Tap("Download");
 
-                Assert.Contains("- MAN-002 • Manômetro | 1052 • Indústria Química Alfa Ltda", list);
-                var stored = Stored("MAN-002");
+                Assert.Contains("- TER-007 • Termômetro digital | 1052 • Indústria Química Alfa Ltda", list);
+                var stored = Stored("TER-007");
                 Assert.Equal(("so-1052", "sec-tem"), (stored.ServiceOrderIdentifier, stored.CurrentSectorIdentifier));
             }
         }
@@ -333,11 +335,13 @@ namespace DormeTo.Coletor.Tests
         }
 
         [Fact]
-        public void C9_ASupplierAndAModelRegisteredFromThePickersReachTheServerWithACollection()
+        public void C9_ASupplierAndAModelRegisteredFromThePickersAreStoredAsChangedAndChosen()
         {
+            // Their trip to the server inside a posted collection is the sync's (F9): the shared
+            // test server would keep them.
             using (var session = new AppSession())
             {
-                OpenInstruments(session);
+                Open(session);
                 Edit(session, "TER-007");
                 var screen = session.Screen;
                 screen.Tap("Manufacturer");
@@ -357,28 +361,11 @@ namespace DormeTo.Coletor.Tests
                 screen.Tap("TX-9");
                 screen.Tap("ic_check");
 
-                string supplier, model;
                 using (var conn = new Database().GetConnection())
                 {
-                    supplier = conn.Table<Supplier>().Single(s => s.Name == "Salcas" && s.IsChanged).Identifier;
-                    model = conn.Table<InstrumentModel>().Single(m => m.Name == "TX-9" && m.IsChanged && m.InstrumentTypeIdentifier == "it-ter").Identifier;
-                }
-                Assert.Equal((supplier, model), (Stored("TER-007").SupplierIdentifier, Stored("TER-007").InstrumentModelIdentifier));
-
-                screen.Tap("TER-007");
-                screen.Tap("New collection");
-                screen.Tap("ic_check");
-                screen.Menu();
-                screen.Tap("Collections");
-                screen.Tap("Sync collections");
-
-                using (var conn = new Database().GetConnection())
-                {
-                    var renamed = conn.Table<Supplier>().Single(s => s.Name == "Salcas");
-                    Assert.False(renamed.IsChanged);
-                    Assert.NotEqual(supplier, renamed.Identifier);
-                    Assert.Equal(renamed.Identifier, Stored("TER-007").SupplierIdentifier);
-                    Assert.False(conn.Table<InstrumentModel>().Single(m => m.Name == "TX-9").IsChanged);
+                    var supplier = conn.Table<Supplier>().Single(s => s.Name == "Salcas" && s.IsChanged).Identifier;
+                    var model = conn.Table<InstrumentModel>().Single(m => m.Name == "TX-9" && m.IsChanged && m.InstrumentTypeIdentifier == "it-ter").Identifier;
+                    Assert.Equal((supplier, model), (Stored("TER-007").SupplierIdentifier, Stored("TER-007").InstrumentModelIdentifier));
                 }
             }
         }
