@@ -558,7 +558,7 @@ namespace Headless
                         var items = collection.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
                         if (items.Count == 0 && collection.EmptyView is string empty)
                             Add(new Item { Text = empty }, indent, row);
-                        var views = _screen._rows.GetValue(collection, _ => new Dictionary<object, View>());
+                        var views = _screen._rows.GetValue(collection, NewRows);
                         var kept = new Dictionary<object, View>();
                         for (var i = 0; i < items.Count; i++)
                         {
@@ -653,6 +653,19 @@ namespace Headless
                 if (NameOf(check) is string xname)
                     item.Keys.Add(xname);
                 Add(item, indent, row);
+            }
+
+            // The row views kept for a list; a new ItemsSource drops them, as the phone's list makes
+            // new cells for a new source.
+            private static Dictionary<object, View> NewRows(CollectionView collection)
+            {
+                var views = new Dictionary<object, View>();
+                collection.PropertyChanged += (s, e) =>
+                {
+                    if (e.PropertyName == ItemsView.ItemsSourceProperty.PropertyName)
+                        views.Clear();
+                };
+                return views;
             }
 
             private static View RowView(CollectionView collection, object item)

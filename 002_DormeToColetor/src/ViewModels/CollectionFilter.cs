@@ -1,4 +1,5 @@
 using System;
+using DormeTo.Coletor.Resources;
 
 namespace DormeTo.Coletor.ViewModels
 {
@@ -13,5 +14,12 @@ namespace DormeTo.Coletor.ViewModels
         public ECollectionStatus Status { get; set; }
         public DateTime? StartDate { get; set; }
         public DateTime? EndDate { get; set; }
+
+        // The texts of the list's filter chips (CollectionsPage.2); blank hides a chip.
+        public string SyncStatusText => SyncStatus == ESyncStatus.Sync ? AppResources.TxtOnlySynced : SyncStatus == ESyncStatus.NotSync ? AppResources.TxtOnlyNotSynced : null;
+        public string StatusText => Status == ECollectionStatus.Finished ? AppResources.TxtOnlyFinished : Status == ECollectionStatus.InProgress ? AppResources.TxtOnlyInProgress : null;
+        public string StartDateText => StartDate.HasValue ? $"{AppResources.LblCollectedAfter} {StartDate.Value.ToString(AppResources.DateFormat)}" : null;
+        public string EndDateText => EndDate.HasValue ? $"{AppResources.LblCollectedUntil} {EndDate.Value.ToString(AppResources.DateFormat)}" : null;
+        public bool HasFilter => SyncStatusText != null || StatusText != null || StartDate.HasValue || EndDate.HasValue;
     }
 }

@@ -306,6 +306,7 @@ namespace DormeTo.Coletor.ViewModels
             // bindings that ignore collection events refresh too.
             VisibleCollections.AddRange(collections, System.Collections.Specialized.NotifyCollectionChangedAction.Add);
             this.OnPropertyChanged(nameof(VisibleCollections));
+            this.OnPropertyChanged(nameof(Filter));
         }
 
         async void ShowCollectionOptions()

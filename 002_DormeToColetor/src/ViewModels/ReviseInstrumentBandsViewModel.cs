@@ -88,10 +88,6 @@ namespace DormeTo.Coletor.ViewModels
                 PopUpPicker popupPicker = new PopUpPicker(items, DormeTo.Coletor.Resources.AppResources.SelectBand);
                 popupPicker.SelectionIndexChanged += Page_SelectionIndexChanged;
                 await (Application.Current.MainPage as MainPage).Detail.Navigation.PushPopupAsync(popupPicker);
-                // Pushing the popup returns before the user picks, so this clears the selection
-                // while the picker is still open; Page_SelectionIndexChanged then reads
-                // TableSelected, which must be set again by then or the lookup throws.
-                TableSelected = null;
             }else
             {
                 if(await Application.Current.MainPage.DisplayAlert(DormeTo.Coletor.Resources.AppResources.Attention,DormeTo.Coletor.Resources.AppResources.OneBandERP, DormeTo.Coletor.Resources.AppResources.Yes, DormeTo.Coletor.Resources.AppResources.No))

@@ -55,7 +55,7 @@ namespace DormeTo.Coletor.Views {
 			BackgroundColor = GetColor("PageBackgroundColor");
 
 			var filterItem = new ToolbarItem();
-			filterItem.SetBinding(MenuItem.CommandProperty, "ShowFilterCommand");
+			filterItem.SetBinding(MenuItem.CommandProperty, "FilterCommand");
 			filterItem.SetDynamicResource(MenuItem.IconImageSourceProperty, "FilterIcon");
 			ToolbarItems.Add(filterItem);
 
