@@ -566,7 +566,7 @@ namespace Headless
                         var groups = collection.IsGrouped ? items : new List<object>();
                         if (collection.IsGrouped)
                             items = groups.SelectMany(g => new[] { g }.Concat(((IEnumerable)g).Cast<object>())).ToList();
-                        var views = _screen._rows.GetValue(collection, _ => new Dictionary<object, View>());
+                        var views = _screen._rows.GetValue(collection, NewRows);
                         var kept = new Dictionary<object, View>();
                         for (var i = 0; i < items.Count; i++)
                         {
@@ -672,6 +672,19 @@ namespace Headless
                 if (NameOf(check) is string xname)
                     item.Keys.Add(xname);
                 Add(item, indent, row);
+            }
+
+            // The row views kept for a list; a new ItemsSource drops them, as the phone's list makes
+            // new cells for a new source.
+            private static Dictionary<object, View> NewRows(CollectionView collection)
+            {
+                var views = new Dictionary<object, View>();
+                collection.PropertyChanged += (s, e) =>
+                {
+                    if (e.PropertyName == ItemsView.ItemsSourceProperty.PropertyName)
+                        views.Clear();
+                };
+                return views;
             }
 
             private static View RowView(CollectionView collection, object item, DataTemplate groupHeader)
