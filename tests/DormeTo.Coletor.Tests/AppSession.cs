@@ -13,12 +13,13 @@ using Xamarin.Essentials;
 namespace DormeTo.Coletor.Tests
 {
     /// <summary>
-    /// The app started as the host starts it (Phone.Start), in a fresh data folder, against the
-    /// stub server that the test run starts once on a free port of this machine.
+    /// The app started as the host starts it (Phone.Start), in a fresh data folder, against a
+    /// stub server of its own, started from the seed on a free port of this machine (the server
+    /// keeps what the app sends, so each session starts from the seed).
     /// </summary>
     public sealed class AppSession : IDisposable
     {
-        private static readonly Lazy<string> ServerUrl = new Lazy<string>(StartServer);
+        private readonly Process _server;
 
         public string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "coletor-" + Guid.NewGuid());
 
@@ -29,7 +30,10 @@ namespace DormeTo.Coletor.Tests
             Directory.CreateDirectory(DataFolder);
             FileSystem.AppDataDirectory = DataFolder;
             Connectivity.NetworkAccess = NetworkAccess.Internet;
-            Settings.ApiUrl = serverUp ? ServerUrl.Value : "http://127.0.0.1:" + FreePort() + "/";
+            var url = "http://127.0.0.1:" + FreePort() + "/";
+            if (serverUp)
+                _server = StartServer(url);
+            Settings.ApiUrl = url;
             Screen = Phone.Start(DataFolder);
         }
 
@@ -45,6 +49,7 @@ namespace DormeTo.Coletor.Tests
 
         public void Dispose()
         {
+            _server?.Kill();
             try { Directory.Delete(DataFolder, true); } catch (IOException) { }
         }
 
@@ -57,9 +62,8 @@ namespace DormeTo.Coletor.Tests
             return port;
         }
 
-        private static string StartServer()
+        private static Process StartServer(string url)
         {
-            var url = "http://127.0.0.1:" + FreePort() + "/";
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "DormeTo.Coletor.sln")))
                 dir = dir.Parent;
@@ -69,7 +73,10 @@ namespace DormeTo.Coletor.Tests
                 RedirectStandardOutput = true,
                 RedirectStandardError = true
             });
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
+            // Its log is read and dropped, so a full pipe never stops it.
+            server.BeginOutputReadLine();
+            server.BeginErrorReadLine();
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (!server.HasExited) server.Kill(); };
             using (var client = new HttpClient())
             {
                 for (int i = 0; i < 100; i++)
@@ -77,7 +84,7 @@ namespace DormeTo.Coletor.Tests
                     try
                     {
                         if (client.GetAsync(url + "api/ping").Result.IsSuccessStatusCode)
-                            return url;
+                            return server;
                     }
                     catch (AggregateException) { }
                     Thread.Sleep(100);
