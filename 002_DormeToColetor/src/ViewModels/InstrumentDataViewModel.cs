@@ -16,6 +16,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using DormeTo.Coletor.Abstractions;
+using DormeTo.Coletor.Controls;
 using DormeTo.Coletor.Db;
 using DormeTo.Coletor.Enums;
 using DormeTo.Coletor.Helpers;
@@ -232,6 +233,9 @@ namespace DormeTo.Coletor.ViewModels
             ServiceOrderIdentifier = navigationService.GetParameters().ContainsKey("ServiceOrder") ? navigationService.GetParameters()["ServiceOrder"] as string : null;
             LoadDataInstrument();
             HasNoAditionalFields = false;
+
+            MessagingCenter.Subscribe<SupplierDataViewModel, Supplier>(this, SupplierDataViewModel.CHANGE_PICKER, (sender, supplier) => Suppliers.Add(supplier));
+            MessagingCenter.Subscribe<InstrumentModelDataViewModel, InstrumentModel>(this, InstrumentModelDataViewModel.CHANGE_PICKER, (sender, model) => InstrumentModels.Add(model));
         }
         
         /// <summary>
@@ -494,9 +498,9 @@ namespace DormeTo.Coletor.ViewModels
         }
 
         /// <summary>
-        /// Only new instruments may change service order. Like every Select command, it pushes
-        /// SelectItemPage with the current id, the options type and the list to choose from; the
-        /// choice returns through GetParameters.
+        /// Only new instruments may change service order. Like the other Select commands but those
+        /// of supplier and model, it pushes SelectItemPage with the current id, the options type
+        /// and the list to choose from; the choice returns through GetParameters.
         /// </summary>
         private async void ExecuteSelectServiceOrder()
         {
@@ -552,15 +556,16 @@ namespace DormeTo.Coletor.ViewModels
             await _navigationService.PushAsync(new SelectItemPage(), parameters);
         }
 
+        /// <summary>
+        /// Suppliers and models are picked in a SearchPicker, whose New label registers a new one
+        /// (SupplierDataPage, InstrumentModelDataPage for the instrument's type); the new one joins
+        /// the list through CHANGE_PICKER.
+        /// </summary>
         private async void ExecuteSelectSupplier()
         {
-            var parameters = new Dictionary<string, object>
-            {
-                { "SelectedItemId", Instrument.SupplierIdentifier },
-                { "OptionsType", "Supplier" },
-                { "ListItems", Suppliers }
-            };
-            await _navigationService.PushAsync(new SelectItemPage(), parameters);
+            var picker = new SearchPicker(new ObservableCollection<PopupItem>(Suppliers.Select(s => new PopupItem { Text = s.Name, Identifier = s.Identifier })), true, typeof(Supplier));
+            picker.SelectionChanged += (item, e) => SetValueForType("Supplier", (item as PopupItem).Identifier);
+            await Application.Current.MainPage.Navigation.PushPopupAsync(picker);
         }
 
         /// <summary>
@@ -573,13 +578,10 @@ namespace DormeTo.Coletor.ViewModels
             if (String.IsNullOrWhiteSpace(Instrument.InstrumentTypeIdentifier))
                 return;
 
-            var parameters = new Dictionary<string, object>
-            {
-                { "SelectedItemId", Instrument.InstrumentModelIdentifier },
-                { "OptionsType", "InstrumentModel" },
-                { "ListItems", InstrumentModels.Where(im => im.InstrumentTypeIdentifier == Instrument.InstrumentTypeIdentifier) }
-            };
-            await _navigationService.PushAsync(new SelectItemPage(), parameters);
+            var models = InstrumentModels.Where(im => im.InstrumentTypeIdentifier == Instrument.InstrumentTypeIdentifier);
+            var picker = new SearchPicker(new ObservableCollection<PopupItem>(models.Select(m => new PopupItem { Text = m.Name, Identifier = m.Identifier })), true, typeof(InstrumentModel), Instrument.InstrumentType);
+            picker.SelectionChanged += (item, e) => SetValueForType("InstrumentModel", (item as PopupItem).Identifier);
+            await Application.Current.MainPage.Navigation.PushPopupAsync(picker);
         }
         
         private async void ExecuteSelectInstrumentType()
@@ -624,12 +626,13 @@ namespace DormeTo.Coletor.ViewModels
 
         /// <summary>
         /// Case-insensitive substring search over Name, RangeText and PrecisionText of bands not
-        /// flagged Removed. If the working list has no such bands, the method returns without
-        /// touching InstrumentBands; a search that matches nothing leaves the visible list empty.
+        /// flagged Removed. If the working list has no such bands, or a search matches nothing,
+        /// the visible list is left empty.
         /// </summary>
         private void SearchExecute(string search)
         {
             List<InstrumentBand> allItens = _instrumentBands.Where(i => !i.Removed).ToList();
+            InstrumentBands.Clear();
             if (!allItens.Any())
                 return;
 
@@ -645,8 +648,6 @@ namespace DormeTo.Coletor.ViewModels
             {
                 searchItems = allItens;
             }
-
-            InstrumentBands.Clear();
 
             if (!searchItems.Any())
                 return;
@@ -693,7 +694,7 @@ namespace DormeTo.Coletor.ViewModels
         /// </summary>
         private async void ExecuteAddBandCommand()
         {
-            await Application.Current.MainPage.Navigation.PushAsync(
+            await App.PushAsync(
                     new Views.InstrumentData.InstrumentBandDataPage(_instrumentBands, new InstrumentBand()));
         }
         
@@ -702,7 +703,7 @@ namespace DormeTo.Coletor.ViewModels
         /// </summary>
         private async void ExecuteEditBandCommand()
         {
-            await Application.Current.MainPage.Navigation.PushAsync(
+            await App.PushAsync(
                     new Views.InstrumentData.InstrumentBandDataPage(_instrumentBands, SelectedItem));
 
             SelectedItem = null;
