@@ -287,10 +287,7 @@ namespace DormeTo.Coletor.Tests
         {
             using (var session = new AppSession())
             {
-                // TER-007 goes back into its own order and sector: the server keeps what it is told.
                 Open(session);
-                using (var conn = new Database().GetConnection())
-                    conn.Execute("delete from instruments where Code='TER-007'");
                 var screen = session.Screen;
                 screen.Tap("Add instrument");
                 screen.Tap("Search in list");
@@ -298,11 +295,12 @@ namespace DormeTo.Coletor.Tests
                 screen.Answer("OK");
                 screen.Tap("FILTER");
                 Choose(session, "Customer", "Alfa");
-                Choose(session, "Instrument types", "Termômetro digital");
+                Choose(session, "Instrument types", "Manômetro");
                 var found = screen.Tap("ic_check");
-                Assert.StartsWith("- TER-007 • Termômetro digital | Faixa única: -50°C to 200°C", found.Split('\n').Single(l => l.StartsWith("- ")));
+                Assert.Contains("- MAN-002 • Manômetro | Faixa única: 0kPa to 600kPa Accuracy of 10kPa", found);
+                Assert.DoesNotContain("TER-007", found);
 
-                screen.Tap("TER-007");
+                screen.Tap("MAN-002");
                 screen.Tap("Download instruments");
                 Assert.Contains("Select the target sector.", screen.Tap("Download"));
                 screen.Answer("OK");
@@ -310,8 +308,8 @@ namespace DormeTo.Coletor.Tests
                 Choose(session, "Target sector", "Temperatura");
                 var list = screen.Tap("Download");
 
-                Assert.Contains("- TER-007 • Termômetro digital | 1052 • Indústria Química Alfa Ltda", list);
-                var stored = Stored("TER-007");
+                Assert.Contains("- MAN-002 • Manômetro | 1052 • Indústria Química Alfa Ltda", list);
+                var stored = Stored("MAN-002");
                 Assert.Equal(("so-1052", "sec-tem"), (stored.ServiceOrderIdentifier, stored.CurrentSectorIdentifier));
             }
         }
@@ -335,10 +333,8 @@ namespace DormeTo.Coletor.Tests
         }
 
         [Fact]
-        public void C9_ASupplierAndAModelRegisteredFromThePickersAreStoredAsChangedAndChosen()
+        public void C9_ASupplierAndAModelRegisteredFromThePickersReachTheServerWithACollection()
         {
-            // Their trip to the server inside a posted collection is the sync's (F9): the shared
-            // test server would keep them.
             using (var session = new AppSession())
             {
                 Open(session);
@@ -361,11 +357,28 @@ namespace DormeTo.Coletor.Tests
                 screen.Tap("TX-9");
                 screen.Tap("ic_check");
 
+                string supplier;
                 using (var conn = new Database().GetConnection())
                 {
-                    var supplier = conn.Table<Supplier>().Single(s => s.Name == "Salcas" && s.IsChanged).Identifier;
+                    supplier = conn.Table<Supplier>().Single(s => s.Name == "Salcas" && s.IsChanged).Identifier;
                     var model = conn.Table<InstrumentModel>().Single(m => m.Name == "TX-9" && m.IsChanged && m.InstrumentTypeIdentifier == "it-ter").Identifier;
                     Assert.Equal((supplier, model), (Stored("TER-007").SupplierIdentifier, Stored("TER-007").InstrumentModelIdentifier));
+                }
+
+                screen.Tap("TER-007");
+                screen.Tap("New collection");
+                screen.Tap("ic_check");
+                screen.Menu();
+                screen.Tap("Collections");
+                screen.Tap("Sync collections");
+
+                using (var conn = new Database().GetConnection())
+                {
+                    var renamed = conn.Table<Supplier>().Single(s => s.Name == "Salcas");
+                    Assert.False(renamed.IsChanged);
+                    Assert.NotEqual(supplier, renamed.Identifier);
+                    Assert.Equal(renamed.Identifier, Stored("TER-007").SupplierIdentifier);
+                    Assert.False(conn.Table<InstrumentModel>().Single(m => m.Name == "TX-9").IsChanged);
                 }
             }
         }
