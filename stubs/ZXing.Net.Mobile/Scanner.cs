@@ -5,7 +5,6 @@
  * OnScanResult with a ZXing.Result (from the served ZXing.Net) while it is scanning. As in the real
  * page, scanning starts when the page appears and stops when it disappears.
  */
-using System.Collections.Generic;
 using System.Text;
 using Xamarin.Forms;
 using ZXing.Mobile;
@@ -15,9 +14,6 @@ namespace ZXing.Mobile
     public class MobileBarcodeScanningOptions
     {
         public bool? UseFrontCameraIfAvailable { get; set; }
-        public bool? TryHarder { get; set; }
-        public bool? AutoRotate { get; set; }
-        public List<BarcodeFormat> PossibleFormats { get; set; } = new List<BarcodeFormat>();
     }
 }
 
@@ -52,13 +48,12 @@ namespace ZXing.Net.Mobile.Forms
             base.OnDisappearing();
         }
 
-        // The camera read `text`: reported as the first format the options allow (QR code if none).
+        // The camera read `text`: reported as a QR code.
         public bool Read(string text)
         {
             if (!IsScanning)
                 return false;
-            var format = _options.PossibleFormats?.Count > 0 ? _options.PossibleFormats[0] : BarcodeFormat.QR_CODE;
-            OnScanResult?.Invoke(new Result(text, Encoding.UTF8.GetBytes(text), new ResultPoint[0], format));
+            OnScanResult?.Invoke(new Result(text, Encoding.UTF8.GetBytes(text), new ResultPoint[0], BarcodeFormat.QR_CODE));
             return true;
         }
     }

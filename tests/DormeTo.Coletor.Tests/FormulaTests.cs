@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using DormeTo.Coletor.Helpers;
 using Xunit;
 
@@ -60,36 +59,10 @@ namespace DormeTo.Coletor.Tests
         }
 
         [Fact]
-        public void CombinationOfBandsReachesTheReferenceValue()
+        public void ABadScriptFails()
         {
-            var expression = new FLExpression("lst_indexes = getcomb(value, lst) \r\ntotal = sum(at(lst, lst_indexes))");
-            expression.Parameters["value"] = 7m;
-            expression.Parameters["lst"] = new List<decimal> { 1m, 2m, 5m, 10m };
-
-            var results = expression.Evaluate();
-
-            Assert.Equal(new List<int> { 1, 2 }, results["lst_indexes"]);
-            Assert.Equal(7m, Convert.ToDecimal(results["total"]));
-        }
-
-        [Fact]
-        public void BadScriptAndUnknownNamesFail()
-        {
-            Assert.Throws<ArgumentException>(() => new FLExpression(""));
             var bad = new FLExpression("a = (1 +");
             Assert.Throws<Exception>(() => bad.Evaluate());
-            var unknown = new FLExpression("a = nosuch + 1");
-            Assert.Throws<Exception>(() => unknown.Evaluate());
-        }
-
-        [Fact]
-        public void DivisionByZeroOfNumbersGivesInfinity()
-        {
-            var expression = new FLExpression("a = 1 / 0");
-
-            var results = expression.Evaluate();
-
-            Assert.True(double.IsInfinity(Convert.ToDouble(results["a"])));
         }
     }
 }

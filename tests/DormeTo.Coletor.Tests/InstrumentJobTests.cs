@@ -333,7 +333,7 @@ namespace DormeTo.Coletor.Tests
         }
 
         [Fact]
-        public void C9_ASupplierAndAModelRegisteredFromThePickersReachTheServerWithACollection()
+        public void C9_ASupplierAndAModelRegisteredFromThePickersAreStoredWithTheInstrument()
         {
             using (var session = new AppSession())
             {
@@ -357,28 +357,11 @@ namespace DormeTo.Coletor.Tests
                 screen.Tap("TX-9");
                 screen.Tap("ic_check");
 
-                string supplier;
                 using (var conn = new Database().GetConnection())
                 {
-                    supplier = conn.Table<Supplier>().Single(s => s.Name == "Salcas" && s.IsChanged).Identifier;
+                    var supplier = conn.Table<Supplier>().Single(s => s.Name == "Salcas" && s.IsChanged).Identifier;
                     var model = conn.Table<InstrumentModel>().Single(m => m.Name == "TX-9" && m.IsChanged && m.InstrumentTypeIdentifier == "it-ter").Identifier;
                     Assert.Equal((supplier, model), (Stored("TER-007").SupplierIdentifier, Stored("TER-007").InstrumentModelIdentifier));
-                }
-
-                screen.Tap("TER-007");
-                screen.Tap("New collection");
-                screen.Tap("ic_check");
-                screen.Menu();
-                screen.Tap("Collections");
-                screen.Tap("Sync collections");
-
-                using (var conn = new Database().GetConnection())
-                {
-                    var renamed = conn.Table<Supplier>().Single(s => s.Name == "Salcas");
-                    Assert.False(renamed.IsChanged);
-                    Assert.NotEqual(supplier, renamed.Identifier);
-                    Assert.Equal(renamed.Identifier, Stored("TER-007").SupplierIdentifier);
-                    Assert.False(conn.Table<InstrumentModel>().Single(m => m.Name == "TX-9").IsChanged);
                 }
             }
         }

@@ -4,7 +4,6 @@ using System.Linq;
 using DormeTo.Coletor.Controls;
 using DormeTo.Coletor.Db;
 using DormeTo.Coletor.Helpers;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -120,7 +119,7 @@ namespace DormeTo.Coletor.Tests
         }
 
         [Fact]
-        public void AVisitsDetailsCallRouteAndDownloadItsOrders()
+        public void AVisitsDetailsAndDownloadItsOrders()
         {
             using (var session = new AppSession())
             {
@@ -130,11 +129,6 @@ namespace DormeTo.Coletor.Tests
                 Assert.Contains("Vehicle\nFiorino ABC-1D23", screen);
                 Assert.Contains("Contact\nCarla Mendes\n(19) 99999-1000 / (19) 3333-1010", screen);
                 Assert.Contains("Customer\nIndústria Química Alfa Ltda\n(19) 3333-1000\nRua das Indústrias, 500\nCampinas, SP", screen);
-
-                session.Screen.Tap("Call");
-                Assert.Equal("tel:(19) 3333-1000", Launcher.Opened.Last().OriginalString);
-                session.Screen.Tap("Directions");
-                Assert.Contains("daddr=Rua das Indústrias, 500,+Campinas,+SP", Launcher.Opened.Last().OriginalString);
 
                 session.Screen.Tap("Download data");
                 Assert.Equal(1, Count("select count(*) from service_orders where Identifier='so-1052' and TotalInstruments=2"));

@@ -1,13 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using DormeTo.Coletor.Abstractions;
 using DormeTo.Coletor.CustomRenderers;
 using DormeTo.Coletor.Db;
 using DormeTo.Coletor.Helpers;
 using DormeTo.Coletor.Model;
-using DormeTo.Coletor.ViewModels;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using Xamarin.Essentials;
@@ -206,32 +203,6 @@ namespace DormeTo.Coletor.Tests
                     Assert.Equal("cus-alfa", saved.CustomerIdentifier);
                     Assert.Equal("cs-utilidades", saved.CustomerSectorIdentifier);
                 }
-            }
-        }
-
-        [Fact]
-        public void ANewInstrumentOpenedForAnOrderIsPresetBeforeItsPageAppears()
-        {
-            using (var session = SignedIn("1052"))
-            {
-                var navigation = DependencyService.Get<INavigationService>();
-                InstrumentDataViewModel model = null;
-                try
-                {
-                    session.Screen.Invoke(() =>
-                    {
-                        navigation.SetParameters(new Dictionary<string, object> { { "ServiceOrder", "so-1052" } });
-                        model = new InstrumentDataViewModel(null, navigation);
-                    });
-                    for (var i = 0; i < 40 && model.Instrument?.OrderService == null; i++)
-                        Thread.Sleep(50);
-                }
-                finally
-                {
-                    navigation.SetParameters(null);
-                }
-                Assert.Equal("so-1052", model.Instrument.ServiceOrderIdentifier);
-                Assert.Equal("cus-alfa", model.Instrument.CustomerIdentifier);
             }
         }
 

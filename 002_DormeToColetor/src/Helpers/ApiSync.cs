@@ -19,9 +19,9 @@ namespace DormeTo.Coletor.Helpers
     /// </summary>
     public class ApiSync
     {
-        private static readonly HttpClient Client = new HttpClient();
+        private static readonly HttpClient _client = new HttpClient();
 
-        private static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings
+        private static readonly JsonSerializerSettings _jsonSettings = new JsonSerializerSettings
         {
             // A row refers back to its table, which lists the row again.
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore
@@ -36,7 +36,7 @@ namespace DormeTo.Coletor.Helpers
                 return EConnection.InternetOffline;
             try
             {
-                var ping = Task.Run(() => Client.GetAsync(Settings.ApiUrl.TrimEnd('/') + "/api/ping"));
+                var ping = Task.Run(() => _client.GetAsync(Settings.ApiUrl.TrimEnd('/') + "/api/ping"));
                 return ping.Wait(TimeSpan.FromSeconds(3)) && ping.Result.IsSuccessStatusCode ? EConnection.OK : EConnection.ApiOffline;
             }
             catch (Exception)
@@ -118,8 +118,8 @@ namespace DormeTo.Coletor.Helpers
                 if (token != null)
                     request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token.AccessToken);
                 if (body != null)
-                    request.Content = new StringContent(JsonConvert.SerializeObject(body, JsonSettings), Encoding.UTF8, "application/json");
-                using (var response = await Client.SendAsync(request).ConfigureAwait(false))
+                    request.Content = new StringContent(JsonConvert.SerializeObject(body, _jsonSettings), Encoding.UTF8, "application/json");
+                using (var response = await _client.SendAsync(request).ConfigureAwait(false))
                 {
                     response.EnsureSuccessStatusCode();
                     return JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));

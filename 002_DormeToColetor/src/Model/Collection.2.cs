@@ -12,6 +12,7 @@ using DormeTo.Coletor.Enums;
 using Microsoft.AppCenter.Crashes;
 using System.Text.RegularExpressions;
 using DormeTo.Coletor.Resources;
+using DormeTo.Coletor.ViewModels;
 
 namespace DormeTo.Coletor.Model
 {
@@ -98,6 +99,10 @@ namespace DormeTo.Coletor.Model
         public DateTime Date { get; set; }
 
         [Ignore] public string FormatedDate => Date.ToString( AppResources.DateFormat);
+
+        // The row binds the app's texts as Resources[Key], as the view models do.
+        [Ignore, JsonIgnore]
+        public BaseViewModel.TextResources Resources { get; } = new BaseViewModel.TextResources();
 
         /// <summary>
         /// Instrument must be loaded before this is read, or it throws.

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using DormeTo.Coletor.Db;
 using DormeTo.Coletor.Helpers;
+using DormeTo.Coletor.Resources;
+using DormeTo.Coletor.ViewModels;
 using System.Threading.Tasks;
 using SQLite;
 using Newtonsoft.Json;
@@ -107,7 +109,7 @@ namespace DormeTo.Coletor.Model
         /// </summary>
         [Ignore]
         public string BandsFormated => InstrumentBands == null || InstrumentBands.Count == 0 ? ""
-            : InstrumentBands.Count == 1 ? InstrumentBands[0].FullName : InstrumentBands.Count + " " + Resources.AppResources.Bands;
+            : InstrumentBands.Count == 1 ? InstrumentBands[0].FullName : InstrumentBands.Count + " " + AppResources.Bands;
 
         [Ignore]
         public string CodeFormated => InstrumentType != null ? Code + " • " + InstrumentType.Name : Code;
@@ -134,7 +136,11 @@ namespace DormeTo.Coletor.Model
         /// formatted count above that.
         /// </summary>
         [Ignore, JsonIgnore]
-        public string CollectionCount => CollectionsSync != 0 ? (CollectionsSync == 1 ? Resources.AppResources.HasCollectNotSync : string.Format(Resources.AppResources.HasCollectsNotSync, CollectionsSync)) : null;
+        public string CollectionCount => CollectionsSync != 0 ? (CollectionsSync == 1 ? AppResources.HasCollectNotSync : string.Format(AppResources.HasCollectsNotSync, CollectionsSync)) : null;
+
+        // The row binds the app's texts as Resources[Key], as the view models do.
+        [Ignore, JsonIgnore]
+        public BaseViewModel.TextResources Resources { get; } = new BaseViewModel.TextResources();
 
         public DateTime? ExpirationDate { get; set; }
 
@@ -142,7 +148,7 @@ namespace DormeTo.Coletor.Model
         /// When ExpirationDate is null the label still shows, followed by an empty value.
         /// </summary>
         [Ignore, JsonIgnore]
-        public string ExpirationDateFormated => Resources.AppResources.SampleExpirationDate + ": " + ExpirationDate?.ToString(Resources.AppResources.DateFormat);
+        public string ExpirationDateFormated => AppResources.SampleExpirationDate + ": " + ExpirationDate?.ToString(AppResources.DateFormat);
 
         public DateTime? CollectDate
         {

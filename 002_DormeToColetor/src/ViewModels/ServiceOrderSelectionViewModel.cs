@@ -225,8 +225,7 @@ namespace DormeTo.Coletor.ViewModels
             var serviceOrders = await ApiSync.GetServiceOrders(App.Token, identifiers);
             var unitId = App.CurrentUser.UnitId;
 
-            // A null response leaves the local database untouched, but the page still
-            // sends REFRESH and pops.
+            // A null response leaves the local database untouched.
             if (serviceOrders != null)
             {
                 using (var conn = new Database().GetConnection())

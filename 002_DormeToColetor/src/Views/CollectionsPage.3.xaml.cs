@@ -83,8 +83,9 @@ namespace DormeTo.Coletor.Views
             };
             // The warning is shown only while IsSynced is false.
             notSyncLabel.SetBinding(VisualElement.IsVisibleProperty, "IsSynced", converter: new InverseBoolConverter());
-            // The text comes from the page's view model (its Resources indexer), not from the row.
-            notSyncLabel.SetBinding(Label.TextProperty, new Binding("BindingContext.Resources[LblNotSync]", source: this));
+            // The path has no Source, so the indexer is read from the row item's Resources, not
+            // from the page's resource dictionary.
+            notSyncLabel.SetBinding(Label.TextProperty, "Resources[LblNotSync]");
             codeLayout.Children.Add(notSyncLabel);
             contentLayout.Children.Add(codeLayout);
 
@@ -134,7 +135,7 @@ namespace DormeTo.Coletor.Views
             };
             // Shown only while IsFinished is false.
             notFinishedLabel.SetBinding(VisualElement.IsVisibleProperty, "IsFinished", converter: new InverseBoolConverter());
-            notFinishedLabel.SetBinding(Label.TextProperty, new Binding("BindingContext.Resources[LblNotFinished]", source: this));
+            notFinishedLabel.SetBinding(Label.TextProperty, "Resources[LblNotFinished]");
             contentLayout.Children.Add(notFinishedLabel);
 
             var statusLabel = new Label
