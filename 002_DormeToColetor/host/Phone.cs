@@ -5,14 +5,20 @@
  * (the data folder), IReportSender (the report and a copy of the database go to the data folder's
  * outbox; a backup is restored from the data folder's import/database.db3) and IAndroidMethods
  * (closing the app ends the text screen's loop). The drag of a list row is the screen's `drag`.
+ * What the phone's stand-ins answer is set from the environment: COLETOR_STORE_VERSION (the store's
+ * latest version), COLETOR_NETWORK=none (no network) and COLETOR_POSITION="lat,lon".
  */
 using System;
+using System.Globalization;
 using System.IO;
 using DormeTo.Coletor.CustomRenderers;
 using DormeTo.Coletor.CustomRenderers.DraggableList;
 using DormeTo.Coletor.Db;
 using DormeTo.Coletor.Helpers;
 using Headless;
+using Plugin.Geolocator;
+using Plugin.Geolocator.Abstractions;
+using Plugin.LatestVersion;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -29,6 +35,13 @@ namespace DormeTo.Coletor.Host
             if (dataFolder != null)
                 FileSystem.AppDataDirectory = dataFolder;
             Directory.CreateDirectory(FileSystem.AppDataDirectory);
+            var store = Environment.GetEnvironmentVariable("COLETOR_STORE_VERSION");
+            CrossLatestVersion.StoreVersion = string.IsNullOrEmpty(store) ? null : Version.Parse(store);
+            if (Environment.GetEnvironmentVariable("COLETOR_NETWORK") == "none")
+                Connectivity.NetworkAccess = NetworkAccess.None;
+            var position = Environment.GetEnvironmentVariable("COLETOR_POSITION")?.Split(',');
+            if (position?.Length == 2)
+                CrossGeolocator.DevicePosition = new Position(double.Parse(position[0], CultureInfo.InvariantCulture), double.Parse(position[1], CultureInfo.InvariantCulture));
 
             Device.SetFlags(new[] { "Expander_Experimental", "Shapes_Experimental", "AppTheme_Experimental", "IndicatorView_Experimental", "CarouselView_Experimental" });
             HeadlessPlatform.Init();

@@ -1,9 +1,9 @@
 /*
  * Stand-in for Xam.Plugin.LatestVersion, which no registry serves: CrossLatestVersion.Current with
  * IsUsingLatestVersion and OpenAppInStore, the members the app calls. There is no store here: the
- * store's latest version is the installed one (the version of the program that runs the app), so
- * the installed version compares as the latest, and opening the store only writes a line to the
- * console log.
+ * store's latest version is StoreVersion, which the host sets (COLETOR_STORE_VERSION); while it is
+ * unset it is the installed one (the version of the program that runs the app), so the installed
+ * version compares as the latest. Opening the store only writes a line to the console log.
  */
 using System;
 using System.Reflection;
@@ -14,13 +14,15 @@ namespace Plugin.LatestVersion
 {
     public static class CrossLatestVersion
     {
+        public static Version StoreVersion { get; set; }
+
         public static ILatestVersion Current { get; } = new LatestVersion();
 
         private class LatestVersion : ILatestVersion
         {
             private static Version InstalledVersion => (Assembly.GetEntryAssembly() ?? typeof(LatestVersion).Assembly).GetName().Version;
 
-            private static Version StoreVersion => InstalledVersion;
+            private static Version StoreVersion => CrossLatestVersion.StoreVersion ?? InstalledVersion;
 
             public Task<bool> IsUsingLatestVersion()
             {

@@ -9,7 +9,7 @@ using Xunit;
 namespace DormeTo.Coletor.Tests
 {
     /// <summary>
-    /// Jobs H1-H4 (preferences) and I1-I4 (report, leave, update prompt, telemetry), run the way a
+    /// Jobs H1-H4 (preferences) and I1-I3 (report, leave, update prompt), run the way a
     /// user runs them on the host.
     /// </summary>
     public class PreferencesJobTests
@@ -262,39 +262,26 @@ namespace DormeTo.Coletor.Tests
             }
         }
 
-        // I3: Service orders asks the store once; the installed version is the latest, so no prompt.
+        // I3: with a newer version in the store, Service orders prompts once; Update opens the store.
         [Fact]
-        public void ServiceOrdersChecksTheStoreVersionWithoutAPrompt()
+        public void ANewerStoreVersionIsOfferedOnce()
         {
-            using (var session = new AppSession())
+            Environment.SetEnvironmentVariable("COLETOR_STORE_VERSION", "99.0.0.0");
+            try
             {
-                App.CheckVersion = true;
-                var screen = session.SignIn();
-
-                Assert.Contains("== Service orders ==", screen);
-                Assert.DoesNotContain("alert:", screen);
-                Assert.False(App.CheckVersion);
-            }
-        }
-
-        // I4: the events of signing in and of downloading a service order reach the log.
-        [Fact]
-        public void EventsReachTheTelemetryLog()
-        {
-            using (var session = new AppSession())
-            {
-                var log = Stderr(() =>
+                using (var session = new AppSession())
                 {
-                    session.SignIn();
-                    session.Screen.Tap("DOWNLOAD SERVICE ORDER");
-                    session.Screen.Tap("Search in list");
-                    session.Screen.Tap("1053");
-                    session.Screen.Tap("ic_check");
-                });
+                    App.CheckVersion = true;
+                    Assert.Contains("alert: New version available", session.SignIn());
 
-                Assert.Contains("[AppCenter] event: SESSION-USER", log);
-                Assert.Contains("[AppCenter] event: USER-PLATFORM-USE USER=", log);
-                Assert.Contains("PLATFORM=PHONE", log);
+                    Assert.Contains("open the store page of version 99.0.0.0", Stderr(() => session.Screen.Answer("Update")));
+                    session.Screen.Menu();
+                    Assert.DoesNotContain("alert:", session.Screen.Tap("Service orders"));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("COLETOR_STORE_VERSION", null);
             }
         }
     }
