@@ -1,8 +1,11 @@
 /*
  * Stand-in for the app's back-end server (not the real one): a small local ASP.NET Core server
  * that answers the calls of Helpers/ApiSync from seed.json, computing each answer from the request
- * and the data. State (issued tokens, posted collections, handed-out and removed codes, suppliers
- * and models created on devices) lives in memory and is lost when the server stops.
+ * and the data. What it changes (issued tokens, devices, instruments moved or sent, posted
+ * collections, the final-code counter, handed-out and removed codes, suppliers and models created
+ * on devices) is rewritten on each change to a state file, the setting "state" (--state <path>,
+ * default .server-state.json in the current folder), and read back at start, so it survives a
+ * restart; schedules always come from the seed. Delete the file to start from the seed again.
  * Listens on http://127.0.0.1:5080 unless --urls (or ASPNETCORE_URLS) says otherwise.
  *
  * JSON uses the app's property names (PascalCase, as the models declare them; Token uses
@@ -41,6 +44,7 @@
  * InstrumentBandsReferences) and Fields; lists are [] rather than null.
  */
 using System.Security.Cryptography;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 
@@ -54,13 +58,39 @@ var app = builder.Build();
 var text = Regex.Replace(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")), "\"([+-]\\d+)(?: (\\d\\d:\\d\\d))?\"",
     m => $"\"{DateTime.Today.AddDays(int.Parse(m.Groups[1].Value)).Add(m.Groups[2].Success ? TimeSpan.Parse(m.Groups[2].Value) : TimeSpan.Zero):yyyy-MM-ddTHH:mm:ss}\"");
 var units = JsonNode.Parse(text)!["Units"]!.AsArray().Select(u => u!.AsObject()).ToList();
-var tokens = new Dictionary<string, JsonObject>();
-var devices = new List<string>();
-var collections = new Dictionary<string, JsonObject>();
-var codes = new Dictionary<string, string?>();
-var removedCodes = new List<string>();
-var renames = new Dictionary<string, string>();
+var statePath = builder.Configuration["state"] ?? ".server-state.json";
+var state = File.Exists(statePath) ? JsonNode.Parse(File.ReadAllText(statePath)) : null;
+for (int i = 0; state != null && i < units.Count; i++)
+{
+    var schedules = units[i]["Schedules"]!.DeepClone();
+    units[i] = state["Units"]![i]!.DeepClone().AsObject();
+    units[i]["Schedules"] = schedules;
+}
+// A token is kept as its unit's domain.
+var tokens = (state?["Tokens"].Deserialize<Dictionary<string, string>>() ?? [])
+    .ToDictionary(t => t.Key, t => units.First(u => Str(u["CompanyData"], "Domain") == t.Value));
+var devices = state?["Devices"].Deserialize<List<string>>() ?? [];
+var collections = state?["Collections"].Deserialize<Dictionary<string, JsonObject>>() ?? [];
+var codes = state?["Codes"].Deserialize<Dictionary<string, string?>>() ?? [];
+var removedCodes = state?["RemovedCodes"].Deserialize<List<string>>() ?? [];
+var renames = state?["Renames"].Deserialize<Dictionary<string, string>>() ?? [];
 var gate = new object();
+
+// Called inside the lock after each change; the file is replaced whole, so a stop never leaves half of it.
+void Save()
+{
+    File.WriteAllText(statePath + ".tmp", JsonSerializer.Serialize(new
+    {
+        Units = units,
+        Tokens = tokens.ToDictionary(t => t.Key, t => Str(t.Value["CompanyData"], "Domain")),
+        Devices = devices,
+        Collections = collections,
+        Codes = codes,
+        RemovedCodes = removedCodes,
+        Renames = renames
+    }));
+    File.Move(statePath + ".tmp", statePath, true);
+}
 
 app.Use(async (c, next) =>
 {
@@ -94,6 +124,7 @@ app.MapPost("/api/login", (JsonObject body) =>
             return new JsonObject { ["Token"] = new JsonObject { ["access_token"] = "", ["token_type"] = "", ["expires_at"] = "" } };
         var access = Convert.ToHexString(RandomNumberGenerator.GetBytes(24)).ToLowerInvariant();
         tokens[access] = unit!;
+        Save();
         var answer = User(unit!, user);
         answer["Token"] = new JsonObject { ["access_token"] = access, ["token_type"] = "Bearer", ["expires_at"] = DateTime.UtcNow.AddYears(1).ToString("yyyy-MM-ddTHH:mm:ssZ") };
         return answer;
@@ -134,6 +165,7 @@ app.MapPost("/api/instruments/download", (HttpContext c, JsonObject body) =>
             if (Str(body, "SectorIdentifier") is { Length: > 0 } sector)
                 i["CurrentSectorIdentifier"] = sector;
         }
+        Save();
         return Arr(list.Select(i => Instrument(unit, i)));
     }
 });
@@ -172,7 +204,10 @@ app.MapGet("/api/sync/all", (HttpContext c, string? deviceId) =>
         if (!string.IsNullOrEmpty(deviceId))
         {
             if (!devices.Contains(deviceId))
+            {
                 devices.Add(deviceId);
+                Save();
+            }
             company["DeviceCode"] = devices.IndexOf(deviceId) + 1;
         }
         return new JsonObject
@@ -210,6 +245,7 @@ app.MapGet("/api/collections/code", (HttpContext c, string? instrument, string? 
     {
         var code = NextCode((JsonObject)c.Items["unit"]!);
         codes[code] = instrument;
+        Save();
         return Results.Json(code);
     }
 });
@@ -267,6 +303,7 @@ app.MapPost("/api/collections", (HttpContext c, JsonArray body) =>
             collections[Id(collection) ?? ""] = collection;
             answers.Add(new JsonObject { ["Identifier"] = Id(collection), ["Code"] = finalCode, ["Status"] = 0 });
         }
+        Save();
         return new JsonObject { ["Collection"] = answers, ["Supplier"] = suppliers, ["InstrumentModel"] = models };
     }
 });
@@ -274,7 +311,10 @@ app.MapPost("/api/collections", (HttpContext c, JsonArray body) =>
 app.MapPost("/api/collections/removed-codes", (JsonArray body) =>
 {
     lock (gate)
+    {
         removedCodes.AddRange(body.Select(n => n?.ToString() ?? ""));
+        Save();
+    }
     return true;
 });
 

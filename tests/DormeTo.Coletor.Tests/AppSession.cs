@@ -14,8 +14,8 @@ namespace DormeTo.Coletor.Tests
 {
     /// <summary>
     /// The app started as the host starts it (Phone.Start), in a fresh data folder, against a
-    /// stub server of its own, started from the seed on a free port of this machine (the server
-    /// keeps what the app sends, so each session starts from the seed).
+    /// stub server of its own, started from the seed on a free port of this machine with its state
+    /// file in the data folder (the server keeps what the app sends, so each session starts from the seed).
     /// </summary>
     public sealed class AppSession : IDisposable
     {
@@ -32,7 +32,7 @@ namespace DormeTo.Coletor.Tests
             Connectivity.NetworkAccess = NetworkAccess.Internet;
             var url = "http://127.0.0.1:" + FreePort() + "/";
             if (serverUp)
-                _server = StartServer(url);
+                _server = StartServer(url, Path.Combine(DataFolder, "server-state.json"));
             Settings.ApiUrl = url;
             Screen = Phone.Start(DataFolder);
         }
@@ -62,12 +62,12 @@ namespace DormeTo.Coletor.Tests
             return port;
         }
 
-        private static Process StartServer(string url)
+        private static Process StartServer(string url, string state)
         {
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "DormeTo.Coletor.sln")))
                 dir = dir.Parent;
-            var server = Process.Start(new ProcessStartInfo("dotnet", $"stubs/Server/bin/Debug/net10.0/Server.dll --urls {url}")
+            var server = Process.Start(new ProcessStartInfo("dotnet", $"stubs/Server/bin/Debug/net10.0/Server.dll --urls {url} --state \"{state}\"")
             {
                 WorkingDirectory = dir.FullName,
                 RedirectStandardOutput = true,
