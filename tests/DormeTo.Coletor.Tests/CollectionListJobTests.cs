@@ -129,7 +129,10 @@ namespace DormeTo.Coletor.Tests
                 CollectionsPage(screen);
 
                 Assert.Contains("Sync status: Not synced only", screen.Tap("ic_filter"));
-                screen.Pick("Sync status", "All");
+                Assert.Contains("[01/01/2020]", screen.Type("Collected until", "01/01/2020"));
+                var cleared = screen.Tap("Clear filter");
+                Assert.Contains("Sync status: All (", cleared);
+                Assert.DoesNotContain("[01/01/2020]", cleared);
                 screen.Pick("Status", "Finished only");
                 screen.Type("Collected after", DateTime.Today.AddDays(-7).ToString("MM/dd/yyyy"));
                 var list = screen.Tap("ic_check");
@@ -309,6 +312,10 @@ namespace DormeTo.Coletor.Tests
                 var sheet = screen.Tap(collection.Code);
                 Assert.DoesNotContain("- Sync\n", sheet);
                 Assert.Contains("already exists on the server. Send it anyway?", screen.Tap("Sync again"));
+                Assert.DoesNotContain("All collections were synced.", screen.Answer("No"));
+                Assert.False(StoredCollection(collection.Identifier).IsSynced);
+                screen.Tap(collection.Code);
+                screen.Tap("Sync again");
                 Assert.Contains("All collections were synced.", screen.Answer("Yes"));
                 var stored = StoredCollection(collection.Identifier);
                 Assert.True(stored.IsSynced);
@@ -333,6 +340,9 @@ namespace DormeTo.Coletor.Tests
                 Assert.Contains("Serial number: LOCAL-1", screen.Answer("Edit local instrument"));
                 screen.Back();
                 screen.Answer("Discard");
+                screen.Tap(collection.Code);
+                screen.Tap("Review instrument");
+                Assert.DoesNotContain("Faixa local", screen.Answer("Cancel"));
                 screen.Tap(collection.Code);
                 screen.Tap("Review instrument");
                 Assert.Contains("Faixa local: 0°C to 50°C", screen.Answer("Replace instrument"));

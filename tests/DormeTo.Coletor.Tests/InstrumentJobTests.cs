@@ -294,7 +294,13 @@ namespace DormeTo.Coletor.Tests
                 Assert.Contains("The selection could not be saved.", screen.Tap("Download instruments"));
                 screen.Answer("OK");
                 screen.Tap("FILTER");
+                Choose(session, "Customer", "Beta");
+                Choose(session, "Instrument types", "Manômetro");
+                Assert.Contains("MAN-015", screen.Tap("ic_check"));
+                screen.Tap("FILTER");
                 Choose(session, "Customer", "Alfa");
+                Choose(session, "Instrument types", "Termômetro");
+                Assert.Contains("Instrument types: None selected", screen.Tap("Clear filter"));
                 Choose(session, "Instrument types", "Manômetro");
                 var found = screen.Tap("ic_check");
                 Assert.Contains("- MAN-002 • Manômetro | Faixa única: 0kPa to 600kPa Accuracy of 10kPa", found);

@@ -93,6 +93,17 @@ namespace DormeTo.Coletor.Tests
         }
 
         [Fact]
+        public void D2_ASampleAddedWithNoOrderOrSectorPickedOpensBlank()
+        {
+            using (var session = new AppSession())
+            {
+                InstrumentJobTests.Open(session, "Samples");
+                Assert.Contains("PicOs: None selected", session.Screen.Screen());
+                Assert.Contains("Code: \n", session.Screen.Tap("Add sample"));
+            }
+        }
+
+        [Fact]
         public void D2_EditingASampleShowsItsValuesAndAnEmptyCodeSendsBackToTheGeneralTab()
         {
             using (var session = new AppSession())

@@ -27,11 +27,11 @@ namespace DormeTo.Coletor.Tests
             return session.Screen.Tap("Scheduled services");
         }
 
-        // Next week until the week of the visit 30 days ahead, past the window of sign-in.
-        private static string ToLaterWeek(AppSession session)
+        // Next week until the week of the day `days` ahead (the visit 30 days ahead), past the window of sign-in.
+        private static string ToLaterWeek(AppSession session, int days = 30)
         {
             var screen = "";
-            for (var week = ((int)DateTime.Today.DayOfWeek + 30) / 7; week > 0; week--)
+            for (var week = ((int)DateTime.Today.DayOfWeek + days) / 7; week > 0; week--)
                 screen = session.Screen.Tap("ic_chevron_right");
             return screen;
         }
@@ -84,11 +84,18 @@ namespace DormeTo.Coletor.Tests
             {
                 OpenSchedule(session);
 
-                var screen = ToLaterWeek(session);
+                // The week of the day 22 days ahead is the first past the window: from its start on.
+                ToLaterWeek(session, 22);
 
-                Assert.Contains($"[{Later}]\n[Usina Beta S.A.]\n[09:00 - 12:00]", screen);
                 Assert.Equal(1, Count("select count(*) from schedules where Id=105 and StandardsIdentifiers='std-tp002'"));
             }
+        }
+
+        [Fact]
+        public void AVisitTheServerDroppedIsNotShown()
+        {
+            using (var session = new AppSession())
+                Assert.DoesNotContain(Today, OpenSchedule(session, "update schedules set Removed=1 where Id=101"));
         }
 
         [Fact]

@@ -126,9 +126,11 @@ namespace DormeTo.Coletor.Tests
             {
                 session.Screen.Tap("DOWNLOAD SERVICE ORDER");
                 session.Screen.Tap("Import with QR code");
-                session.Screen.Scan("so-1052::so-1053");
+                Assert.Contains(Alfa, session.Screen.Scan("so-1052::so-1053"));
 
                 Assert.Equal("1 1", Badges);
+                using (var conn = new Database().GetConnection())
+                    Assert.Equal(2, conn.Table<InstrumentBandReference>().Count());
                 Assert.Equal(2, Row<ServiceOrder>("so-1053").TotalInstruments);
                 Assert.Contains(Beta, session.Screen.Tap("External"));
             }

@@ -67,6 +67,7 @@ namespace DormeTo.Coletor.Tests
                 Assert.Contains("== Standards ==", screen);
                 Assert.Contains("TP-002 • Termômetro digital", screen);
                 Assert.DoesNotContain("TH-003", screen);
+                Assert.Equal(1, Scalar<int>("select count(*) from instrument_types where Identifier = ?", "it-man"));
                 Assert.Equal("mu-c", Scalar<string>("select MeasurementIdentifier from standard_bands where StandardIdentifier='std-tp002'"));
             }
         }
@@ -104,6 +105,7 @@ namespace DormeTo.Coletor.Tests
                 OpenStandards(session, Forget);
                 session.Screen.Tap("Download standards");
                 Assert.Contains("Scanner", session.Screen.Tap("Import with QR code"));
+                Scalar<int>("delete from instrument_types where Identifier = ?", "it-man");
 
                 var screen = session.Screen.Scan("std-pd001::std-tp002");
 

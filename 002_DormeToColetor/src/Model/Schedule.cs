@@ -87,7 +87,7 @@ namespace DormeTo.Coletor.Model
         /// </summary>
         public static List<Schedule> GetScheduleByDate(SQLiteConnection conn, DateTime beginDate, DateTime endDate)
         {
-            var schedules = conn.Table<Schedule>().ToList();
+            var schedules = conn.Table<Schedule>().Where(s => !s.Removed).ToList();
             schedules = schedules.Where(s => s.BeginDate.Date >= beginDate.Date && s.EndDate.Date <= endDate.Date).ToList();
             foreach (var s in schedules)
             {

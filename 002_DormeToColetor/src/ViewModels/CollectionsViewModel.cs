@@ -524,11 +524,13 @@ namespace DormeTo.Coletor.ViewModels
             var collection = Selected;
 
             bool answer = false;
-            // Only a collection duplicate is asked about; for anything else the answer stays false
-            // and the status is left alone, but the send below still runs.
+            // Only a collection duplicate is asked about, and No sends nothing; for anything else the
+            // answer stays false and the status is left alone, but the send below still runs.
             if (collection.StatusValidate == EStatusColectValidate.COLECT_DUPLICATE)
             {
                 answer = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(AppResources.Attention, string.Format(AppResources.CollectDuplicateMessage, collection.FormatedTitle), AppResources.Yes, AppResources.No);
+                if (!answer)
+                    return;
             }
 
             if (answer)
@@ -883,8 +885,7 @@ namespace DormeTo.Coletor.ViewModels
 
         public async Task EditInstrumentExecute()
         {
-            // Any result other than editing the local instrument, including cancel, opens the band
-            // review page.
+            // Replacing the instrument opens the band review page; cancel does nothing.
             string action = await Xamarin.Forms.Application.Current.MainPage.DisplayActionSheet(string.Format(AppResources.InstrumentDuplicateTitle, Selected.Code), AppResources.Cancel, null, AppResources.EditLocalInstrumet, AppResources.ReplaceInstrument);
 
             if (action == AppResources.EditLocalInstrumet)
@@ -894,7 +895,7 @@ namespace DormeTo.Coletor.ViewModels
                     await ((FlyoutPage)(Application.Current.MainPage as MainPage)).Detail.Navigation.PushAsync(new InstrumentDataPage(Selected.Instrument));
                 }
             }
-            else
+            else if (action == AppResources.ReplaceInstrument)
             {
                 await ((FlyoutPage)(Application.Current.MainPage as MainPage)).Detail.Navigation.PushAsync(new ReviseInstrumentBandsPage(Selected));
             }

@@ -81,6 +81,7 @@ namespace DormeTo.Coletor.ViewModels
         public ICommand ClearEndDateCommand => new Command(ExecutedClearEndDateCommandCommand);
 
         public ICommand ApplyFilterCommand => new Command(ExecutedApplyFilterCommand);
+        public ICommand ClearFiltersCommand => new Command(ExecutedClearFiltersCommand);
 
         public FilterCollectionsViewModel(INavigationService navigationService)
         {
@@ -124,6 +125,15 @@ namespace DormeTo.Coletor.ViewModels
 
         private void ExecutedClearEndDateCommandCommand()
         {
+            EndDate = null;
+        }
+
+        // Every field back to its first item, and no dates.
+        private void ExecutedClearFiltersCommand()
+        {
+            SelectedSyncStatus = SyncStatusList[0];
+            SelectedStatus = StatusList[0];
+            StartDate = null;
             EndDate = null;
         }
 

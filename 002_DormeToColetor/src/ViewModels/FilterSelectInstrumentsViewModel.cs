@@ -105,9 +105,7 @@ namespace DormeTo.Coletor.ViewModels
 
         void ExecuteClearFiltersCommand()
         {
-            // Throws when InstrumentTypes is empty, as it is before loading or when the unit has
-            // no types.
-            SelectedInstrumentType = InstrumentTypes.First();
+            SelectedInstrumentType = new InstrumentType { Name = AppResources.NoneSelected };
         }
 
         async void ExecuteSelectCustomerCommand()
@@ -133,10 +131,11 @@ namespace DormeTo.Coletor.ViewModels
             string identifier = null;
 
             // An "OptionsType" entry naming Customer means SelectItemPage is returning, so its
-            // "SelectedItemId" wins over the earlier selection.
+            // "SelectedItemId" wins over the earlier selection; the caller's selection is read only
+            // before either picker has answered.
             if (parameters.ContainsKey("OptionsType") && parameters["OptionsType"].ToString() == nameof(Customer))
                 identifier = parameters["SelectedItemId"]?.ToString();
-            else
+            else if (!parameters.ContainsKey("OptionsType"))
                 identifier = parameters.ContainsKey(nameof(SelectedCustomer)) ? (parameters[nameof(SelectedCustomer)] as Customer)?.Identifier : null;
 
             // An identifier with no match in Customers yields null and is not replaced by the
@@ -157,7 +156,7 @@ namespace DormeTo.Coletor.ViewModels
 
             if (parameters.ContainsKey("OptionsType") && parameters["OptionsType"].ToString() == nameof(InstrumentType))
                 identifier = parameters["SelectedItemId"]?.ToString();
-            else
+            else if (!parameters.ContainsKey("OptionsType"))
                 identifier = parameters.ContainsKey(nameof(SelectedInstrumentType)) ? (parameters[nameof(SelectedInstrumentType)] as InstrumentType)?.Identifier : null;
 
             if (!string.IsNullOrWhiteSpace(identifier))

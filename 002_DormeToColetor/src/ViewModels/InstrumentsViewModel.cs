@@ -144,6 +144,10 @@ namespace DormeTo.Coletor.ViewModels
                 ServiceOrders = ServiceOrder.GetServiceOrders(conn, App.CurrentUser.UnitId);
                 Sectors = Sector.GetSectors(conn, App.CurrentUser.UnitId);
             }
+            // The first entry of each list is a placeholder with no Identifier that stands for "none
+            // selected", as in the filter pages.
+            ServiceOrders.Insert(0, new ServiceOrder { Code = AppResources.NoneSelected });
+            Sectors.Insert(0, new Sector { Name = AppResources.NoneSelected });
         }
 
         /// <summary>
@@ -179,7 +183,7 @@ namespace DormeTo.Coletor.ViewModels
                     // The service order identifier is null when no order is selected, which the
                     // query receives as is.
                     Instruments = Instrument.GetInstruments(conn, App.CurrentUser.UnitId, SelectedServiceOrder?.Identifier, _isSample);
-                    if (SelectedSector != null)
+                    if (!string.IsNullOrWhiteSpace(SelectedSector?.Identifier))
                         Instruments = Instruments.Where(i => !string.IsNullOrWhiteSpace(i.CurrentSectorIdentifier) && i.CurrentSectorIdentifier == SelectedSector.Identifier).ToList();
 
                     // The samples page offers no collected / not collected filter.

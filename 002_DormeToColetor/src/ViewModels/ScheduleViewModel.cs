@@ -85,9 +85,9 @@ namespace DormeTo.Coletor.ViewModels
             EndDate = EndDate.AddDays(7);
             DateFormated = string.Format(AppResources.WeekDateFormat, StartDate, EndDate);
 
-            // Only weeks ending more than 28 days ahead are fetched from the server. Nearer weeks
-            // are read from the local store alone.
-            if (EndDate.Date > (DateTime.Now.AddDays(28)).Date)
+            // Only weeks ending more than 21 days ahead, past the downloaded window, are fetched
+            // from the server. Nearer weeks are read from the local store alone.
+            if (EndDate.Date > (DateTime.Now.AddDays(21)).Date)
             {
                 IsDownloading = true;
 
@@ -120,9 +120,9 @@ namespace DormeTo.Coletor.ViewModels
             EndDate = EndDate.AddDays(-7);
             DateFormated = string.Format(AppResources.WeekDateFormat, StartDate, EndDate);
 
-            // Only weeks starting more than 14 days back are fetched. This mirrors the forward
-            // threshold in ExecuteNextWeekCommand.
-            if (StartDate.Date < (DateTime.Now.AddDays(-14).Date))
+            // Only weeks starting more than 7 days back, before the downloaded window, are
+            // fetched. This mirrors the forward threshold in ExecuteNextWeekCommand.
+            if (StartDate.Date < (DateTime.Now.AddDays(-7).Date))
             {
                 IsDownloading = true;
 

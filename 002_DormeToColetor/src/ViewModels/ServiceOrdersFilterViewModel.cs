@@ -372,8 +372,8 @@ namespace DormeTo.Coletor.ViewModels
 
         /// <summary>
         /// The IsRunning check drops a second scan that arrives while a download is still in
-        /// progress. The DOWNLOADING messages tell other views when the work starts and ends, and
-        /// REFRESH asks them to reload.
+        /// progress. The DOWNLOADING messages tell other views when the work starts and ends,
+        /// REFRESH asks them to recount their orders, and this tab lists the new ones.
         /// </summary>
         async void DownloadServiceOrders(string identifiers)
         {
@@ -381,101 +381,10 @@ namespace DormeTo.Coletor.ViewModels
             IsRunning = true;
             MessagingCenter.Send(this, DOWNLOADING, true);
             await App.ValidateToken();
-            // All inserts run on a worker thread on one connection. InsertOrReplace makes a
-            // repeated download overwrite rows instead of adding duplicates.
-            await Task.Run(async () =>
-            {
-                var list = await ApiSync.GetServiceOrders(App.Token, identifiers);
-                var unitId = App.CurrentUser.UnitId;
-                var db = new Database();
-                using var conn = db.GetConnection();
-                foreach (var k in list)
-                {
-                    // Foreign-key columns are copied from the nested objects before each insert,
-                    // because the nested objects are not saved as part of their parent row.
-                    // Customer, InstrumentType and CurrentSector are read without a null check.
-                    k.UnitId = unitId;
-                    k.CustomerIdentifier = k.Customer.Identifier;
-                    k.Customer.UnitId = unitId;
-                    conn.InsertOrReplace(k.Customer);
-                    conn.InsertOrReplace(k);
-                    foreach (var l in k.Instruments)
-                    {
-                        l.UnitId = unitId;
-                        l.ServiceOrderIdentifier = k.Identifier;
-                        l.InstrumentTypeIdentifier = l.InstrumentType.Identifier;
-                        l.InstrumentType.UnitId = unitId;
-                        conn.InsertOrReplace(l.InstrumentType);
-                        if (l.InstrumentModel != null)
-                        {
-                            l.InstrumentModelIdentifier = l.InstrumentModel.Identifier;
-                            l.InstrumentModel.InstrumentTypeIdentifier = l.InstrumentType.Identifier;
-                            conn.InsertOrReplace(l.InstrumentModel);
-                        }
-                        else l.InstrumentModelIdentifier = null;
-                        l.CustomerIdentifier = l.Customer.Identifier;
-                        l.Customer.UnitId = unitId;
-                        l.CurrentSectorIdentifier = l.CurrentSector.Identifier;
-                        l.CurrentSector.UnitId = unitId;
-                        if (l.Supplier != null)
-                        {
-                            l.SupplierIdentifier = l.Supplier.Identifier;
-                            l.Supplier.UnitId = unitId;
-                            conn.InsertOrReplace(l.Supplier);
-                        }
-                        else l.SupplierIdentifier = null;
-
-                        if (l.CollectPlaceNeighborhood != null)
-                        {
-                            l.CollectPlaceNeighborhoodIdentifier = l.CollectPlaceNeighborhood.Identifier;
-                            conn.InsertOrReplace(l.CollectPlaceNeighborhood);
-                        }
-
-                        if (l.CollectPlaceCity != null)
-                        {
-                            l.CollectPlaceCityIdentifier = l.CollectPlaceCity.Identifier;
-                            conn.InsertOrReplace(l.CollectPlaceCity);
-                        }
-
-                        if (l.CollectPlaceState != null)
-                        {
-                            l.CollectPlaceStateIdentifier = l.CollectPlaceState.Identifier;
-                            conn.InsertOrReplace(l.CollectPlaceState);
-                        }
-
-
-                        conn.InsertOrReplace(l.Customer);
-                        conn.InsertOrReplace(l.CurrentSector);
-                        conn.InsertOrReplace(l);
-
-                        foreach (var band in l.InstrumentBands)
-                        {
-                            band.InstrumentIdentifier = l.Identifier;
-                            band.MeasurementUnitIdentifier = band.MeasurementUnit.Identifier;
-                            conn.InsertOrReplace(band.MeasurementUnit);
-                            conn.InsertOrReplace(band);
-                        }
-
-                        // Fields are deleted and then inserted again in full, so fields removed on
-                        // the server do not stay behind locally.
-                        conn.Execute("delete from fields where FkIdentifier=?", l.Identifier);
-                        conn.InsertAll(l.Fields, true);
-                    }
-
-                    foreach (var cs in k.CustomerSectors)
-                    {
-                        conn.InsertOrReplace(cs);
-                    }
-                }
-
-                // The counts are rebuilt for every order, not just the downloaded ones, and they
-                // leave out removed instruments. ListInstruments routes on these numbers.
-                var sql = @"update service_orders set TotalInstruments=(select count(i.Identifier) from instruments i where i.Removed=0 and i.ServiceOrderIdentifier=service_orders.Identifier and i.IsSample=0),
-                                                                   TotalSamples=(select count(i.Identifier) from instruments i where i.Removed=0 and i.ServiceOrderIdentifier=service_orders.Identifier and i.IsSample=1)";
-                conn.Execute(sql);
-            });
+            await Task.Run(() => ServiceOrderSelectionViewModel.DownloadServiceOrders(identifiers));
             MessagingCenter.Send(this, DOWNLOADING, false);
             MessagingCenter.Send<BaseViewModel, bool>(this, REFRESH, true);
+            await LoadData();
             IsRunning = false;
         }
 

@@ -341,12 +341,14 @@ namespace DormeTo.Coletor.ViewModels
                         foreach (var standard in standards)
                         {
                             // Each standard is stamped with the current unit so that GetStandards
-                            // for that unit finds it, and the nested instrument type's identifier
-                            // is copied into a plain column.
+                            // for that unit finds it, and the nested instrument type is stored and
+                            // its identifier copied into a plain column.
                             standard.UnitId = unitId;
                             standard.InstrumentTypeIdentifier = standard.InstrumentType.Identifier;
+                            standard.InstrumentType.UnitId = unitId;
                             // InsertOrReplace overwrites a row with the same primary key, so
                             // importing the same standard again updates it instead of failing.
+                            db.InsertOrReplace(standard.InstrumentType);
                             db.InsertOrReplace(standard);
 
                             foreach (var band in standard.Bands)

@@ -39,6 +39,7 @@ namespace DormeTo.Coletor.Views
             ViewModel = new InstrumentsViewModel(navigationService, true);
             BindingContext = ViewModel;
             ViewModel.SelectedServiceOrder = ViewModel.ServiceOrders.FirstOrDefault(so => so.Identifier == serviceOrder?.Identifier);
+            ViewModel.SelectedSector = ViewModel.Sectors.First();
             SampleList.ItemTapped += SampleList_ItemTapped;
             lblNoContent.Text = AppResources.NoLoadedSamples;
 
