@@ -10,9 +10,9 @@ using DormeTo.Coletor.Droid.CustomRenderers;
 using DormeTo.Coletor.Helpers;
 using Xamarin.Forms;
 using Plugin.Permissions;
-using Android.Support.V4.Content;
+using AndroidX.Core.Content;
 using Android;
-using Android.Support.V4.App;
+using AndroidX.Core.App;
 
 namespace DormeTo.Coletor.Droid
 {
@@ -92,6 +92,15 @@ namespace DormeTo.Coletor.Droid
             Xamarin.Essentials.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
 
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+        }
+
+        /// <summary>
+        /// Back goes to the top popup page first (its OnBackButtonPressed), as Rg.Plugins.Popup
+        /// asks; without one it goes to the Forms pages.
+        /// </summary>
+        public override void OnBackPressed()
+        {
+            Rg.Plugins.Popup.Popup.SendBackPressed(base.OnBackPressed);
         }
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)

@@ -29,7 +29,8 @@ namespace DormeTo.Coletor.Droid.CustomRenderers
     /// <summary>
     /// A long press on a row starts an Android drag of that row; the drop raises OnDroopedFinish
     /// with {from, to} as item indices (the Forms header row is not counted). A drop on no row
-    /// gives a negative to, which the subscriber takes as an abandoned drag.
+    /// gives a negative to, which the subscriber takes as an abandoned drag; a drop on the footer
+    /// row gives the last item.
     /// </summary>
     public class DraggableListViewRenderer : ListViewRenderer
     {
@@ -56,7 +57,8 @@ namespace DormeTo.Coletor.Droid.CustomRenderers
                 if (args.Event.Action == DragAction.Drop)
                 {
                     var to = Control.PointToPosition((int)args.Event.GetX(), (int)args.Event.GetY()) - Control.HeaderViewsCount;
-                    DraggableViewCellEvents.Current.DroopedFinish(_from, to);
+                    var last = Control.Count - Control.HeaderViewsCount - Control.FooterViewsCount - 1;
+                    DraggableViewCellEvents.Current.DroopedFinish(_from, Math.Min(to, last));
                 }
             };
         }
