@@ -100,6 +100,8 @@ namespace DormeTo.Coletor.Tests
                 var screen = WithCollection(session);
                 Insert("ins-ter007", c => c.IsFinished = false);
                 Insert("ins-ter007", c => { c.IsSynced = true; c.FinalCode = "000001/2000"; });
+                InsertCopy("ins-man001", "ins-local", i => i.ServiceOrderIdentifier = null);
+                Insert("ins-local", c => c.IsSynced = true);
 
                 var list = CollectionsPage(screen);
                 Assert.Contains("Not synced only\n[close_circle]\n", list);
@@ -279,6 +281,9 @@ namespace DormeTo.Coletor.Tests
                 var screen = WithCollection(session);
                 var finished = Insert("ins-ter007");
                 var unfinished = Insert("ins-ter007", c => c.IsFinished = false);
+                // MAN-001's supplier and model were changed on the device; TER-007 has neither.
+                Stored(c => c.Execute("update suppliers set IsChanged=1 where Identifier=?", "sup-wika") + c.Execute("update instruments_models set IsChanged=1 where Identifier=?", "im-ma100")
+                            + c.Execute("update instruments set SupplierIdentifier=null, InstrumentModelIdentifier=null where Identifier=?", "ins-ter007"));
                 Preferences.Set("TemperatureInitial", "20.5");
                 CollectionsPage(screen);
 
@@ -295,6 +300,7 @@ namespace DormeTo.Coletor.Tests
                 Assert.True(StoredCollection(finished.Identifier).IsSynced);
                 Assert.False(StoredCollection(unfinished.Identifier).IsSynced);
                 Assert.Equal(2, Stored(c => c.Table<Collection>().Count(x => x.IsSynced)));
+                Assert.False(Stored(c => c.Get<Supplier>("sup-wika").IsChanged || c.Get<InstrumentModel>("im-ma100").IsChanged));
 
                 Assert.Contains("No collections to sync.", screen.Tap("Sync collections"));
             }

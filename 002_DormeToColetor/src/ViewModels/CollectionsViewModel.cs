@@ -193,11 +193,12 @@ namespace DormeTo.Coletor.ViewModels
                 search = search.ToLower();
 
                 // Instrument fields use the null-conditional test so collections without an
-                // instrument are still matched on their own fields.
+                // instrument, or an instrument without a type, order or customer, are still matched
+                // on their own fields.
                 result = Collections.Where(t => t.FormatedTitle.ToLower().Contains(search) ||
-                                          t.Instrument?.InstrumentType.Name.ToLower().Contains(search) == true ||
-                                          t.Instrument?.OrderService.Code.ToLower().Contains(search) == true ||
-                                          t.Instrument?.Customer.Name.ToLower().Contains(search) == true ||
+                                          t.Instrument?.InstrumentType?.Name.ToLower().Contains(search) == true ||
+                                          t.Instrument?.OrderService?.Code.ToLower().Contains(search) == true ||
+                                          t.Instrument?.Customer?.Name.ToLower().Contains(search) == true ||
                                           t.FormatedDate.ToLower().Contains(search) ||
                                           t.FormatedTabbles.ToLower().Contains(search)).ToList();
             }
@@ -731,9 +732,7 @@ namespace DormeTo.Coletor.ViewModels
 
                         if (synced.Count(c => c.Instrument.Supplier != null && c.Instrument.Supplier.IsChanged) > 0)
                         {
-                            // This filter has no null check on Supplier; it relies on every synced
-                            // collection having a supplier once the count above is nonzero.
-                            foreach (var col in synced.Where(c => c.Instrument.Supplier.IsChanged).ToList())
+                            foreach (var col in synced.Where(c => c.Instrument.Supplier != null && c.Instrument.Supplier.IsChanged).ToList())
                             {
                                 _conn.Execute("update suppliers set IsChanged=0 where Identifier=?", col.Instrument.SupplierIdentifier);
                             }
@@ -755,7 +754,7 @@ namespace DormeTo.Coletor.ViewModels
 
                         if (synced.Count(c => c.Instrument.InstrumentModel != null && c.Instrument.InstrumentModel.IsChanged) > 0)
                         {
-                            foreach (var col in synced.Where(c => c.Instrument.InstrumentModel.IsChanged).ToList())
+                            foreach (var col in synced.Where(c => c.Instrument.InstrumentModel != null && c.Instrument.InstrumentModel.IsChanged).ToList())
                             {
                                 _conn.Execute("update instruments_models set IsChanged=0 where Identifier=?", col.Instrument.InstrumentModelIdentifier);
                             }
