@@ -274,6 +274,29 @@ namespace DormeTo.Coletor.Tests
         }
 
         [Fact]
+        public void F4h_APointIsRemovedBesideAOneRowStandardAndPreviousReturnsWhereNextLeft()
+        {
+            using (var session = new AppSession())
+            {
+                var screen = Open(session);
+                Stored(c => c.Execute("update reg_columns set \"Order\"=? where Identifier=?", Enums.EColumnOrder.ToUp, "col-kpa-4"));
+                AddTable(screen);
+                screen.Tap("Leitura ascendente | SMC");
+                screen.Tap("Standard");
+                screen.Tap("Select standard");
+                screen.Tap("PD-001");
+                screen.Tap("ic_check");
+                screen.Tap("Reference options");
+                screen.Tap("Remove reference");
+                Assert.Contains("[1. 250 kPa]", screen.Answer("Remove"));
+
+                screen.Tap("Leitura descendente | SMC");
+                Assert.Contains("Padrão\nSMP\nReference value\n1000 kPa", screen.Tap("Next"));
+                Assert.Contains("Leitura descendente\nSMC\nReference value\n250 kPa", screen.Tap("Previous"));
+            }
+        }
+
+        [Fact]
         public void F4i_SmcOrSmpValuesAreFilledWithTheReferenceOrCleanedAndCancelChangesNothing()
         {
             using (var session = new AppSession())

@@ -514,9 +514,10 @@ namespace DormeTo.Coletor.ViewModels
                     {
                         foreach (var band in Collection.SelectedTable.StandardBands)
                         {
-                            // This indexer throws if a band holds no entry for this row, so every
-                            // band must carry an entry for every row that follows the removed one.
-                            var rowValues = band.Indexes[row.RowIndex];
+                            // A band assigned to only some rows holds no entry for the others, and
+                            // has nothing to move for them.
+                            if (!band.Indexes.TryGetValue(row.RowIndex, out var rowValues))
+                                continue;
                             band.Indexes.Remove(row.RowIndex);
                             // Entries are moved in ascending row order, so the target key newIndex
                             // has already been freed by the removal or by the previous move, and

@@ -452,8 +452,9 @@ namespace DormeTo.Coletor.ViewModels
                             }
                             else
                             {
-                                // An upward column read in reverse starts from its bottom row.
-                                RowIndex = Table.Rows.Max(r => r.RowIndex);
+                                // An upward column was left at its top row, so going back resumes
+                                // there.
+                                RowIndex = Table.Rows.Min(r => r.RowIndex);
                                 ColumnIndex--;
                             }
                         }
@@ -726,14 +727,15 @@ namespace DormeTo.Coletor.ViewModels
                 var i = 0;
                 // Rows are renumbered 0, 1, 2… in list order, and band keys above the removed
                 // index shift to match. For example, removing row 1 of 0..3 moves keys 2 and 3 to
-                // 1 and 2. Each band is assumed to have an entry for every later row.
+                // 1 and 2. A band with no entry for a later row has nothing to move for it.
                 foreach (var r in Collection.SelectedTable.Rows)
                 {
                     if (r.RowIndex > index)
                     {
                         foreach (var standardBand in Collection.SelectedTable.StandardBands)
                         {
-                            var indexes = standardBand.Indexes[r.RowIndex];
+                            if (!standardBand.Indexes.TryGetValue(r.RowIndex, out var indexes))
+                                continue;
                             standardBand.Indexes.Remove(r.RowIndex);
                             standardBand.Indexes[i] = indexes;
                         }
