@@ -180,6 +180,22 @@ namespace DormeTo.Coletor.Tests
         }
 
         [Fact]
+        public void F4c_ShowAllWithNoTableForTheCalibrationTypeShowsAnEmptyList()
+        {
+            using (var session = new AppSession())
+            {
+                var screen = Open(session, "TER-007");
+                AddTable(screen, "Temperatura");
+                screen.Tap("General");
+                screen.Pick("Calibration type", "Calibração rastreada");
+                screen.Tap("Tables");
+                screen.Tap("Add tables");
+
+                Assert.Contains("No tables available.", screen.Tap("SHOW ALL"));
+            }
+        }
+
+        [Fact]
         public void F4e_ParametersGetOneInputEachAndKeepTheirValues()
         {
             using (var session = new AppSession())

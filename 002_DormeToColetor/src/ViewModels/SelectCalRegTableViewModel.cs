@@ -111,7 +111,7 @@ namespace DormeTo.Coletor.ViewModels
                 return;
             }
 
-            await Task.Run(() =>
+            await Task.Run(async () =>
             {
                 using (SQLiteConnection conn = new Database().GetConnection())
                 {
@@ -126,9 +126,10 @@ namespace DormeTo.Coletor.ViewModels
                     _availableTables.Last().IsLast = true;
                 }
 
+                // Tables is bound to the list view, so it is changed on the main thread.
                 if (Tables.Any())
                 {
-                    Tables.Clear();
+                    await Device.InvokeOnMainThreadAsync(() => Tables.Clear());
                 }
 
                 // When the job already holds tables, the list is limited to tables sharing the
@@ -144,11 +145,11 @@ namespace DormeTo.Coletor.ViewModels
 
                     _filterEpr = true;
                     ShowAll = false;
-                    Tables.AddRange(_filterByEPR, NotifyCollectionChangedAction.Add);
+                    await Device.InvokeOnMainThreadAsync(() => Tables.AddRange(_filterByEPR, NotifyCollectionChangedAction.Add));
                     return;
                 }
 
-                Tables.AddRange(_availableTables, NotifyCollectionChangedAction.Add);
+                await Device.InvokeOnMainThreadAsync(() => Tables.AddRange(_availableTables, NotifyCollectionChangedAction.Add));
             });
         }
 
@@ -161,8 +162,11 @@ namespace DormeTo.Coletor.ViewModels
             // Flags are cleared before the ends are set, since earlier filters may have marked
             // other tables as first or last.
             _availableTables.ForEach(t => { t.IsFirst = t.IsLast = false; });
-            _availableTables.First().IsFirst = true;
-            _availableTables.Last().IsLast = true;
+            if (_availableTables.Any())
+            {
+                _availableTables.First().IsFirst = true;
+                _availableTables.Last().IsLast = true;
+            }
             ShowAll = true;
             _filterEpr = true;
             if (Tables.Any())
@@ -213,8 +217,11 @@ namespace DormeTo.Coletor.ViewModels
                 _filterEpr = false;
                 ShowAll = true;
                 _availableTables.ForEach(t => { t.IsFirst = t.IsLast = false; });
-                _availableTables.First().IsFirst = true;
-                _availableTables.Last().IsLast = true;
+                if (_availableTables.Any())
+                {
+                    _availableTables.First().IsFirst = true;
+                    _availableTables.Last().IsLast = true;
+                }
 
                 if (Tables.Any())
                 {

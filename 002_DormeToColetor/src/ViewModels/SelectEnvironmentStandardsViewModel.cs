@@ -81,15 +81,15 @@ namespace DormeTo.Coletor.ViewModels
                 StandardBands.Clear();
                 // The database read runs off the UI thread, and ConfigureAwait(true) brings the
                 // finally block back to the original context.
-                await Task.Run(() =>
+                await Task.Run(async () =>
                 {
                     using (SQLiteConnection conn = new Database().GetConnection())
                     {
                         StandardBands = StandardBand.GetBands(conn, App.CurrentUser.UnitId, null);
                     }
-                    // Search runs inside the background task, so VisibleStandardBands is replaced
-                    // off the UI thread.
-                    Search();
+                    // VisibleStandardBands is bound to the list view, so Search runs on the main
+                    // thread.
+                    await Device.InvokeOnMainThreadAsync(Search);
                 }).ConfigureAwait(true);
             }
             catch (Exception)
