@@ -176,6 +176,7 @@ namespace DormeTo.Coletor.Tests
                 screen.Answer("Remove");
 
                 Assert.Contains("No tables selected.", screen.Tap("Values"));
+                Assert.DoesNotContain("Posição de montagem", screen.Tap("Parameters"));
             }
         }
 

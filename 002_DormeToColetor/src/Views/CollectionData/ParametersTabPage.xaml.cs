@@ -48,7 +48,11 @@ namespace DormeTo.Coletor.Views.CollectionData
         public void LoadTableParameters()
         {
             if (ViewModel is null || ViewModel.Collection.SelectedTable is null || ViewModel.Collection.SelectedTable.Parameters is null || ViewModel.Collection.SelectedTable.Parameters.Count == 0)
+            {
+                // The previous table's fields go, so none stays shown for a table without them.
+                stlTableParameter.Children.Clear();
                 return;
+            }
 
             ViewModel.LoadParameters(ViewModel.Collection.SelectedTable.Parameters, stlTableParameter);
         }
