@@ -172,7 +172,7 @@ namespace DormeTo.Coletor.Views.Collections
             if (await this.DisplayAlert(null, AppResources.CloseApp, AppResources.Close, AppResources.Cancel))
             {
                 this.CanClose = true;
-                base.OnBackButtonPressed();
+                this.OnBackButtonPressed();
             }
         }
         #endregion
