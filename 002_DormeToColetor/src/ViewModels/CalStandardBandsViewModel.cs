@@ -181,7 +181,7 @@ namespace DormeTo.Coletor.ViewModels
 
             // Only removing an end band moves the first and last markers. The flags on the
             // remaining bands are still correct otherwise.
-            if (sb.IsFirst || sb.IsLast)
+            if (sb != null && (sb.IsFirst || sb.IsLast))
             {
                 if (Bands.Any())
                 {
@@ -195,7 +195,7 @@ namespace DormeTo.Coletor.ViewModels
         {
             try
             {
-                await Task.Run(() =>
+                await Device.InvokeOnMainThreadAsync(() =>
                 {
                     Task.Delay(10);
                     // The list is replaced rather than refilled, so bindings see the new instance
