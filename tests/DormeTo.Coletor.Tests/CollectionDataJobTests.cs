@@ -176,6 +176,23 @@ namespace DormeTo.Coletor.Tests
                 screen.Answer("Remove");
 
                 Assert.Contains("No tables selected.", screen.Tap("Values"));
+                Assert.DoesNotContain("Posição de montagem", screen.Tap("Parameters"));
+            }
+        }
+
+        [Fact]
+        public void F4c_ShowAllWithNoTableForTheCalibrationTypeShowsAnEmptyList()
+        {
+            using (var session = new AppSession())
+            {
+                var screen = Open(session, "TER-007");
+                AddTable(screen, "Temperatura");
+                screen.Tap("General");
+                screen.Pick("Calibration type", "Calibração rastreada");
+                screen.Tap("Tables");
+                screen.Tap("Add tables");
+
+                Assert.Contains("No tables available.", screen.Tap("SHOW ALL"));
             }
         }
 
@@ -270,6 +287,29 @@ namespace DormeTo.Coletor.Tests
                 Assert.Contains("- Leitura ascendente | SMC | 0.2", values);
                 Assert.Contains("- Leitura ascendente | SMC | 1000.3", values);
                 Assert.Contains("- Leitura descendente | SMC | 1000.1", values);
+            }
+        }
+
+        [Fact]
+        public void F4h_APointIsRemovedBesideAOneRowStandardAndPreviousReturnsWhereNextLeft()
+        {
+            using (var session = new AppSession())
+            {
+                var screen = Open(session);
+                Stored(c => c.Execute("update reg_columns set \"Order\"=? where Identifier=?", Enums.EColumnOrder.ToUp, "col-kpa-4"));
+                AddTable(screen);
+                screen.Tap("Leitura ascendente | SMC");
+                screen.Tap("Standard");
+                screen.Tap("Select standard");
+                screen.Tap("PD-001");
+                screen.Tap("ic_check");
+                screen.Tap("Reference options");
+                screen.Tap("Remove reference");
+                Assert.Contains("[1. 250 kPa]", screen.Answer("Remove"));
+
+                screen.Tap("Leitura descendente | SMC");
+                Assert.Contains("Padrão\nSMP\nReference value\n1000 kPa", screen.Tap("Next"));
+                Assert.Contains("Leitura descendente\nSMC\nReference value\n250 kPa", screen.Tap("Previous"));
             }
         }
 
