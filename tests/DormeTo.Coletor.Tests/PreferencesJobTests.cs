@@ -110,6 +110,13 @@ namespace DormeTo.Coletor.Tests
                     Settings.ApiUrl = api;
                 }
                 Assert.Contains("== Preferences ==", session.Screen.Answer("OK"));
+
+                // The server stops after the question: the error alert, then the login screen.
+                session.Screen.Tap("Download");
+                Settings.ApiUrl = "http://127.0.0.1:1/";
+                Assert.Contains("Something went wrong.", session.Screen.Answer("Download"));
+                Settings.ApiUrl = api;
+                Assert.Contains("[LOG IN]", session.Screen.Answer("OK"));
             }
         }
 

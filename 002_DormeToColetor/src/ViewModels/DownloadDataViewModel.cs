@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using LorleLix.Tools;
+using Microsoft.AppCenter.Crashes;
 using DormeTo.Coletor.Db;
 using DormeTo.Coletor.Helpers;
 using DormeTo.Coletor.Model;
@@ -27,88 +28,99 @@ namespace DormeTo.Coletor.ViewModels
 
         public bool FrontCamera { get; set; } = App.CurrentUser.FrontCamera;
         /// <summary>
-        /// Runs the whole download on a worker thread and swaps the main page afterwards. Any
-        /// exception thrown inside the task escapes this async void method instead of reaching the
-        /// error alert below; the alert and LoginPage path covers only an empty server result.
+        /// Runs the whole download on a worker thread and swaps the main page afterwards. An
+        /// exception thrown inside the task ends, as an empty server result does, in the error
+        /// alert below and LoginPage.
         /// </summary>
         public async void ImportData()
         {
             bool success = false;
 
-            // Message is assigned from this background thread, so the page showing it gets its
-            // change notifications off the UI thread.
-            await Task.Run(async () =>
+            try
             {
-                Message = AppResources.RetrievingDataFromServer;
-                // The schedule window is a week back to three weeks ahead of today, fetched before
-                // GetAll so both are ready before any local write happens.
-                var schedules = await ApiSync.GetSchedule(App.Token, DateTime.Today.AddDays(-7), DateTime.Today.AddDays(21));
-                var result = await ApiSync.GetAll(App.Token, Settings.DeviceId);
-
-                // An empty result leaves success false, so the local database is not touched and
-                // the user is sent back to login.
-                if (result.Count > 0)
+                // Message is assigned from this background thread, so the page showing it gets its
+                // change notifications off the UI thread.
+                await Task.Run(async () =>
                 {
+                    Message = AppResources.RetrievingDataFromServer;
+                    // The schedule window is a week back to three weeks ahead of today, fetched before
+                    // GetAll so both are ready before any local write happens.
+                    var schedules = await ApiSync.GetSchedule(App.Token, DateTime.Today.AddDays(-7), DateTime.Today.AddDays(21));
+                    var result = await ApiSync.GetAll(App.Token, Settings.DeviceId);
 
-                    using (var conn = new Database().GetConnection())
+                    // An empty result leaves success false, so the local database is not touched and
+                    // the user is sent back to login.
+                    if (result.Count > 0)
                     {
-                        Message = AppResources.ImportingConfigurations;
 
-                        // The unit must be imported first because every later step stamps its rows
-                        // with unit.Id, which is assigned only when the unit is inserted or
-                        // matched.
-                        var unit = ImportUnit(result, conn);
-
-                        ImportSectors(result, conn, unit);
-
-                        // Users come after the unit and before any step that reads
-                        // App.CurrentUser.UnitId, because ImportUsers can replace App.CurrentUser
-                        // with the server copy.
-                        ImportUsers(result, conn, unit);                        
-
-                        // Rows are marked Removed here instead of deleted, so rows the server no
-                        // longer sends stay flagged. This step runs before schedules are saved,
-                        // presumably for SaveSchedule to clear the flag on the contacts and
-                        // customers it touches.
-                        conn.Execute("update contact_customers set Removed=1");
-                        conn.Execute($"update customers set Removed=1 where UnitId = {App.CurrentUser.UnitId}");
-                        ImportSchedules(schedules, conn);
-
-                        // AccreditationAreas is optional in the response. Every other key read
-                        // with result[...] below, except Standards, must be present or a
-                        // KeyNotFoundException is thrown.
-                        if (result.ContainsKey("AccreditationAreas"))
+                        using (var conn = new Database().GetConnection())
                         {
-                            ImportAccreditationArea(result, conn, unit);
+                            // Nothing is kept unless every step commits: a failure leaves the
+                            // transaction open, and closing the connection rolls it back.
+                            conn.BeginTransaction();
+                            Message = AppResources.ImportingConfigurations;
+
+                            // The unit must be imported first because every later step stamps its rows
+                            // with unit.Id, which is assigned only when the unit is inserted or
+                            // matched.
+                            var unit = ImportUnit(result, conn);
+
+                            ImportSectors(result, conn, unit);
+
+                            // Users come after the unit and before any step that reads
+                            // App.CurrentUser.UnitId, because ImportUsers can replace App.CurrentUser
+                            // with the server copy.
+                            ImportUsers(result, conn, unit);                        
+
+                            // Rows are marked Removed here instead of deleted, so rows the server no
+                            // longer sends stay flagged. This step runs before schedules are saved,
+                            // presumably for SaveSchedule to clear the flag on the contacts and
+                            // customers it touches.
+                            conn.Execute("update contact_customers set Removed=1");
+                            conn.Execute($"update customers set Removed=1 where UnitId = {App.CurrentUser.UnitId}");
+                            ImportSchedules(schedules, conn);
+
+                            // AccreditationAreas is optional in the response. Every other key read
+                            // with result[...] below, except Standards, must be present or a
+                            // KeyNotFoundException is thrown.
+                            if (result.ContainsKey("AccreditationAreas"))
+                            {
+                                ImportAccreditationArea(result, conn, unit);
+                            }
+                            ImportInstrumentTypes(result, conn, unit);
+
+                            ImportMeasumentUnits(result, conn, unit);
+
+                            ImportSuppliers(result, conn, unit);
+
+                            ImportCalibrationTypes(result, conn, unit);
+                            ImportAditionalFields(result, conn, unit);
+                            ImportElectronicProcedures(result, conn, unit);
+                            ImportStandards(result, conn, unit);
+                            SetRequiredFrequency(result);
+
+                            // LastSync is set only after every import has succeeded, so a failed run
+                            // does not record a sync time.
+                            App.Configuration.LastSync = DateTime.Now;                        
+                            conn.InsertOrReplace(App.Configuration);
+
+                            var updateLast = "update users set FrontCamera = ? where users.Identifier = ?";
+                            // The front camera choice is written by Identifier after ImportUsers has
+                            // replaced the current user's row, so the server copy does not overwrite
+                            // it.
+                            conn.Execute(updateLast, FrontCamera, App.CurrentUser.Identifier);
+                            conn.Commit();
+
+                            success = true;
+
                         }
-                        ImportInstrumentTypes(result, conn, unit);
-
-                        ImportMeasumentUnits(result, conn, unit);
-
-                        ImportSuppliers(result, conn, unit);
-
-                        ImportCalibrationTypes(result, conn, unit);
-                        ImportAditionalFields(result, conn, unit);
-                        ImportElectronicProcedures(result, conn, unit);
-                        ImportStandards(result, conn, unit);
-                        SetRequiredFrequency(result);
-
-                        // LastSync is set only after every import has succeeded, so a failed run
-                        // does not record a sync time.
-                        App.Configuration.LastSync = DateTime.Now;                        
-                        conn.InsertOrReplace(App.Configuration);
-
-                        var updateLast = "update users set FrontCamera = ? where users.Identifier = ?";
-                        // The front camera choice is written by Identifier after ImportUsers has
-                        // replaced the current user's row, so the server copy does not overwrite
-                        // it.
-                        conn.Execute(updateLast, FrontCamera, App.CurrentUser.Identifier);
-
-                        success = true;
-
                     }
-                }
-            });
+                });
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+            }
 
             if (success)
             {
