@@ -67,7 +67,8 @@ namespace DormeTo.Coletor.Tests
             }
         }
 
-        // A2 offline: a user who signed in before gets in with the password stored on the device.
+        // A2 offline: a user who signed in before gets in with the password stored on the device;
+        // a server that stops during the resync question ends in the LoginProblem alert.
         [Fact]
         public void OfflineAUserWhoSignedInBeforeGetsInWithTheStoredPassword()
         {
@@ -75,7 +76,10 @@ namespace DormeTo.Coletor.Tests
             {
                 session.SignIn();
                 LogOut(session.Screen);
+                Assert.Contains("Download it again?", session.SignIn());
                 Settings.ApiUrl = "http://127.0.0.1:1/";
+                Assert.Contains("Could not log in.", session.Screen.Answer("No"));
+                Assert.DoesNotContain("(disabled)", session.Screen.Answer("OK"));
 
                 Assert.Contains("Could not log in.", session.SignIn("ana@labcal", "wrong"));
                 session.Screen.Answer("OK");

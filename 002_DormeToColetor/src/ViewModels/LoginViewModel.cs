@@ -233,6 +233,10 @@ namespace DormeTo.Coletor.ViewModels
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                await Application.Current.MainPage.DisplayAlert(AppResources.Attention, AppResources.LoginProblem, AppResources.Ok);
+                IsBusy = false;
+                IsActive = true;
+                LoginCommand.ChangeCanExecute();
             }
         }
 
