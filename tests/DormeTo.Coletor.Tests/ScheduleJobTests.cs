@@ -4,6 +4,7 @@ using System.Linq;
 using DormeTo.Coletor.Controls;
 using DormeTo.Coletor.Db;
 using DormeTo.Coletor.Helpers;
+using DormeTo.Coletor.Model;
 using Xamarin.Forms;
 using Xunit;
 
@@ -122,6 +123,14 @@ namespace DormeTo.Coletor.Tests
 
                 Assert.Contains("alert: Attention", screen);
                 Assert.Contains(Today, session.Screen.Answer("Close"));
+
+                // A session the server refuses: weeks past the window on either side still turn,
+                // and a reload warns.
+                App.Token = new Token { AccessToken = "revoked" };
+                session.Screen.Tap("ic_chevron_left");
+                session.Screen.Tap("ic_chevron_left");
+                ToLaterWeek(session, 44);
+                Assert.Contains("Something went wrong.", session.Screen.Tap("ic_reload"));
             }
         }
 

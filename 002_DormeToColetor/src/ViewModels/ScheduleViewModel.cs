@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Microsoft.AppCenter.Crashes;
 using DormeTo.Coletor.Db;
 using DormeTo.Coletor.Enums;
 using DormeTo.Coletor.Helpers;
@@ -93,16 +94,23 @@ namespace DormeTo.Coletor.ViewModels
 
                 if (TestConnection())
                 {
-                    // Fetches from the new start date onward, with no end date. Each result is
-                    // saved into the local store before the week is rebuilt.
-                    List<Schedule> list = await ApiSync.GetSchedule(App.Token, startDate, null);
-
-                    using (var conn = new Database().GetConnection())
+                    try
                     {
-                        foreach (Schedule i in list)
+                        // Fetches from the new start date onward, with no end date. Each result is
+                        // saved into the local store before the week is rebuilt.
+                        List<Schedule> list = await ApiSync.GetSchedule(App.Token, startDate, null);
+
+                        using (var conn = new Database().GetConnection())
                         {
-                            i.SaveSchedule(conn);
+                            foreach (Schedule i in list)
+                            {
+                                i.SaveSchedule(conn);
+                            }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        Crashes.TrackError(ex);
                     }
                 }
 
@@ -128,14 +136,21 @@ namespace DormeTo.Coletor.ViewModels
 
                 if (TestConnection())
                 {
-                    List<Schedule> list = await ApiSync.GetSchedule(App.Token, startDate, null);
-
-                    using (var conn = new Database().GetConnection())
+                    try
                     {
-                        foreach (Schedule i in list)
+                        List<Schedule> list = await ApiSync.GetSchedule(App.Token, startDate, null);
+
+                        using (var conn = new Database().GetConnection())
                         {
-                            i.SaveSchedule(conn);
+                            foreach (Schedule i in list)
+                            {
+                                i.SaveSchedule(conn);
+                            }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        Crashes.TrackError(ex);
                     }
                 }
 
@@ -298,7 +313,15 @@ namespace DormeTo.Coletor.ViewModels
 
             // Reloads a fixed window from one week before today to three weeks after, whichever
             // week is on screen.
-            List<Schedule> list = await ApiSync.GetSchedule(App.Token, DateTime.Today.AddDays(-7), DateTime.Today.AddDays(21));
+            List<Schedule> list = null;
+            try
+            {
+                list = await ApiSync.GetSchedule(App.Token, DateTime.Today.AddDays(-7), DateTime.Today.AddDays(21));
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+            }
 
             // A null list is treated as a failed request. An empty list is a success and simply
             // saves nothing.
