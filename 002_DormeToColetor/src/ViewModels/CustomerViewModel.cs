@@ -84,9 +84,9 @@ namespace DormeTo.Coletor.ViewModels
             // "-23.5,-46.6" and not "-23,5,-46,6".
             var currentLocation = position == null ? "" : $"{position.Latitude.ToString().Replace(',', '.')},{position.Longitude.ToString().Replace(',', '.')}";
 
-            // Parts are joined with ",+" as in "Main St,+Springfield,+IL"; blank parts still leave
-            // their separators.
-            var destination = $"{Customer.Address},+{Customer.City},+{Customer.State}";
+            // Parts are escaped for the link and joined with ",+" as in "Main%20St,+Springfield,+IL";
+            // blank parts still leave their separators.
+            var destination = $"{Uri.EscapeDataString(Customer.Address ?? "")},+{Uri.EscapeDataString(Customer.City ?? "")},+{Uri.EscapeDataString(Customer.State ?? "")}";
 
             Uri go;
 
