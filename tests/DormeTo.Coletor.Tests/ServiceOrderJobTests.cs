@@ -94,6 +94,15 @@ namespace DormeTo.Coletor.Tests
                     Settings.ApiUrl = url;
                 }
                 Assert.Null(Row<ServiceOrder>("so-1052"));
+                session.Screen.Answer("OK");
+
+                // The server refuses the session during the download: an alert (and the refresh's
+                // own), and the page stays.
+                App.Token = new Token { AccessToken = "revoked" };
+                Assert.Contains("401", session.Screen.Tap("ic_check"));
+                session.Screen.Answer("OK");
+                Assert.StartsWith("== Select service order ==", session.Screen.Answer("OK"));
+                Assert.Null(Row<ServiceOrder>("so-1052"));
             }
         }
 
@@ -124,6 +133,14 @@ namespace DormeTo.Coletor.Tests
         {
             using (var session = SignedIn())
             {
+                // A scan while the server is down stores nothing, and the next scan still downloads.
+                session.Screen.Tap("DOWNLOAD SERVICE ORDER");
+                session.Screen.Tap("Import with QR code");
+                var url = Settings.ApiUrl;
+                Settings.ApiUrl = "http://127.0.0.1:9/";
+                Assert.DoesNotContain(Alfa, session.Screen.Scan("so-1052::so-1053"));
+                Settings.ApiUrl = url;
+
                 session.Screen.Tap("DOWNLOAD SERVICE ORDER");
                 session.Screen.Tap("Import with QR code");
                 Assert.Contains(Alfa, session.Screen.Scan("so-1052::so-1053"));
@@ -213,6 +230,8 @@ namespace DormeTo.Coletor.Tests
         {
             using (var session = SignedIn("1052"))
             {
+                using (var conn = new Database().GetConnection())
+                    conn.Execute("update customers set Address=? where Identifier=?", "Rua A & B, 500 #2", "cus-alfa");
                 session.Screen.Tap("1052");
                 var popup = session.Screen.Tap("Customer details");
                 Assert.Contains("(19) 3333-1000", popup);
@@ -230,7 +249,7 @@ namespace DormeTo.Coletor.Tests
                 }
                 var opened = Launcher.Opened.Skip(Launcher.Opened.Count - 2).Select(u => u.ToString()).ToList();
                 Assert.Equal("tel:(19) 3333-1000", opened[0]);
-                Assert.Equal("http://maps.google.com/maps?saddr=-22.9,-47.06&daddr=Rua das Indústrias, 500,+Campinas,+SP&directionsmode=transit", opened[1]);
+                Assert.Equal("http://maps.google.com/maps?saddr=-22.9,-47.06&daddr=Rua A %26 B%2C 500 %232,+Campinas,+SP&directionsmode=transit", opened[1]);
 
                 using (var conn = new Database().GetConnection())
                 {

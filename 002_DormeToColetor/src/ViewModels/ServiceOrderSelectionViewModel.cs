@@ -91,11 +91,22 @@ namespace DormeTo.Coletor.ViewModels
                 // GetServiceOrders call returns the full detail for just those orders.
                 var identifiers = selecteds.Concat(s => s.Identifier, "::");
 
-                await App.ValidateToken();
+                try
+                {
+                    await App.ValidateToken();
 
-                // The download and local writes run off the UI thread; the whole block is awaited,
-                // so REFRESH is only sent after every write and the totals update have finished.
-                await Task.Run(() => DownloadServiceOrders(identifiers));
+                    // The download and local writes run off the UI thread; the whole block is
+                    // awaited, so REFRESH is only sent after every write and the totals update
+                    // have finished.
+                    await Task.Run(() => DownloadServiceOrders(identifiers));
+                }
+                catch (Exception ex)
+                {
+                    Crashes.TrackError(ex);
+                    await Application.Current.MainPage.DisplayAlert(AppResources.Attention, ex.Message, "OK");
+                    IsBusy = false;
+                    return;
+                }
 
                 // The false payload is passed to REFRESH subscribers as-is.
                 MessagingCenter.Send<BaseViewModel, bool>(this, REFRESH, false);
@@ -279,16 +290,15 @@ namespace DormeTo.Coletor.ViewModels
                                 i.CurrentSectorIdentifier = null;
                             }
 
-                            // This branch is also taken when CustomerSector is null but
-                            // CustomerSectorIdentifier is set; the body then reads
-                            // CustomerSector.Identifier.
-                            if (i.CustomerSector != null || !string.IsNullOrWhiteSpace(i.CustomerSectorIdentifier))
+                            // Without the sector object, a CustomerSectorIdentifier that is set is
+                            // kept; the order's CustomerSectors below store the sectors.
+                            if (i.CustomerSector != null)
                             {
                                 i.CustomerSectorIdentifier = i.CustomerSector.Identifier;
 
                                 conn.InsertOrReplace(i.CustomerSector);
                             }
-                            else
+                            else if (string.IsNullOrWhiteSpace(i.CustomerSectorIdentifier))
                             {
                                 i.CustomerSectorIdentifier = null;
                             }

@@ -380,8 +380,15 @@ namespace DormeTo.Coletor.ViewModels
             if (IsRunning) return;
             IsRunning = true;
             MessagingCenter.Send(this, DOWNLOADING, true);
-            await App.ValidateToken();
-            await Task.Run(() => ServiceOrderSelectionViewModel.DownloadServiceOrders(identifiers));
+            try
+            {
+                await App.ValidateToken();
+                await Task.Run(() => ServiceOrderSelectionViewModel.DownloadServiceOrders(identifiers));
+            }
+            catch (Exception e)
+            {
+                Crashes.TrackError(e);
+            }
             MessagingCenter.Send(this, DOWNLOADING, false);
             MessagingCenter.Send<BaseViewModel, bool>(this, REFRESH, true);
             await LoadData();
