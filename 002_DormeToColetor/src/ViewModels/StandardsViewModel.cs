@@ -13,6 +13,7 @@ using DormeTo.Coletor.Helpers;
 using DormeTo.Coletor.Model;
 using DormeTo.Coletor.Resources;
 using DormeTo.Coletor.Views;
+using Microsoft.AppCenter.Crashes;
 using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.Generic;
@@ -326,45 +327,53 @@ namespace DormeTo.Coletor.ViewModels
 
             base.IsBusy = true;
 
-            await App.ValidateToken();
-
-            // The request and the inserts run on a background thread.
-            await Task.Run(async () =>
+            try
             {
-                var standards = await ApiSync.GetStandards(App.Token, identifiers);
-                // When the server returns null, nothing is stored and the list stays as it was.
-                if (standards != null)
-                {
-                    var unitId = App.CurrentUser.UnitId;
-                    using (var db = new Database().GetConnection())
-                    {
-                        foreach (var standard in standards)
-                        {
-                            // Each standard is stamped with the current unit so that GetStandards
-                            // for that unit finds it, and the nested instrument type is stored and
-                            // its identifier copied into a plain column.
-                            standard.UnitId = unitId;
-                            standard.InstrumentTypeIdentifier = standard.InstrumentType.Identifier;
-                            standard.InstrumentType.UnitId = unitId;
-                            // InsertOrReplace overwrites a row with the same primary key, so
-                            // importing the same standard again updates it instead of failing.
-                            db.InsertOrReplace(standard.InstrumentType);
-                            db.InsertOrReplace(standard);
+                await App.ValidateToken();
 
-                            foreach (var band in standard.Bands)
+                // The request and the inserts run on a background thread.
+                await Task.Run(async () =>
+                {
+                    var standards = await ApiSync.GetStandards(App.Token, identifiers);
+                    // When the server returns null, nothing is stored and the list stays as it was.
+                    if (standards != null)
+                    {
+                        var unitId = App.CurrentUser.UnitId;
+                        using (var db = new Database().GetConnection())
+                        {
+                            foreach (var standard in standards)
                             {
-                                band.StandardIdentifier = standard.Identifier;
-                                band.MeasurementIdentifier = band.Measurement.Identifier;
-                                // The measurement is stored before the band that refers to it by
-                                // identifier.
-                                db.InsertOrReplace(band.Measurement);
-                                db.InsertOrReplace(band);
+                                // Each standard is stamped with the current unit so that GetStandards
+                                // for that unit finds it, and the nested instrument type is stored and
+                                // its identifier copied into a plain column.
+                                standard.UnitId = unitId;
+                                standard.InstrumentTypeIdentifier = standard.InstrumentType.Identifier;
+                                standard.InstrumentType.UnitId = unitId;
+                                // InsertOrReplace overwrites a row with the same primary key, so
+                                // importing the same standard again updates it instead of failing.
+                                db.InsertOrReplace(standard.InstrumentType);
+                                db.InsertOrReplace(standard);
+
+                                foreach (var band in standard.Bands)
+                                {
+                                    band.StandardIdentifier = standard.Identifier;
+                                    band.MeasurementIdentifier = band.Measurement.Identifier;
+                                    // The measurement is stored before the band that refers to it by
+                                    // identifier.
+                                    db.InsertOrReplace(band.Measurement);
+                                    db.InsertOrReplace(band);
+                                }
                             }
+                            // The bound list is rebuilt on the main thread, where the page reads it.
+                            Device.BeginInvokeOnMainThread(LoadItems);
                         }
-                        LoadItems();
                     }
-                }
-            });
+                });
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+            }
 
             IsBusy = false;
         }
