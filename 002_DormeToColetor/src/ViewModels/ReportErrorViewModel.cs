@@ -58,10 +58,12 @@ namespace DormeTo.Coletor.ViewModels
                 catch (FeatureNotSupportedException fbsEx)
                 {
                     Crashes.TrackError(fbsEx);
+                    return;
                 }
                 catch (Exception ex)
                 {
                     Crashes.TrackError(ex);
+                    return;
                 }
             }
             Message = null;
