@@ -13,6 +13,11 @@ namespace DormeTo.Coletor.Tests
 
             Assert.Equal(1000m, conversions.Convert(1m, "kPa", "Pa"));
             Assert.True(conversions.HasConversion("kPa", "Pa"));
+            Assert.Equal(10m, conversions.Convert(1m, "cN", "mN"));
+            Assert.Equal(0.1m, conversions.Convert(1m, "mN", "cN"));
+            Assert.Equal(1000m, conversions.Convert(1m, "daN", "cN"));
+            Assert.Equal(980.665m, conversions.Convert(1m, "kgf", "cN"));
+            Assert.Equal(1m, conversions.Convert(1000000000000m, "µg", "t"));
         }
 
         [Fact]
