@@ -33,6 +33,7 @@ namespace DormeTo.Coletor.Tests
         public void UnknownOrCrossAreaUnitsHaveNoConversion()
         {
             var conversions = new Conversions();
+            conversions.Measurements.Add(new Conversions.Measurement(999, Conversions.EArea.Force, "Sem símbolo", null, null));
 
             Assert.False(conversions.HasConversion("kPa", "°C"));
             Assert.False(conversions.HasConversion("kPa", ""));

@@ -160,19 +160,19 @@ namespace DormeTo.Coletor.Helpers
             // then also without accents, then also without spaces, dots and hyphens. A looser pass
             // runs only when the stricter one found nothing, so an exact match always wins. Within
             // a pass, the first entry in Measurements is taken.
-            var result = Measurements.FirstOrDefault(m => (m.Name == un || m.Symbols.Any(s => s == un) || m.AlternativeSymbols.Any(s => s == un)) &&
+            var result = Measurements.FirstOrDefault(m => (m.Name == un || m.Symbols?.Any(s => s == un) == true || m.AlternativeSymbols.Any(s => s == un)) &&
                                                      (area == null || m.Area == area));
 
             if (result == null)
             {
-                result = Measurements.FirstOrDefault(m => (m.Name.Trim().ToLower() == un.Trim().ToLower() || m.Symbols.Any(s => s.Trim().ToLower() == un.Trim().ToLower()) ||
+                result = Measurements.FirstOrDefault(m => (m.Name.Trim().ToLower() == un.Trim().ToLower() || m.Symbols?.Any(s => s.Trim().ToLower() == un.Trim().ToLower()) == true ||
                                                       m.AlternativeSymbols.Any(s => s.Trim().ToLower() == un.Trim().ToLower()))
                                                       && (area == null || m.Area == area));
             }
 
             if (result == null)
             {
-                result = Measurements.FirstOrDefault(m => (m.Name.Trim().WithoutAccents().ToLower() == un.Trim().WithoutAccents().ToLower() || m.Symbols.Any(s => s.Trim().WithoutAccents().ToLower() == un.Trim().WithoutAccents().ToLower()) ||
+                result = Measurements.FirstOrDefault(m => (m.Name.Trim().WithoutAccents().ToLower() == un.Trim().WithoutAccents().ToLower() || m.Symbols?.Any(s => s.Trim().WithoutAccents().ToLower() == un.Trim().WithoutAccents().ToLower()) == true ||
                                                       m.AlternativeSymbols.Any(s => s.Trim().WithoutAccents().ToLower() == un.Trim().WithoutAccents().ToLower()))
                                                       && (area == null || m.Area == area));
             }
@@ -180,7 +180,7 @@ namespace DormeTo.Coletor.Helpers
             if (result == null)
             {
                 result = Measurements.FirstOrDefault(m => (m.Name.Replace(new string[] { " ", ".", "-", "" }).WithoutAccents().ToLower() == un.Replace(new string[] { " ", ".", "-", "" }).WithoutAccents().ToLower() ||
-                                                     m.Symbols.Any(s => s.Replace(new string[] { " ", ".", "-", "" }).WithoutAccents().ToLower() == un.Replace(new string[] { " ", ".", "-", "" }).WithoutAccents().ToLower()) ||
+                                                     m.Symbols?.Any(s => s.Replace(new string[] { " ", ".", "-", "" }).WithoutAccents().ToLower() == un.Replace(new string[] { " ", ".", "-", "" }).WithoutAccents().ToLower()) == true ||
                                                      m.AlternativeSymbols.Any(s => s.Replace(new string[] { " ", ".", "-", "" }).WithoutAccents().ToLower() == un.Replace(new string[] { " ", ".", "-", "" }).WithoutAccents().ToLower()))
                                                      && (area == null || m.Area == area));
             }
