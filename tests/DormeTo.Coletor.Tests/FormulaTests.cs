@@ -62,6 +62,13 @@ namespace DormeTo.Coletor.Tests
             var results = expression.Evaluate();
 
             Assert.Equal(1d, Convert.ToDouble(results["y"]));
+
+            var braced = new FLExpression("if (value > 10) {\r\nx = 2\r\n} else\r\nx = 3\r\nif (value > 10)\r\nx = 4\r\ny = x");
+            braced.Parameters["value"] = 5;
+            Assert.Equal(3d, Convert.ToDouble(braced.Evaluate()["y"]));
+            var braceless = new FLExpression("if (value > 10)\r\nx = 2\r\nelse\r\nx = 3\r\nif (value < 10)\r\nx = 4\r\ny = x");
+            braceless.Parameters["value"] = 5;
+            Assert.Equal(4d, Convert.ToDouble(braceless.Evaluate()["y"]));
         }
 
         [Fact]

@@ -180,10 +180,8 @@ namespace DormeTo.Coletor.Helpers
 							var fimIf = expressao.LastIndexOf(")");
 							expressao = expressao.Substring(inicioIf, fimIf - inicioIf);
 							isIf = true;
-							if (resultString.Trim().EndsWith("{"))
-							{
-								isInicioIf = true;
-							}
+							isElse = false;
+							isInicioIf = resultString.Trim().EndsWith("{");
 						}
 
 						#region Expression evaluation
