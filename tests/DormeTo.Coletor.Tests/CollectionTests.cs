@@ -25,6 +25,18 @@ namespace DormeTo.Coletor.Tests
         }
 
         [Fact]
+        public void QuestionnaireRowsWithATagAreStored()
+        {
+            using (new TestDatabase())
+            using (var conn = new Database().GetConnection())
+            {
+                conn.CreateTables<Answer, Question, QuestionOption, Attachment>();
+                conn.Insert(new Answer { Description = "NAO", Tag = 1 });
+                Assert.Equal("NAO", conn.Table<Answer>().First().Description);
+            }
+        }
+
+        [Fact]
         public async Task ImportWritesTheServerListAndReplacesRemovedRows()
         {
             var items = JsonConvert.DeserializeObject<List<Instrument>>(@"[{

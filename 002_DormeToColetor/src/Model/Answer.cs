@@ -13,6 +13,7 @@ namespace DormeTo.Coletor.Model
         public long Id { get; set; }
         public long Code { get; set; }
         public string Description { get; set; }
+        [Ignore]
         public object Tag { get; set; }
         public long QuestionCode { get; set; }
         public long CodeDivergency { get; set; }

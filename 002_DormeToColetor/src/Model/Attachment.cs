@@ -2,7 +2,7 @@ using SQLite;
 namespace DormeTo.Coletor.Model
 {
     /// <summary>
-    /// Stored as its own table; Tag is an object and so cannot be a SQLite column as typed.
+    /// Stored as its own table; Tag is an object and so is not stored.
     /// </summary>
     public class Attachment
     { 
@@ -12,6 +12,7 @@ namespace DormeTo.Coletor.Model
         public long AttachCode { get; set; }
         public string Archive { get; set; }
         public string Link { get; set; }
+        [Ignore]
         public object Tag { get; set; }
     }
 }

@@ -14,6 +14,7 @@ namespace DormeTo.Coletor.Model
         public long Code { get; set; }
         public long Type { get; set; }
         public string Description { get; set; }
+        [Ignore]
         public object Tag { get; set; }
 
         [Ignore]

@@ -3,7 +3,7 @@ using SQLite;
 namespace DormeTo.Coletor.Model
 {
     /// <summary>
-    /// Tag is an object and so cannot be a SQLite column as typed.
+    /// Tag is an object and so is not stored.
     /// </summary>
     public class QuestionOption
     {
@@ -11,6 +11,7 @@ namespace DormeTo.Coletor.Model
         public long Id { get; set; }
         public long Code { get; set; }
         public string Description { get; set; }
+        [Ignore]
         public object Tag { get; set; }
         public bool IsControl { get; set; }
         public long ResponseTypeCode { get; set; }
