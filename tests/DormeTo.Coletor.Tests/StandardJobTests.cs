@@ -1,5 +1,7 @@
+using System.Linq;
 using DormeTo.Coletor.Db;
 using DormeTo.Coletor.Helpers;
+using DormeTo.Coletor.Model;
 using Xunit;
 
 namespace DormeTo.Coletor.Tests
@@ -29,6 +31,23 @@ namespace DormeTo.Coletor.Tests
         }
 
         private const string Forget = "delete from standards";
+
+        [Fact]
+        public void BandsWithoutATypeComeFromTheUnitOnly()
+        {
+            using (new TestDatabase())
+            using (var conn = new Database().GetConnection())
+            {
+                foreach (var unit in new[] { 1, 2 })
+                {
+                    conn.Insert(new Standard { Identifier = "s" + unit, UnitId = unit, Code = "S" + unit });
+                    conn.Insert(new StandardBand { Identifier = "b" + unit, StandardIdentifier = "s" + unit });
+                    conn.Insert(new InstrumentTypeStandard { InstrumentTypeIdentifier = "t" + unit, StandardIdentifier = "s" + unit });
+                }
+
+                Assert.Equal(new[] { "b1" }, StandardBand.GetBands(conn, 1, null).Select(b => b.Identifier));
+            }
+        }
 
         [Fact]
         public void TheListShowsTheStandardsAndSearchMatchesCodeOrType()

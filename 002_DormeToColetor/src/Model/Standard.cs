@@ -278,19 +278,19 @@ namespace DormeTo.Coletor.Model
         }
 
         /// <summary>
-        /// When an instrument type is given, only standards linked to that type are used. If that
-        /// finds nothing, or no type is given and no links exist, all non-removed standards of the
-        /// unit are used instead.
+        /// Only the unit's standards are used; when an instrument type is given, only those linked to
+        /// that type. If that finds nothing, or no type is given and none of them is linked, all
+        /// non-removed standards of the unit are used instead.
         /// </summary>
         public static List<StandardBand> GetBands(SQLiteConnection conn, int unitId, string instrumentType)
         {
-            // The instrument type goes in as a bound parameter; only the identifiers in the later
-            // IN lists are built into the text.
+            // The unit and the instrument type go in as bound parameters; only the identifiers in
+            // the later IN lists are built into the text.
             var sql = @$"select s.* from standards s
                          inner join instrument_type_standards its on (its.StandardIdentifier=s.Identifier)
-                         where s.Removed=0" + (!String.IsNullOrWhiteSpace(instrumentType) ? @" and its.InstrumentTypeIdentifier=?" : null);
+                         where s.Removed=0 and s.UnitId=?" + (!String.IsNullOrWhiteSpace(instrumentType) ? @" and its.InstrumentTypeIdentifier=?" : null);
 
-            var standards = !String.IsNullOrWhiteSpace(instrumentType) ? conn.Query<Standard>(sql, instrumentType).ToList() : conn.Query<Standard>(sql).ToList();
+            var standards = !String.IsNullOrWhiteSpace(instrumentType) ? conn.Query<Standard>(sql, unitId, instrumentType).ToList() : conn.Query<Standard>(sql, unitId).ToList();
 
             if (standards.Count == 0)
                 standards = conn.Table<Standard>().Where(s => !s.Removed && s.UnitId == unitId).ToList();
