@@ -18,9 +18,11 @@ namespace DormeTo.Coletor.Tests
                 using (var conn = new Database().GetConnection())
                 {
                     conn.Insert(new Collection { Identifier = "d", UnitId = 4, Code = "000009" });
+                    conn.Insert(new Collection { Identifier = "e", UnitId = 5, Code = "07-000041" });
                 }
 
                 Assert.Equal("000010", Collection.GetNextCode(new Unit { Id = 4 }));
+                Assert.Equal("07-000042", Collection.GetNextCode(new Unit { Id = 5, PreserveCollectionCode = true, DeviceCode = 7, CollectionCodeFormat = "${device}-${number}" }));
             }
         }
 

@@ -448,7 +448,7 @@ namespace DormeTo.Coletor.Model
                     // The number and year groups hold only digits of bounded length (at most six
                     // and four), so Convert.ToInt32 cannot overflow here.
                     var collectionNumber = Convert.ToInt32(collectionMatch.Groups["number"].Value);
-                    var collectionYear = Convert.ToInt32(collectionMatch.Groups["year"].Value);
+                    var collectionYear = collectionMatch.Groups["year"].Success ? Convert.ToInt32(collectionMatch.Groups["year"].Value) : DateTime.Today.Year;
 
                     // Two-digit years from ${year2} are moved into the 2000s, so "24" counts as
                     // 2024. A four-digit year is never below 99, so it is left as it is.
@@ -459,7 +459,7 @@ namespace DormeTo.Coletor.Model
 
                     // Only codes from the current calendar year take part, so numbering starts
                     // again at 1 each year. Codes that match the pattern but belong to an earlier
-                    // year are skipped.
+                    // year are skipped; a format without a year counts every matching code.
                     if (DateTime.Today.Year == collectionYear)
                     {
                         if (collectionNumber > number)
