@@ -13,6 +13,11 @@ namespace DormeTo.Coletor.Tests
 
             Assert.Equal(1000m, conversions.Convert(1m, "kPa", "Pa"));
             Assert.True(conversions.HasConversion("kPa", "Pa"));
+            Assert.Equal(10m, conversions.Convert(1m, "cN", "mN"));
+            Assert.Equal(0.1m, conversions.Convert(1m, "mN", "cN"));
+            Assert.Equal(1000m, conversions.Convert(1m, "daN", "cN"));
+            Assert.Equal(980.665m, conversions.Convert(1m, "kgf", "cN"));
+            Assert.Equal(1m, conversions.Convert(1000000000000m, "µg", "t"));
         }
 
         [Fact]
@@ -28,6 +33,7 @@ namespace DormeTo.Coletor.Tests
         public void UnknownOrCrossAreaUnitsHaveNoConversion()
         {
             var conversions = new Conversions();
+            conversions.Measurements.Add(new Conversions.Measurement(999, Conversions.EArea.Force, "Sem símbolo", null, null));
 
             Assert.False(conversions.HasConversion("kPa", "°C"));
             Assert.False(conversions.HasConversion("kPa", ""));
@@ -56,6 +62,13 @@ namespace DormeTo.Coletor.Tests
             var results = expression.Evaluate();
 
             Assert.Equal(1d, Convert.ToDouble(results["y"]));
+
+            var braced = new FLExpression("if (value > 10) {\r\nx = 2\r\n} else\r\nx = 3\r\nif (value > 10)\r\nx = 4\r\ny = x");
+            braced.Parameters["value"] = 5;
+            Assert.Equal(3d, Convert.ToDouble(braced.Evaluate()["y"]));
+            var braceless = new FLExpression("if (value > 10)\r\nx = 2\r\nelse\r\nx = 3\r\nif (value < 10)\r\nx = 4\r\ny = x");
+            braceless.Parameters["value"] = 5;
+            Assert.Equal(4d, Convert.ToDouble(braceless.Evaluate()["y"]));
         }
 
         [Fact]
