@@ -31,6 +31,7 @@ namespace DormeTo.Coletor.Controls
         {
             this.InitializeComponent();
 
+			this.txtAngle.TextChanged += TxtAngle_TextChanged;
 			this.txtAngle.Unfocused += TxtAngle_Unfocused;
 			this.txtMinute.TextChanged += TxtMinute_TextChanged;
 			this.txtMinute.Unfocused += TxtMinute_Unfocused;
@@ -81,6 +82,14 @@ namespace DormeTo.Coletor.Controls
 			// Assigning Text from inside its own TextChanged raises the event again. The second
 			// pass finds nothing to change.
 			this.txtSeconds.Text = GetValidTextValue(this.txtSeconds.Text, e.OldTextValue);
+		}
+
+		private void TxtAngle_TextChanged(object sender, TextChangedEventArgs e)
+		{
+			// Whole degrees only, with a leading minus for the sign; anything else reverts to the
+			// previous text.
+			if (!string.IsNullOrWhiteSpace(e.NewTextValue) && e.NewTextValue.Trim() != "-" && !int.TryParse(e.NewTextValue, out _))
+				this.txtAngle.Text = e.OldTextValue;
 		}
 
 		private void TxtMinute_TextChanged(object sender, TextChangedEventArgs e)
@@ -147,7 +156,8 @@ namespace DormeTo.Coletor.Controls
 			// The sign is read from the degrees text alone and applied to the whole result, so
 			// -10° 30' gives -10.5, not -9.5.
 			var negative = !string.IsNullOrWhiteSpace(this.txtAngle.Text) && this.txtAngle.Text.Trim().StartsWith("-");
-			var hours = !string.IsNullOrWhiteSpace(this.txtAngle.Text) ? Convert.ToInt32(this.txtAngle.Text) : 0;
+			// A lone minus counts as 0 degrees.
+			int.TryParse(this.txtAngle.Text, out var hours);
 			var minutes = !string.IsNullOrWhiteSpace(this.txtMinute.Text) ? Convert.ToInt32(this.txtMinute.Text) : 0;
 			var seconds = !string.IsNullOrWhiteSpace(this.txtSeconds.Text) ? Convert.ToInt32(this.txtSeconds.Text) : 0;
 			// Degrees are made positive here so that the minutes and seconds add to their size and
@@ -193,10 +203,22 @@ namespace DormeTo.Coletor.Controls
 
 			decimal Hours = Math.Floor((decimal)value);
 			// Minutes are rounded to two places before flooring, so a value a hair under a whole
-			// minute counts as that minute. For 10.99999 the raw 59.9994 rounds to 60.00 and gives
-			// 60 minutes, and seconds then comes out near zero.
+			// minute counts as that minute. For 10.99999 the raw 59.9994 rounds to 60.00; a 60 in
+			// minutes or seconds is carried over, giving 11° 0' 0".
 			decimal Minutes = Math.Floor((decimal)Math.Round((((decimal)value - Hours) * 60), 2));
 			decimal Seconds = Math.Round(((decimal)value - Hours - (Minutes / 60)) * 60 * 60);
+
+			if (Seconds >= 60)
+			{
+				Minutes++;
+				Seconds = Seconds - 60;
+			}
+
+			if (Minutes >= 60)
+			{
+				Hours++;
+				Minutes = Minutes - 60;
+			}
 
 			this.txtAngle.Text = (signal ? null : "-") + Convert.ToString(Hours);
 			this.txtMinute.Text = Convert.ToString(Minutes);
