@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Microsoft.AppCenter.Crashes;
 using DormeTo.Coletor.Abstractions;
 using DormeTo.Coletor.Db;
 using DormeTo.Coletor.Enums;
@@ -169,9 +170,9 @@ namespace DormeTo.Coletor.ViewModels
             {
                 identifier = parameters["SelectedItemId"]?.ToString();
             }
-            else
+            else if (!parameters.ContainsKey("OptionsType"))
             {
-                // With no picker result for orders, an order handed in by the caller under
+                // Before either picker has answered, an order handed in by the caller under
                 // "$SelectedServiceOrder" is preselected.
                 identifier = parameters.ContainsKey("$SelectedServiceOrder") ? (parameters["$SelectedServiceOrder"] as ServiceOrder)?.Identifier : null;
             }
@@ -310,23 +311,30 @@ namespace DormeTo.Coletor.ViewModels
 
             if (connection == EConnection.OK)
             {
-                // Instrument identifiers are sent joined by "::", for example "A", "B" become
-                // "A::B".
-                var identifiers = Instruments.Concat(s => s.Identifier, "::");
-                var serviceOrder = SelectedServiceOrder.Identifier;
-                var sector = SelectedSector.Identifier;
+                try
+                {
+                    // Instrument identifiers are sent joined by "::", for example "A", "B" become
+                    // "A::B".
+                    var identifiers = Instruments.Concat(s => s.Identifier, "::");
+                    var serviceOrder = SelectedServiceOrder.Identifier;
+                    var sector = SelectedSector.Identifier;
 
-                // Checked before the call so DownloadInstruments gets a current App.Token.
-                await App.ValidateToken();
+                    // Checked before the call so DownloadInstruments gets a current App.Token.
+                    await App.ValidateToken();
 
-                var instruments = await ApiSync.DownloadInstruments(App.Token, identifiers, serviceOrder, sector);
+                    var instruments = await ApiSync.DownloadInstruments(App.Token, identifiers, serviceOrder, sector);
 
-                int currentUnitId = App.CurrentUser.UnitId;
-                await Instrument.Import(instruments, currentUnitId);
+                    int currentUnitId = App.CurrentUser.UnitId;
+                    await Instrument.Import(instruments, currentUnitId);
 
-                // Goes back to the root only after a successful import; on a connection error the
-                // user stays here to retry.
-                await _navigationService.PopToRootAsync();
+                    // Goes back to the root only after a successful import; on a connection error
+                    // or a failed call the user stays here to retry.
+                    await _navigationService.PopToRootAsync();
+                }
+                catch (Exception ex)
+                {
+                    Crashes.TrackError(ex);
+                }
             }
             else if (connection == EConnection.InternetOffline)
             {
