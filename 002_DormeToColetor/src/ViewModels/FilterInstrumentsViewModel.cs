@@ -88,7 +88,7 @@ namespace DormeTo.Coletor.ViewModels
 
             // Database reads run off the UI thread; the collections are bound, so they are filled
             // on the main thread.
-            await Task.Run(() =>
+            await Task.Run(async () =>
             {
                 var user = App.CurrentUser;
 
@@ -97,9 +97,8 @@ namespace DormeTo.Coletor.ViewModels
                     var serviceOrders = ServiceOrder.GetServiceOrders(conn, user.UnitId);
                     var sectors = Sector.GetSectors(conn, user.UnitId);
 
-                    // This call is not awaited, so SetSelectedFilters can run before the loaded
-                    // items are in the lists.
-                    Device.InvokeOnMainThreadAsync(() =>
+                    // Awaited, so SetSelectedFilters runs once the loaded items are in the lists.
+                    await Device.InvokeOnMainThreadAsync(() =>
                     {
                         serviceOrders.ForEach(so => ServiceOrders.Add(so));
                         sectors.ForEach(s => Sectors.Add(s));
@@ -142,12 +141,12 @@ namespace DormeTo.Coletor.ViewModels
             var sector = parameters.ContainsKey(nameof(SelectedSector)) ? parameters[nameof(SelectedSector)] as Sector : null;
             var show = parameters.ContainsKey("SelectedShowInstruments") ? parameters["SelectedShowInstruments"] as ShowInstruments : null;
 
-            // When no loaded item has the incoming Identifier, the selection becomes null.
+            // When no loaded item has the incoming Identifier, the placeholder is selected.
             if (serviceOrder != null)
-                SelectedServiceOrder = ServiceOrders.FirstOrDefault(so => so.Identifier == serviceOrder.Identifier);
+                SelectedServiceOrder = ServiceOrders.FirstOrDefault(so => so.Identifier == serviceOrder.Identifier) ?? ServiceOrders.First();
 
             if (sector != null)
-                SelectedSector = Sectors.FirstOrDefault(so => so.Identifier == sector.Identifier);
+                SelectedSector = Sectors.FirstOrDefault(so => so.Identifier == sector.Identifier) ?? Sectors.First();
 
             // Matched by Id because the passed option is a different instance from those in
             // OptionsShow.
