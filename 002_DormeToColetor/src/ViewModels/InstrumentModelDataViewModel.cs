@@ -56,8 +56,9 @@ namespace DormeTo.Coletor.ViewModels
                 InstrumentTypes = new ObservableCollection<InstrumentType>(InstrumentType.GetInstrumentTypes(db, App.CurrentUser.UnitId, false));
             }
             // Re-selects the passed type by Identifier so the bound value is an item of
-            // InstrumentTypes itself; if no loaded type matches, InstrumentType becomes null.
-            InstrumentType = InstrumentTypes.FirstOrDefault(it => it.Identifier == InstrumentType.Identifier);
+            // InstrumentTypes itself; if none was passed or no loaded type matches, InstrumentType
+            // becomes null and must be picked before saving.
+            InstrumentType = InstrumentTypes.FirstOrDefault(it => it.Identifier == InstrumentType?.Identifier);
         }
 
         private async void ExecuteSaveCommand()
@@ -65,6 +66,12 @@ namespace DormeTo.Coletor.ViewModels
             if (string.IsNullOrWhiteSpace(Name))
             {
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(AppResources.Attention, AppResources.NameCantBeEmpty, "OK");
+                return;
+            }
+
+            if (InstrumentType == null)
+            {
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(AppResources.Attention, AppResources.WarningInstrumentType, "OK");
                 return;
             }
 
@@ -92,7 +99,7 @@ namespace DormeTo.Coletor.ViewModels
                 // database.
                 Xamarin.Forms.MessagingCenter.Send<InstrumentModelDataViewModel, InstrumentModel>(this, CHANGE_PICKER, insrtrumentModel);
             }
-            // Reached only after a successful save; both validation failures return early and keep
+            // Reached only after a successful save; the validation failures return early and keep
             // the page open.
             App.PopAsync();
         }
