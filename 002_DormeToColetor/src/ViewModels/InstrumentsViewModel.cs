@@ -167,6 +167,7 @@ namespace DormeTo.Coletor.ViewModels
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                IsBusy = false;
             }
         }
 
