@@ -255,9 +255,9 @@ namespace DormeTo.Coletor.ViewModels
         /// <summary>
         /// e carries the source and target indices within the visible list, and a negative target
         /// means the drop was abandoned. The move runs on the main thread because InstrumentBands
-        /// is bound to the UI. The working list is then replaced by a copy of the visible order, so
-        /// the dragged order is what save numbers. For example, A,B,C dragged from 0 to 2 becomes
-        /// B,C,A.
+        /// is bound to the UI. The dragged band is then moved next to its target in the working
+        /// list, so bands hidden by a search keep their places and the dragged order is what save
+        /// numbers. For example, A,B,C dragged from 0 to 2 becomes B,C,A.
         /// </summary>
         private void DroopedItems(object sender, int[] e)
         {
@@ -269,13 +269,15 @@ namespace DormeTo.Coletor.ViewModels
 
             Device.BeginInvokeOnMainThread(() =>
             {
+                var band = instrumentBands[from];
+                var target = instrumentBands[to];
                 instrumentBands.Move(from, to);
 
-                _instrumentBands.Clear();
-                _instrumentBands = instrumentBands.ToList();
+                _instrumentBands.Remove(band);
+                _instrumentBands.Insert(_instrumentBands.IndexOf(target) + (from < to ? 1 : 0), band);
 
                 // Rebuilds the visible list so the IsFirst and IsLast flags follow the new order.
-                SearchExecute("");
+                SearchExecute(SearchText);
             });
         }
 
@@ -450,8 +452,7 @@ namespace DormeTo.Coletor.ViewModels
                     Instrument.ServiceOrderIdentifier = selectedItemId;
                     Instrument.OrderService = selectedItemId != null ? ServiceOrders.FirstOrDefault(so => so.Identifier == selectedItemId) : null;
                     // Choosing an order copies its customer and reloads that customer's sectors.
-                    // If the customer has none, the instrument's customer sector is cleared;
-                    // otherwise the current one is kept as it is.
+                    // A customer sector that is not among them is cleared.
                     if (Instrument.OrderService != null)
                     {
                         Instrument.CustomerIdentifier = Instrument.OrderService.CustomerIdentifier;
@@ -461,7 +462,7 @@ namespace DormeTo.Coletor.ViewModels
                                 CustomerSector.GetCustomerSectors(conn, Instrument.OrderService.Customer.Id));
                         }
 
-                        if (CustomerSectors == null || !CustomerSectors.Any())
+                        if (CustomerSectors == null || !CustomerSectors.Any(cs => cs.Identifier == Instrument.CustomerSectorIdentifier))
                         {
                             Instrument.CustomerSector = null;
                             Instrument.CustomerSectorIdentifier = null;
@@ -924,6 +925,9 @@ namespace DormeTo.Coletor.ViewModels
             }
 
             HasNoAditionalFields = fields.Count == 0;
+            // Fields that the shown type does not define, left from a type chosen before, are
+            // dropped so they are neither validated nor saved.
+            Instrument.Fields.RemoveAll(f => !fields.Any(af => af.Identifier == f.AditionalFieldIdentifier));
             
             // Definitions are processed in Sequence order. An existing field is reused so its
             // saved value is shown, and a missing one is created from its definition and linked
