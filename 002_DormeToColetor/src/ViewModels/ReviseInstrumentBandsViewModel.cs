@@ -90,7 +90,8 @@ namespace DormeTo.Coletor.ViewModels
                 await (Application.Current.MainPage as MainPage).Detail.Navigation.PushPopupAsync(popupPicker);
             }else
             {
-                if(await Application.Current.MainPage.DisplayAlert(DormeTo.Coletor.Resources.AppResources.Attention,DormeTo.Coletor.Resources.AppResources.OneBandERP, DormeTo.Coletor.Resources.AppResources.Yes, DormeTo.Coletor.Resources.AppResources.No))
+                // With no back-office band there is nothing to assign, so no prompt is shown.
+                if(_erpInstrument.InstrumentBands.Count() == 1 && await Application.Current.MainPage.DisplayAlert(DormeTo.Coletor.Resources.AppResources.Attention,DormeTo.Coletor.Resources.AppResources.OneBandERP, DormeTo.Coletor.Resources.AppResources.Yes, DormeTo.Coletor.Resources.AppResources.No))
                 {
                     SwichOneBandsinTables();
                 }
