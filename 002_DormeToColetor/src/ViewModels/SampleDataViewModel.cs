@@ -169,7 +169,7 @@ namespace DormeTo.Coletor.ViewModels
                     SampleClasses = new ObservableCollection<InstrumentType>(InstrumentType.GetInstrumentTypes(connection, App.CurrentUser.UnitId, true));
                 }
 
-                Sample.InstrumentType = this.SampleClasses.FirstOrDefault(it => it.Identifier == e.InstrumentType.Identifier);
+                Sample.InstrumentType = this.SampleClasses.FirstOrDefault(it => it.Identifier == Sample.InstrumentType?.Identifier);
             });
 
             HasNoAditionalFields = false;
@@ -196,6 +196,13 @@ namespace DormeTo.Coletor.ViewModels
             {
                 Application.Current.MainPage.DisplayAlert(AppResources.Attention, AppResources.CodeCannotBeEmpty, "OK");
                 // Tab 0 holds the code, so the user is sent back there to correct it.
+                MessagingCenter.Send(this, CHANGE_TAB, 0);
+                return;
+            }
+
+            if (Sample.OrderService == null)
+            {
+                Application.Current.MainPage.DisplayAlert(AppResources.Attention, AppResources.ServiceOrderNeeded, "OK");
                 MessagingCenter.Send(this, CHANGE_TAB, 0);
                 return;
             }
