@@ -47,6 +47,7 @@ namespace DormeTo.Coletor.Views.InstrumentData
             Children[1].BindingContext = ViewModel;
             Children[2].BindingContext = ViewModel;
 
+            // Only this page's own view model switches its tabs.
             MessagingCenter.Subscribe<InstrumentDataViewModel, int>(this,
                 "CHANGE_TAB",
                 (sender, tabIndex) =>
@@ -59,7 +60,7 @@ namespace DormeTo.Coletor.Views.InstrumentData
                         this.CurrentPage = this.Children[1];
                     else
                         this.CurrentPage = this.Children[2];
-                });
+                }, ViewModel);
 
             // Starting false makes the first back press always ask for confirmation.
             CanClose = false;
