@@ -357,5 +357,26 @@ namespace DormeTo.Coletor.Tests
                 Assert.True(Stored(c => c.Get<Instrument>("ins-local").Removed));
             }
         }
+
+        [Fact]
+        public void F12_ARegisteredInstrumentWithNoBandsOffersNoBandForATable()
+        {
+            using (var session = new AppSession())
+            {
+                var screen = SignedIn(session, "1053");
+                InsertCopy("ins-thg002", "ins-local", i => { });
+                Stored(c => c.Execute("update instrument_bands set Removed=1 where InstrumentIdentifier=?", "ins-thg002"));
+                Stored(c => c.Insert(new InstrumentBand { Identifier = "ib-local", Name = "Faixa local", MinValue = 0, MaxValue = 50, Precision = 0.1m, InstrumentIdentifier = "ins-local", MeasurementUnitIdentifier = "mu-c" }));
+                var collection = Insert("ins-local", c => { c.StatusValidate = EStatusColectValidate.INSTRUMENT_DUPLICATE; c.InstrumentIdentifierValidate = "ins-thg002"; });
+                Stored(c => c.Insert(new CalRegTable { Identifier = "tbl-1", CollectionIdentifier = collection.Identifier, TableIdentifier = "tb-tem", Name = "Temperatura", BandIdentifier = "ib-local" }));
+                CollectionsPage(screen);
+
+                screen.Tap(collection.Code);
+                screen.Tap("Review instrument");
+                Assert.Contains("has no bands", screen.Answer("Replace instrument"));
+                screen.Answer("No");
+                Assert.DoesNotContain("only one band", screen.Tap("Temperatura"));
+            }
+        }
     }
 }

@@ -89,6 +89,11 @@ namespace DormeTo.Coletor.Tests
                 Assert.Contains("Laboratório de Temperatura", filtered);
                 Assert.StartsWith("- TER-007", filtered.Split('\n').Single(l => l.StartsWith("- ")));
 
+                // An order filtered on and then finished falls back to none.
+                using (var conn = new Database().GetConnection())
+                    conn.Execute("update service_orders set IsFinalized=1 where Identifier=?", "so-1052");
+                Assert.Contains("Service orders: None selected", screen.Tap("FILTER"));
+                screen.Tap("ic_check");
                 screen.Tap("FILTER");
                 screen.Tap("Clear filter");
                 var all = screen.Tap("ic_check");
@@ -113,7 +118,11 @@ namespace DormeTo.Coletor.Tests
                 screen.Tap("Manufacturer");
                 screen.Tap("Wika");
                 Choose(session, "Sector", "Pressão");
-                Choose(session, "Service order", "1052");
+                Choose(session, "Service order", "1053");
+                Choose(session, "Customer sector", "Estação de tratamento de água");
+                screen.Tap("Service order");
+                screen.Tap("1052");
+                Assert.DoesNotContain("Estação de tratamento de água", screen.Tap("ic_check"));
                 Choose(session, "Customer sector", "Utilidades");
                 screen.Type("Calibration frequency", "12");
                 var list = screen.Tap("ic_check");
@@ -196,8 +205,11 @@ namespace DormeTo.Coletor.Tests
                 screen.Tap("Bar");
                 screen.Tap("ic_check");
                 screen.Tap("ic_check");
+                screen.Type("SrcBands", "kPa");
                 var dragged = screen.Drag("Faixa alta", "Faixa única");
                 Assert.True(dragged.IndexOf("Faixa alta") < dragged.IndexOf("Faixa única"));
+                // The band the search hid is still there.
+                Assert.Contains("Faixa B", screen.Type("SrcBands", ""));
 
                 screen.Tap("Faixa B");
                 screen.Tap("Remove band");
@@ -274,11 +286,37 @@ namespace DormeTo.Coletor.Tests
                 screen.Tap("General");
                 Assert.Contains("This field is required.", screen.Tap("ic_check"));
 
+                screen.Type("Ângulo de instalação", "-");
+                Assert.Contains("Ângulo de instalação: 0\n", screen.Type("Ângulo de instalação", "1.5"));
                 screen.Type("Ângulo de instalação", "12");
                 screen.Type("°", "30");
                 Assert.Contains("== Instruments ==", screen.Tap("ic_check"));
                 using (var conn = new Database().GetConnection())
+                {
                     Assert.Equal(12.5m, conn.Table<Field>().First(f => f.FkIdentifier == "ins-thg002" && f.AditionalFieldIdentifier == "af-angulo").ValueAngle);
+                    conn.Execute("update fields set ValueAngle=12.99999 where FkIdentifier=? and AditionalFieldIdentifier=?", "ins-thg002", "af-angulo");
+                }
+                Edit(session, "THG-002");
+                Assert.Contains("Ângulo de instalação: 13\n°: 0\n': 0", screen.Tap("Additional fields"));
+            }
+        }
+
+        [Fact]
+        public void C6_ATypeChangeDropsTheFieldsTheNewTypeDoesNotHave()
+        {
+            using (var session = new AppSession())
+            {
+                Open(session);
+                Edit(session, "MAN-001");
+                var screen = session.Screen;
+                screen.Tap("Additional fields");
+                screen.Tap("General");
+                Choose(session, "Instrument type", "Termômetro digital");
+                screen.Tap("Additional fields");
+                screen.Tap("ic_check");
+
+                using (var conn = new Database().GetConnection())
+                    Assert.Equal(new[] { "af-tag", "af-ultima" }, conn.Table<Field>().Where(f => f.FkIdentifier == "ins-man001").ToList().Select(f => f.AditionalFieldIdentifier).OrderBy(i => i));
             }
         }
 
@@ -317,6 +355,32 @@ namespace DormeTo.Coletor.Tests
                 Assert.Contains("- MAN-002 • Manômetro | 1052 • Indústria Química Alfa Ltda", list);
                 var stored = Stored("MAN-002");
                 Assert.Equal(("so-1052", "sec-tem"), (stored.ServiceOrderIdentifier, stored.CurrentSectorIdentifier));
+            }
+        }
+
+        [Fact]
+        public void C7_AnOrderPickedOverTheOrdersOwnSurvivesTheSectorPickAndAFailedDownloadCanBeRetried()
+        {
+            using (var session = new AppSession())
+            {
+                Open(session, "Service orders");
+                using (var conn = new Database().GetConnection())
+                    conn.Insert(new ServiceOrder { Identifier = "so-1099", Code = "1099", CustomerIdentifier = "cus-alfa", UnitId = conn.Get<ServiceOrder>("so-1052").UnitId });
+                var screen = session.Screen;
+                screen.Tap("1052");
+                screen.Tap("Add instruments");
+                screen.Tap("Search in list");
+                screen.Tap("MAN-002");
+                screen.Tap("Download instruments");
+                Choose(session, "Service order", "1099");
+                Choose(session, "Target sector", "Temperatura");
+                Assert.Contains("Service order: 1099", screen.Screen());
+
+                var token = App.Token.AccessToken;
+                App.Token.AccessToken = "revoked";
+                Assert.Contains("== Confirm download ==", screen.Tap("Download"));
+                App.Token.AccessToken = token;
+                Assert.Contains("== Service orders ==", screen.Tap("Download"));
             }
         }
 
@@ -368,7 +432,14 @@ namespace DormeTo.Coletor.Tests
                     var supplier = conn.Table<Supplier>().Single(s => s.Name == "Salcas" && s.IsChanged).Identifier;
                     var model = conn.Table<InstrumentModel>().Single(m => m.Name == "TX-9" && m.IsChanged && m.InstrumentTypeIdentifier == "it-ter").Identifier;
                     Assert.Equal((supplier, model), (Stored("TER-007").SupplierIdentifier, Stored("TER-007").InstrumentModelIdentifier));
+                    conn.Execute("update instrument_types set Removed=1 where Identifier=?", "it-ter");
                 }
+                // A model for an instrument whose type is gone wants a type picked first.
+                Edit(session, "TER-007");
+                screen.Tap("Instrument model");
+                screen.Tap("New");
+                screen.Type("Name", "TX-10");
+                Assert.Contains("Select the instrument type.", screen.Tap("ic_check"));
             }
         }
     }

@@ -99,7 +99,12 @@ namespace DormeTo.Coletor.Tests
             {
                 InstrumentJobTests.Open(session, "Samples");
                 Assert.Contains("PicOs: None selected", session.Screen.Screen());
+                // With no open order of the unit left, saving asks for one.
+                using (var conn = new Database().GetConnection())
+                    conn.Execute("update service_orders set Removed=1");
                 Assert.Contains("Code: \n", session.Screen.Tap("Add sample"));
+                session.Screen.Type("Code", "AM-0200");
+                Assert.Contains("Select a service order first.", session.Screen.Tap("ic_check.png"));
             }
         }
 
