@@ -81,6 +81,17 @@ namespace DormeTo.Coletor.Tests
                 return read(conn);
         }
 
+        // A collection of a local copy of THG-002 (band "Faixa local", table "Temperatura") that
+        // the server found to duplicate THG-002.
+        private static Collection DuplicateOfThg002()
+        {
+            InsertCopy("ins-thg002", "ins-local", i => { });
+            Stored(c => c.Insert(new InstrumentBand { Identifier = "ib-local", Name = "Faixa local", MinValue = 0, MaxValue = 50, Precision = 0.1m, InstrumentIdentifier = "ins-local", MeasurementUnitIdentifier = "mu-c" }));
+            var collection = Insert("ins-local", c => { c.StatusValidate = EStatusColectValidate.INSTRUMENT_DUPLICATE; c.InstrumentIdentifierValidate = "ins-thg002"; });
+            Stored(c => c.Insert(new CalRegTable { Identifier = "tbl-1", CollectionIdentifier = collection.Identifier, TableIdentifier = "tb-tem", Name = "Temperatura", BandIdentifier = "ib-local" }));
+            return collection;
+        }
+
         private static Collection StoredCollection(string identifier) => Stored(c => c.Get<Collection>(identifier));
 
         private static string CollectionsPage(HeadlessScreen screen)
@@ -329,10 +340,7 @@ namespace DormeTo.Coletor.Tests
             using (var session = new AppSession())
             {
                 var screen = SignedIn(session, "1053");
-                InsertCopy("ins-thg002", "ins-local", i => { });
-                Stored(c => c.Insert(new InstrumentBand { Identifier = "ib-local", Name = "Faixa local", MinValue = 0, MaxValue = 50, Precision = 0.1m, InstrumentIdentifier = "ins-local", MeasurementUnitIdentifier = "mu-c" }));
-                var collection = Insert("ins-local", c => { c.StatusValidate = EStatusColectValidate.INSTRUMENT_DUPLICATE; c.InstrumentIdentifierValidate = "ins-thg002"; });
-                Stored(c => c.Insert(new CalRegTable { Identifier = "tbl-1", CollectionIdentifier = collection.Identifier, TableIdentifier = "tb-tem", Name = "Temperatura", BandIdentifier = "ib-local" }));
+                var collection = DuplicateOfThg002();
                 CollectionsPage(screen);
 
                 screen.Tap(collection.Code);
@@ -364,11 +372,8 @@ namespace DormeTo.Coletor.Tests
             using (var session = new AppSession())
             {
                 var screen = SignedIn(session, "1053");
-                InsertCopy("ins-thg002", "ins-local", i => { });
                 Stored(c => c.Execute("update instrument_bands set Removed=1 where InstrumentIdentifier=?", "ins-thg002"));
-                Stored(c => c.Insert(new InstrumentBand { Identifier = "ib-local", Name = "Faixa local", MinValue = 0, MaxValue = 50, Precision = 0.1m, InstrumentIdentifier = "ins-local", MeasurementUnitIdentifier = "mu-c" }));
-                var collection = Insert("ins-local", c => { c.StatusValidate = EStatusColectValidate.INSTRUMENT_DUPLICATE; c.InstrumentIdentifierValidate = "ins-thg002"; });
-                Stored(c => c.Insert(new CalRegTable { Identifier = "tbl-1", CollectionIdentifier = collection.Identifier, TableIdentifier = "tb-tem", Name = "Temperatura", BandIdentifier = "ib-local" }));
+                var collection = DuplicateOfThg002();
                 CollectionsPage(screen);
 
                 screen.Tap(collection.Code);
