@@ -270,11 +270,11 @@ namespace DormeTo.Coletor.ViewModels
             Device.BeginInvokeOnMainThread(() =>
             {
                 var band = instrumentBands[from];
-                var target = instrumentBands[to];
+                var index = _instrumentBands.IndexOf(instrumentBands[to]);
                 instrumentBands.Move(from, to);
 
                 _instrumentBands.Remove(band);
-                _instrumentBands.Insert(_instrumentBands.IndexOf(target) + (from < to ? 1 : 0), band);
+                _instrumentBands.Insert(index, band);
 
                 // Rebuilds the visible list so the IsFirst and IsLast flags follow the new order.
                 SearchExecute(SearchText);
