@@ -15,7 +15,7 @@ namespace DormeTo.Coletor.ViewModels
         public DateTime? StartDate { get; set; }
         public DateTime? EndDate { get; set; }
 
-        // The texts of the list's filter chips (CollectionsPage.2); blank hides a chip.
+        // The texts of the list's filter chips (CollectionsPage.Layout); blank hides a chip.
         public string SyncStatusText => SyncStatus == ESyncStatus.Sync ? AppResources.TxtOnlySynced : SyncStatus == ESyncStatus.NotSync ? AppResources.TxtOnlyNotSynced : null;
         public string StatusText => Status == ECollectionStatus.Finished ? AppResources.TxtOnlyFinished : Status == ECollectionStatus.InProgress ? AppResources.TxtOnlyInProgress : null;
         public string StartDateText => StartDate.HasValue ? $"{AppResources.LblCollectedAfter} {StartDate.Value.ToString(AppResources.DateFormat)}" : null;
