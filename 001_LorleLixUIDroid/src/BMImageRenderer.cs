@@ -95,7 +95,6 @@ namespace LorleLix.UI.Droid
                 else
                 {
                     result = base.DrawChild(canvas, child, drawingTime);
-                    borderPath = new Android.Graphics.Path();
                     borderPath.AddRect(0.0f, 0.0f, Width, Height, Path.Direction.Ccw);
                 }
 
