@@ -745,20 +745,20 @@ namespace DormeTo.Coletor.Helpers
             // result exists.
             cel.Relations = new Dictionary<int, object> {
                 { 150, (decimal)1 },
-                { 151, (string)"rs = value * (9 / 5) + 32" },
-                { 152, (string)"rs = value + 273.15" },
+                { 151, "rs = value * (9 / 5) + 32" },
+                { 152, "rs = value + 273.15" },
                 { 301, new Dictionary<string, object> {
-                    { "b", (string)"rs = temptomv(value,'b')" },
-                    { "e", (string)"rs = temptomv(value,'e')" },
-                    { "j", (string)"rs = temptomv(value,'j')" },
-                    { "k", (string)"rs = temptomv(value,'k')" },
-                    { "n", (string)"rs = temptomv(value,'n')" },
-                    { "r", (string)"rs = temptomv(value,'r')" },
-                    { "s", (string)"rs = temptomv(value,'s')" },
-                    { "t", (string)"rs = temptomv(value,'t')" },
+                    { "b", "rs = temptomv(value,'b')" },
+                    { "e", "rs = temptomv(value,'e')" },
+                    { "j", "rs = temptomv(value,'j')" },
+                    { "k", "rs = temptomv(value,'k')" },
+                    { "n", "rs = temptomv(value,'n')" },
+                    { "r", "rs = temptomv(value,'r')" },
+                    { "s", "rs = temptomv(value,'s')" },
+                    { "t", "rs = temptomv(value,'t')" },
                 } },
                 { 352, new Dictionary<string, object> {
-                    { "PT-100", (string)"rs = temptoohm(value,100)" },
+                    { "PT-100", "rs = temptoohm(value,100)" },
                 } },
             };
 
@@ -766,17 +766,17 @@ namespace DormeTo.Coletor.Helpers
             // converting to °C first.
             var fah = measures.First(m => m.Id == 151);
             fah.Relations = new Dictionary<int, object> {
-                { 150, (string)"rs = (value - 32) / (9 / 5)" },
+                { 150, "rs = (value - 32) / (9 / 5)" },
                 { 151, (decimal)1 },
-                { 152, (string)"rs = (value + 459.67) / (9 / 5)" },
+                { 152, "rs = (value + 459.67) / (9 / 5)" },
             };
 
             var kel = measures.First(m => m.Id == 152);
             // Kelvin → Fahrenheit is written as "/ 5 * 9" rather than "* (9 / 5)". The two forms
             // give the same result only if the evaluator does not truncate 9 / 5.
             kel.Relations = new Dictionary<int, object> {
-                { 150, (string)"rs = value - 273.15" },
-                { 151, (string)"rs = (value - 273.15) / 5 * 9 + 32" },
+                { 150, "rs = value - 273.15" },
+                { 151, "rs = (value - 273.15) / 5 * 9 + 32" },
                 { 152, (decimal)1 },
             };
 
@@ -1107,14 +1107,14 @@ namespace DormeTo.Coletor.Helpers
                 { 303, (decimal)0.000001 },
                 { 304, (decimal)0.000000001 },
                 { 150, new Dictionary<string, object> {
-                    { "b", (string)"rs = mvtotemp(value,'b')" },
-                    { "e", (string)"rs = mvtotemp(value,'e')" },
-                    { "j", (string)"rs = mvtotemp(value,'j')" },
-                    { "k", (string)"rs = mvtotemp(value,'k')" },
-                    { "n", (string)"rs = mvtotemp(value,'n')" },
-                    { "r", (string)"rs = mvtotemp(value,'r')" },
-                    { "s", (string)"rs = mvtotemp(value,'s')" },
-                    { "t", (string)"rs = mvtotemp(value,'t')" },
+                    { "b", "rs = mvtotemp(value,'b')" },
+                    { "e", "rs = mvtotemp(value,'e')" },
+                    { "j", "rs = mvtotemp(value,'j')" },
+                    { "k", "rs = mvtotemp(value,'k')" },
+                    { "n", "rs = mvtotemp(value,'n')" },
+                    { "r", "rs = mvtotemp(value,'r')" },
+                    { "s", "rs = mvtotemp(value,'s')" },
+                    { "t", "rs = mvtotemp(value,'t')" },
                 } },
             };
 
@@ -1200,7 +1200,7 @@ namespace DormeTo.Coletor.Helpers
                 { 354, (decimal)0.000001 },
                 { 355, (decimal)0.000000001 },
                 { 150, new Dictionary<string, object> {
-                    { "PT-100", (string)"rs = ohmtotemp(value,100)" },
+                    { "PT-100", "rs = ohmtotemp(value,100)" },
                 } },
             };
 
