@@ -193,9 +193,9 @@ namespace DormeTo.Coletor.Model
         {
             // These three stay as unexecuted queries, so each FirstOrDefault in the loop below
             // runs a new database query.
-            var invalidType = conn.Table<InstrumentType>().Where(it => it.UnitId == unitId);
-            var invalidCustomer = conn.Table<Customer>().Where(it => it.UnitId == unitId);
-            var invalidOrderService = conn.Table<ServiceOrder>().Where(it => it.UnitId == unitId);
+            var instrumentTypes = conn.Table<InstrumentType>().Where(it => it.UnitId == unitId);
+            var customers = conn.Table<Customer>().Where(it => it.UnitId == unitId);
+            var serviceOrders = conn.Table<ServiceOrder>().Where(it => it.UnitId == unitId);
             var allSectors = conn.Table<Sector>().Where(s => s.UnitId == unitId && !s.Removed).ToList();
             var allNeighborhood = conn.Table<Neighborhood>().Where(n => !n.Removed).ToList();
             var allCities = conn.Table<City>().Where(n => !n.Removed).ToList();
@@ -227,11 +227,11 @@ namespace DormeTo.Coletor.Model
             }
             foreach (var instrument in instruments)
             {
-                instrument.InstrumentType = invalidType.FirstOrDefault(it => it.Identifier == instrument.InstrumentTypeIdentifier);
+                instrument.InstrumentType = instrumentTypes.FirstOrDefault(it => it.Identifier == instrument.InstrumentTypeIdentifier);
                 // Samples get null bands rather than an empty list, so consumers must handle null.
                 instrument.InstrumentBands = IsSample ? null : new ObservableRangeCollection<InstrumentBand>(allBands.Where(ib => ib.InstrumentIdentifier == instrument.Identifier).ToList());
-                instrument.Customer = invalidCustomer.FirstOrDefault(c => c.Identifier == instrument.CustomerIdentifier);
-                instrument.OrderService = invalidOrderService.FirstOrDefault(os => os.Identifier == instrument.ServiceOrderIdentifier);
+                instrument.Customer = customers.FirstOrDefault(c => c.Identifier == instrument.CustomerIdentifier);
+                instrument.OrderService = serviceOrders.FirstOrDefault(os => os.Identifier == instrument.ServiceOrderIdentifier);
                 // A blank sector identifier skips the lookup and leaves CurrentSector null.
                 instrument.CurrentSector = !string.IsNullOrWhiteSpace(instrument.CurrentSectorIdentifier) ? allSectors.FirstOrDefault(s => s.Identifier == instrument.CurrentSectorIdentifier) : null;
                 instrument.CollectPlaceNeighborhood = allNeighborhood.FirstOrDefault(n => n.Identifier == instrument.CollectPlaceNeighborhoodIdentifier);
@@ -284,19 +284,19 @@ namespace DormeTo.Coletor.Model
             await App.ValidateToken();
             try
             {
-                var invalidItems = new List<Instrument>();
+                var items = new List<Instrument>();
                 
                 if (!string.IsNullOrWhiteSpace(identifiers))
                 {
-                    invalidItems = await ApiSync.GetInstruments(App.Token, identifiers);
+                    items = await ApiSync.GetInstruments(App.Token, identifiers);
                 }
                 else if (instruments != null)
                 {
-                    invalidItems = instruments;
+                    items = instruments;
                 }
                 
                 var unitId = App.CurrentUser.UnitId;
-                await Import(invalidItems, unitId);
+                await Import(items, unitId);
                 return true;
             }
             catch (Exception ex)
