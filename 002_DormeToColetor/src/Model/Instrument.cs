@@ -189,7 +189,7 @@ namespace DormeTo.Coletor.Model
         /// Loads the unit's non-removed instruments or samples, optionally for one service order,
         /// and attaches related rows in memory to avoid a query per instrument.
         /// </summary>
-        public static List<Instrument> GetInstruments(SQLiteConnection conn, int unitId, string serviceOrderIdentifier, bool IsSample)
+        public static List<Instrument> GetInstruments(SQLiteConnection conn, int unitId, string serviceOrderIdentifier, bool isSample)
         {
             // These three stay as unexecuted queries, so each FirstOrDefault in the loop below
             // runs a new database query.
@@ -200,13 +200,13 @@ namespace DormeTo.Coletor.Model
             var allNeighborhood = conn.Table<Neighborhood>().Where(n => !n.Removed).ToList();
             var allCities = conn.Table<City>().Where(n => !n.Removed).ToList();
             var allStates = conn.Table<State>().Where(n => !n.Removed).ToList();
-            var instruments = string.IsNullOrWhiteSpace(serviceOrderIdentifier) ? conn.Table<Instrument>().Where(i => i.UnitId == unitId && !i.Removed && i.IsSample == IsSample).ToList()
-                            : conn.Table<Instrument>().Where(i => i.UnitId == unitId && !i.Removed && i.ServiceOrderIdentifier == serviceOrderIdentifier && i.IsSample == IsSample).ToList();
+            var instruments = string.IsNullOrWhiteSpace(serviceOrderIdentifier) ? conn.Table<Instrument>().Where(i => i.UnitId == unitId && !i.Removed && i.IsSample == isSample).ToList()
+                            : conn.Table<Instrument>().Where(i => i.UnitId == unitId && !i.Removed && i.ServiceOrderIdentifier == serviceOrderIdentifier && i.IsSample == isSample).ToList();
             // Also left deferred; the two Count calls per instrument each run a query.
             var collections = conn.Table<Collection>().Where(c => !c.Removed);
             List<InstrumentBand> allBands = null;
             var allCustomerSectors = conn.Table<CustomerSector>().Where(cs => !cs.Removed).ToList();
-            if (!IsSample)
+            if (!isSample)
             {
                 // Quotes inside identifiers are doubled so the IN list stays valid SQL, e.g. a'b
                 // becomes 'a''b'.
@@ -229,7 +229,7 @@ namespace DormeTo.Coletor.Model
             {
                 instrument.InstrumentType = instrumentTypes.FirstOrDefault(it => it.Identifier == instrument.InstrumentTypeIdentifier);
                 // Samples get null bands rather than an empty list, so consumers must handle null.
-                instrument.InstrumentBands = IsSample ? null : new ObservableRangeCollection<InstrumentBand>(allBands.Where(ib => ib.InstrumentIdentifier == instrument.Identifier).ToList());
+                instrument.InstrumentBands = isSample ? null : new ObservableRangeCollection<InstrumentBand>(allBands.Where(ib => ib.InstrumentIdentifier == instrument.Identifier).ToList());
                 instrument.Customer = customers.FirstOrDefault(c => c.Identifier == instrument.CustomerIdentifier);
                 instrument.OrderService = serviceOrders.FirstOrDefault(os => os.Identifier == instrument.ServiceOrderIdentifier);
                 // A blank sector identifier skips the lookup and leaves CurrentSector null.
