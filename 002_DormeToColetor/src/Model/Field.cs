@@ -37,9 +37,7 @@ namespace DormeTo.Coletor.Model
         /// </summary>
         public static List<Field> GetFields(SQLiteConnection conn, string instrument)
         {
-            var items = conn.Table<Field>().Where(f => f.FkIdentifier == instrument && !f.Removed).ToList();
-
-            return items;
+            return conn.Table<Field>().Where(f => f.FkIdentifier == instrument && !f.Removed).ToList();
         }
     }
 }

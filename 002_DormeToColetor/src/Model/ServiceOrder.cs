@@ -119,9 +119,7 @@ namespace DormeTo.Coletor.Model
             foreach (var so in serviceOrders)
                 so.Customer = customers.FirstOrDefault(c => c.Identifier == so.CustomerIdentifier);
 
-            var orders = serviceOrders.OrderBy(os => os.Code).ToList();
-
-            return orders;
+            return serviceOrders.OrderBy(os => os.Code).ToList();
         }
         /// <summary>
         /// Uses the same filters as GetServiceOrders with isField, so the count matches that list's
@@ -147,9 +145,7 @@ namespace DormeTo.Coletor.Model
             foreach (var so in serviceOrders)
                 so.Customer = customers.FirstOrDefault(c => c.Identifier == so.CustomerIdentifier);
 
-            var orders = serviceOrders.OrderBy(os => os.Code).ToList();
-
-            return orders;
+            return serviceOrders.OrderBy(os => os.Code).ToList();
         }
     }
 }
