@@ -81,21 +81,21 @@ namespace DormeTo.Coletor.Model
 
             Indexes.Clear();
 
-            var x = s.Split(';');
+            var entries = s.Split(';');
 
-            if (x.Length == 0)
+            if (entries.Length == 0)
                 return;
 
-            foreach (var item in x)
+            foreach (var item in entries)
             {
-                var x2 = item.Split(',');
+                var parts = item.Split(',');
 
                 // The second part is the key. Repeated keys collect their first parts into one
                 // list in text order.
-                if (!Indexes.ContainsKey(x2[1].ToInt32()))
-                    Indexes.Add(x2[1].ToInt32(), new List<int>());
+                if (!Indexes.ContainsKey(parts[1].ToInt32()))
+                    Indexes.Add(parts[1].ToInt32(), new List<int>());
 
-                Indexes[x2[1].ToInt32()].Add(x2[0].ToInt32());
+                Indexes[parts[1].ToInt32()].Add(parts[0].ToInt32());
             }
         }
 
