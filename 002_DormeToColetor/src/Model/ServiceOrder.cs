@@ -84,14 +84,14 @@ namespace DormeTo.Coletor.Model
                 if (TotalSamples > 1)
                     totalSamples = String.Format(AppResources.TotalSamples, TotalSamples).ToLower();
                 else if (TotalSamples == 1)
-                    totalSamples = $"{1} {AppResources.Sample}".ToLower();
+                    totalSamples = $"1 {AppResources.Sample}".ToLower();
 
                 var totalInstruments = "";
 
                 if (TotalInstruments > 1)
                     totalInstruments = String.Format(AppResources.TotalInstruments, TotalInstruments).ToLower();
                 else if (TotalInstruments == 1)
-                    totalInstruments = $"{1} {AppResources.Instrument}".ToLower();
+                    totalInstruments = $"1 {AppResources.Instrument}".ToLower();
 
                 if (!String.IsNullOrWhiteSpace(totalSamples) && !String.IsNullOrWhiteSpace(totalInstruments))
                     return $"{totalInstruments} / {totalSamples}";
