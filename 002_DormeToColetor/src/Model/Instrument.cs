@@ -189,24 +189,24 @@ namespace DormeTo.Coletor.Model
         /// Loads the unit's non-removed instruments or samples, optionally for one service order,
         /// and attaches related rows in memory to avoid a query per instrument.
         /// </summary>
-        public static List<Instrument> GetInstruments(SQLiteConnection conn, int unitId, string serviceOrderIdentifier, bool IsSample)
+        public static List<Instrument> GetInstruments(SQLiteConnection conn, int unitId, string serviceOrderIdentifier, bool isSample)
         {
             // These three stay as unexecuted queries, so each FirstOrDefault in the loop below
             // runs a new database query.
-            var invalidType = conn.Table<InstrumentType>().Where(it => it.UnitId == unitId);
-            var invalidCustomer = conn.Table<Customer>().Where(it => it.UnitId == unitId);
-            var invalidOrderService = conn.Table<ServiceOrder>().Where(it => it.UnitId == unitId);
+            var instrumentTypes = conn.Table<InstrumentType>().Where(it => it.UnitId == unitId);
+            var customers = conn.Table<Customer>().Where(it => it.UnitId == unitId);
+            var serviceOrders = conn.Table<ServiceOrder>().Where(it => it.UnitId == unitId);
             var allSectors = conn.Table<Sector>().Where(s => s.UnitId == unitId && !s.Removed).ToList();
             var allNeighborhood = conn.Table<Neighborhood>().Where(n => !n.Removed).ToList();
             var allCities = conn.Table<City>().Where(n => !n.Removed).ToList();
             var allStates = conn.Table<State>().Where(n => !n.Removed).ToList();
-            var instruments = string.IsNullOrWhiteSpace(serviceOrderIdentifier) ? conn.Table<Instrument>().Where(i => i.UnitId == unitId && !i.Removed && i.IsSample == IsSample).ToList()
-                            : conn.Table<Instrument>().Where(i => i.UnitId == unitId && !i.Removed && i.ServiceOrderIdentifier == serviceOrderIdentifier && i.IsSample == IsSample).ToList();
+            var instruments = string.IsNullOrWhiteSpace(serviceOrderIdentifier) ? conn.Table<Instrument>().Where(i => i.UnitId == unitId && !i.Removed && i.IsSample == isSample).ToList()
+                            : conn.Table<Instrument>().Where(i => i.UnitId == unitId && !i.Removed && i.ServiceOrderIdentifier == serviceOrderIdentifier && i.IsSample == isSample).ToList();
             // Also left deferred; the two Count calls per instrument each run a query.
             var collections = conn.Table<Collection>().Where(c => !c.Removed);
             List<InstrumentBand> allBands = null;
             var allCustomerSectors = conn.Table<CustomerSector>().Where(cs => !cs.Removed).ToList();
-            if (!IsSample)
+            if (!isSample)
             {
                 // Quotes inside identifiers are doubled so the IN list stays valid SQL, e.g. a'b
                 // becomes 'a''b'.
@@ -227,11 +227,11 @@ namespace DormeTo.Coletor.Model
             }
             foreach (var instrument in instruments)
             {
-                instrument.InstrumentType = invalidType.FirstOrDefault(it => it.Identifier == instrument.InstrumentTypeIdentifier);
+                instrument.InstrumentType = instrumentTypes.FirstOrDefault(it => it.Identifier == instrument.InstrumentTypeIdentifier);
                 // Samples get null bands rather than an empty list, so consumers must handle null.
-                instrument.InstrumentBands = IsSample ? null : new ObservableRangeCollection<InstrumentBand>(allBands.Where(ib => ib.InstrumentIdentifier == instrument.Identifier).ToList());
-                instrument.Customer = invalidCustomer.FirstOrDefault(c => c.Identifier == instrument.CustomerIdentifier);
-                instrument.OrderService = invalidOrderService.FirstOrDefault(os => os.Identifier == instrument.ServiceOrderIdentifier);
+                instrument.InstrumentBands = isSample ? null : new ObservableRangeCollection<InstrumentBand>(allBands.Where(ib => ib.InstrumentIdentifier == instrument.Identifier).ToList());
+                instrument.Customer = customers.FirstOrDefault(c => c.Identifier == instrument.CustomerIdentifier);
+                instrument.OrderService = serviceOrders.FirstOrDefault(os => os.Identifier == instrument.ServiceOrderIdentifier);
                 // A blank sector identifier skips the lookup and leaves CurrentSector null.
                 instrument.CurrentSector = !string.IsNullOrWhiteSpace(instrument.CurrentSectorIdentifier) ? allSectors.FirstOrDefault(s => s.Identifier == instrument.CurrentSectorIdentifier) : null;
                 instrument.CollectPlaceNeighborhood = allNeighborhood.FirstOrDefault(n => n.Identifier == instrument.CollectPlaceNeighborhoodIdentifier);
@@ -284,19 +284,19 @@ namespace DormeTo.Coletor.Model
             await App.ValidateToken();
             try
             {
-                var invalidItems = new List<Instrument>();
+                var items = new List<Instrument>();
                 
                 if (!string.IsNullOrWhiteSpace(identifiers))
                 {
-                    invalidItems = await ApiSync.GetInstruments(App.Token, identifiers);
+                    items = await ApiSync.GetInstruments(App.Token, identifiers);
                 }
                 else if (instruments != null)
                 {
-                    invalidItems = instruments;
+                    items = instruments;
                 }
                 
                 var unitId = App.CurrentUser.UnitId;
-                await Import(invalidItems, unitId);
+                await Import(items, unitId);
                 return true;
             }
             catch (Exception ex)
