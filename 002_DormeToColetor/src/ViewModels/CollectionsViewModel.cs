@@ -482,7 +482,7 @@ namespace DormeTo.Coletor.ViewModels
 
         async Task EditCollection()
         {
-            await ((FlyoutPage)(Application.Current.MainPage as MainPage)).Detail.Navigation.PushAsync(new CollectionDataPage(Selected));
+            await (Application.Current.MainPage as MainPage).Detail.Navigation.PushAsync(new CollectionDataPage(Selected));
         }
 
         async Task FinishCollection()
@@ -891,12 +891,12 @@ namespace DormeTo.Coletor.ViewModels
             {
                 if (Selected.Instrument != null)
                 {
-                    await ((FlyoutPage)(Application.Current.MainPage as MainPage)).Detail.Navigation.PushAsync(new InstrumentDataPage(Selected.Instrument));
+                    await (Application.Current.MainPage as MainPage).Detail.Navigation.PushAsync(new InstrumentDataPage(Selected.Instrument));
                 }
             }
             else if (action == AppResources.ReplaceInstrument)
             {
-                await ((FlyoutPage)(Application.Current.MainPage as MainPage)).Detail.Navigation.PushAsync(new ReviseInstrumentBandsPage(Selected));
+                await (Application.Current.MainPage as MainPage).Detail.Navigation.PushAsync(new ReviseInstrumentBandsPage(Selected));
             }
 
             Selected = null;
