@@ -607,17 +607,17 @@ namespace DormeTo.Coletor.ViewModels
             // one collection.
             await SyncCollectionsAsync(collections);
 
-            EnviromentPreferences iD = new EnviromentPreferences();
+            EnviromentPreferences preferences = new EnviromentPreferences();
 
             // The prompt to clear stored ambient conditions is shown after the send whatever its
             // outcome, including when the user cancelled or was offline.
-            if (iD.HasPreferences)
+            if (preferences.HasPreferences)
             {
                 bool answer = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(AppResources.Attention, AppResources.ClearGlobalAmbientConditionSettings, AppResources.Yes, AppResources.No);
 
                 if (answer)
                 {
-                    iD.ClearEnviromentPreferences();
+                    preferences.ClearEnviromentPreferences();
                 }
             }
 
