@@ -101,7 +101,7 @@ namespace DormeTo.Coletor.ViewModels
         {
             // Returns true when the band is incomplete, meaning a missing name or unit, which
             // blocks the save.
-            if (IsValid())
+            if (IsInvalid())
             {
                 Application.Current.MainPage.DisplayAlert(AppResources.Attention,
                     AppResources.BandValuesProblem,
@@ -129,7 +129,7 @@ namespace DormeTo.Coletor.ViewModels
             App.PopAsync();
         }
 
-        bool IsValid()
+        bool IsInvalid()
         {
             return string.IsNullOrEmpty(Band.Name) || string.IsNullOrWhiteSpace(Band.MeasurementUnitIdentifier);
         }
