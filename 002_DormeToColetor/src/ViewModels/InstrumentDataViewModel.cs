@@ -853,14 +853,14 @@ namespace DormeTo.Coletor.ViewModels
         /// </summary>
         private bool ValidateCode(string customerIdentifier)
         {
-            List<Instrument> managedOrders;
+            List<Instrument> sameCodeInstruments;
             using (var conn = new Database().GetConnection())
             {
-                managedOrders = conn.Table<Instrument>()
+                sameCodeInstruments = conn.Table<Instrument>()
                     .Where(i => i.Code.ToLower() == Instrument.Code.ToLower() && i.CustomerIdentifier == customerIdentifier && !i.Removed && i.Identifier != Instrument.Identifier).ToList();
             }
 
-            return (managedOrders.Count <= 0);
+            return (sameCodeInstruments.Count <= 0);
         }
 
         /// <summary>
