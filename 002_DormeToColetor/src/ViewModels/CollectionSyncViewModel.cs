@@ -202,7 +202,7 @@ namespace DormeTo.Coletor.ViewModels
                     {
                         var collect = Collection.GetCollection(conn, item.Identifier);
 
-                        var s = conn.Table<ReadLog>().ToList();
+                        conn.Table<ReadLog>().ToList();
 
                         // Only read logs not yet sent are attached, so logs already confirmed by
                         // an earlier sync are not posted again.
