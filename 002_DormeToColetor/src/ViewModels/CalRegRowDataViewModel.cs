@@ -63,7 +63,7 @@ namespace DormeTo.Coletor.ViewModels
         private async Task AnimateLayout(double startY)
         {
             await Task.WhenAll(StackLayout.FadeTo(0.5));
-            var length = (uint)250;
+            uint length = 250;
             StackLayout.TranslationX = 0;
             StackLayout.TranslationY = startY;
             await Task.WhenAll(StackLayout.FadeTo(1, length), StackLayout.TranslateTo(0, 0, length));
