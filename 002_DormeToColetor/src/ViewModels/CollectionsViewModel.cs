@@ -482,7 +482,7 @@ namespace DormeTo.Coletor.ViewModels
 
         async Task EditCollection()
         {
-            await ((FlyoutPage)(Application.Current.MainPage as MainPage)).Detail.Navigation.PushAsync(new CollectionDataPage(Selected));
+            await (Application.Current.MainPage as MainPage).Detail.Navigation.PushAsync(new CollectionDataPage(Selected));
         }
 
         async Task FinishCollection()
@@ -607,17 +607,17 @@ namespace DormeTo.Coletor.ViewModels
             // one collection.
             await SyncCollectionsAsync(collections);
 
-            EnviromentPreferences iD = new EnviromentPreferences();
+            EnviromentPreferences preferences = new EnviromentPreferences();
 
             // The prompt to clear stored ambient conditions is shown after the send whatever its
             // outcome, including when the user cancelled or was offline.
-            if (iD.HasPreferences)
+            if (preferences.HasPreferences)
             {
                 bool answer = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(AppResources.Attention, AppResources.ClearGlobalAmbientConditionSettings, AppResources.Yes, AppResources.No);
 
                 if (answer)
                 {
-                    iD.ClearEnviromentPreferences();
+                    preferences.ClearEnviromentPreferences();
                 }
             }
 
@@ -891,12 +891,12 @@ namespace DormeTo.Coletor.ViewModels
             {
                 if (Selected.Instrument != null)
                 {
-                    await ((FlyoutPage)(Application.Current.MainPage as MainPage)).Detail.Navigation.PushAsync(new InstrumentDataPage(Selected.Instrument));
+                    await (Application.Current.MainPage as MainPage).Detail.Navigation.PushAsync(new InstrumentDataPage(Selected.Instrument));
                 }
             }
             else if (action == AppResources.ReplaceInstrument)
             {
-                await ((FlyoutPage)(Application.Current.MainPage as MainPage)).Detail.Navigation.PushAsync(new ReviseInstrumentBandsPage(Selected));
+                await (Application.Current.MainPage as MainPage).Detail.Navigation.PushAsync(new ReviseInstrumentBandsPage(Selected));
             }
 
             Selected = null;
