@@ -237,7 +237,7 @@ namespace DormeTo.Coletor.ViewModels
         {
             // Every selected object must be an Instrument, or the cast throws when the sequence is
             // enumerated.
-            var selected = (SelectedItems.Cast<Instrument>() as IEnumerable<Instrument>);
+            var selected = SelectedItems.Cast<Instrument>();
             if (selected.Any())
             {
                 var navigationParameter = new Dictionary<string, object>
@@ -263,7 +263,7 @@ namespace DormeTo.Coletor.ViewModels
             // missing from the new load are kept as they were, so a selection made before
             // filtering survives.
             SelectedItems = new ObservableCollection<object>();
-            foreach (var item in selectedInstruments.Cast<Instrument>() as IEnumerable<Instrument>)
+            foreach (var item in selectedInstruments.Cast<Instrument>())
             {
                 var selected = Instruments.FirstOrDefault(i => i.Identifier == item.Identifier);
                 if (selected is not null)
