@@ -132,7 +132,7 @@ namespace DormeTo.Coletor.ViewModels
                 
                 // Navigation goes through the Detail page, so this assumes MainPage is the current
                 // main page.
-                await ((MainPage)(Application.Current.MainPage as MainPage)).Detail.Navigation.PopAsync();
+                await (Application.Current.MainPage as MainPage).Detail.Navigation.PopAsync();
             }
             else if (connection == EConnection.OK)
             {
