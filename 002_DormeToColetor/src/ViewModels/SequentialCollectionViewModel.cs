@@ -306,7 +306,7 @@ namespace DormeTo.Coletor.ViewModels
             
             // The next column is only considered when it directly follows the current index and is
             // SMC or SMP. Any other type ends the column walk.
-            var nextValueColumnIndex = Table.Table.Columns.Any(c => c.Index == ColumnIndex + 1 &&
+            var nextValueColumn = Table.Table.Columns.Any(c => c.Index == ColumnIndex + 1 &&
                 (c.Type == EColumnType.SMC || c.Type == EColumnType.SMP)) ?
                     Table.Table.Columns.FirstOrDefault(c => c.Index == ColumnIndex + 1) :
                     null;
@@ -333,12 +333,12 @@ namespace DormeTo.Coletor.ViewModels
                     {
                         RowIndex--;
                     }
-                    else if (nextValueColumnIndex != null)
+                    else if (nextValueColumn != null)
                     {
-                        if (nextValueColumnIndex.Type == EColumnType.SMC ||
-                            nextValueColumnIndex.Type == EColumnType.SMP)
+                        if (nextValueColumn.Type == EColumnType.SMC ||
+                            nextValueColumn.Type == EColumnType.SMP)
                         {
-                            if (nextValueColumnIndex.Order == EColumnOrder.ToDown)
+                            if (nextValueColumn.Order == EColumnOrder.ToDown)
                             {
                                 ColumnIndex++;
                             }
@@ -361,14 +361,14 @@ namespace DormeTo.Coletor.ViewModels
                     {
                         RowIndex++;
                     }
-                    else if (nextValueColumnIndex != null)
+                    else if (nextValueColumn != null)
                     {
-                        if (nextValueColumnIndex.Type == EColumnType.SMC ||
-                            nextValueColumnIndex.Type == EColumnType.SMP)
+                        if (nextValueColumn.Type == EColumnType.SMC ||
+                            nextValueColumn.Type == EColumnType.SMP)
                         {
                             // A following ToUp column continues from the last row reached. Any
                             // other order restarts at row 0.
-                            if (nextValueColumnIndex.Order == EColumnOrder.ToUp)
+                            if (nextValueColumn.Order == EColumnOrder.ToUp)
                             {
                                 ColumnIndex++;
                             }
@@ -386,10 +386,10 @@ namespace DormeTo.Coletor.ViewModels
                     break;
 
                 case EColumnOrder.ToSide:
-                    if (nextValueColumnIndex != null)
+                    if (nextValueColumn != null)
                     {
-                        if (nextValueColumnIndex.Type == EColumnType.SMC ||
-                            nextValueColumnIndex.Type == EColumnType.SMP)
+                        if (nextValueColumn.Type == EColumnType.SMC ||
+                            nextValueColumn.Type == EColumnType.SMP)
                         {
                             ColumnIndex++;
                         }
@@ -398,8 +398,8 @@ namespace DormeTo.Coletor.ViewModels
                     {
                         // First matches the lowest-positioned value column in list order, so the
                         // walk restarts at the row's first value column.
-                        var lastColumn = Table.Table.Columns.First(c => c.Type == EColumnType.SMC || c.Type == EColumnType.SMP);
-                        ColumnIndex = lastColumn.Index;
+                        var firstColumn = Table.Table.Columns.First(c => c.Type == EColumnType.SMC || c.Type == EColumnType.SMP);
+                        ColumnIndex = firstColumn.Index;
                         RowIndex++;
                     }
                     else
