@@ -64,9 +64,9 @@ namespace DormeTo.Coletor.Views
                 return false;
             }
 
-            foreach (Standard plan in ViewModel.Standards)
+            foreach (Standard standard in ViewModel.Standards)
             {
-                plan.IsSelected = false;
+                standard.IsSelected = false;
             }
 
             return true;
