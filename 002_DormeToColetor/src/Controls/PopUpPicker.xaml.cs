@@ -35,7 +35,7 @@ namespace DormeTo.Coletor.Controls
             // change the open list.
             this._items = items;
 
-            (lstItems as ListView).ItemsSource = this._items;
+            lstItems.ItemsSource = this._items;
 
             lstItems.ItemTapped += LstProjects_ItemTappedAsync;
             lblCancel.Text = AppResources.Cancel;
