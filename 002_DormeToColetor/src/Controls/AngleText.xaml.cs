@@ -205,7 +205,7 @@ namespace DormeTo.Coletor.Controls
 			// Minutes are rounded to two places before flooring, so a value a hair under a whole
 			// minute counts as that minute. For 10.99999 the raw 59.9994 rounds to 60.00; a 60 in
 			// minutes or seconds is carried over, giving 11° 0' 0".
-			decimal Minutes = Math.Floor((decimal)Math.Round((((decimal)value - Hours) * 60), 2));
+			decimal Minutes = Math.Floor(Math.Round((((decimal)value - Hours) * 60), 2));
 			decimal Seconds = Math.Round(((decimal)value - Hours - (Minutes / 60)) * 60 * 60);
 
 			if (Seconds >= 60)
