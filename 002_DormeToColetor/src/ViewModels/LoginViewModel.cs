@@ -84,12 +84,12 @@ namespace DormeTo.Coletor.ViewModels
             {
                 IsBusy = true;
                 IsActive = false;
-                string[] www = login.Split(new string[] { "@" }, StringSplitOptions.RemoveEmptyEntries);
-                for (int i = 0; i < www.Count(); i++)
+                string[] loginParts = login.Split(new string[] { "@" }, StringSplitOptions.RemoveEmptyEntries);
+                for (int i = 0; i < loginParts.Count(); i++)
                 {
-                    www[i] = www[i].Trim();
+                    loginParts[i] = loginParts[i].Trim();
                 }
-                if (www.Length < 2)
+                if (loginParts.Length < 2)
                 {
                     IsBusy = false;
                     IsActive = true;
@@ -108,8 +108,8 @@ namespace DormeTo.Coletor.ViewModels
                     {
                         if (conn.Table<Unit>().Any())
                         {
-                            var domain = www[1];
-                            var userLogin = www[0];
+                            var domain = loginParts[1];
+                            var userLogin = loginParts[0];
                             unit = conn.Table<Unit>().FirstOrDefault(u => u.Domain == domain);
                             userPrevius = conn.Table<User>().FirstOrDefault(u => u.Login == userLogin);
                             if (unit != null)
@@ -117,11 +117,11 @@ namespace DormeTo.Coletor.ViewModels
                         }
                     }
 
-                    User user = await ApiSync.GetUser($"{www[0]}@{www[1]}", password);
+                    User user = await ApiSync.GetUser($"{loginParts[0]}@{loginParts[1]}", password);
                     user.Unit = unit;
                     user.UnitId = unit?.Id ?? 0;
                     user.Password = password;
-                    user.Login = www[0];
+                    user.Login = loginParts[0];
                     user.RoleIdentifier = userPrevius?.RoleIdentifier;
                     //Check if Api return a token to validate if the login is sucessfull
                     if (string.IsNullOrWhiteSpace(user.Token.AccessToken))
@@ -182,11 +182,11 @@ namespace DormeTo.Coletor.ViewModels
                     {
                         using (var conn = new Database().GetConnection())
                         {
-                            var domain = www[1];
+                            var domain = loginParts[1];
                             user = conn.Table<User>().FirstOrDefault(u => u.Password == password);
                             unit = conn.Table<Unit>().FirstOrDefault(u => u.Domain == domain);
 
-                            if (user != null && !string.IsNullOrWhiteSpace(user.Identifier) && unit != null && user.Login == www[0])
+                            if (user != null && !string.IsNullOrWhiteSpace(user.Identifier) && unit != null && user.Login == loginParts[0])
                             {
                                 conn.Insert(user.Token);
                                 user.TokenId = user.Token.Id;
@@ -258,9 +258,9 @@ namespace DormeTo.Coletor.ViewModels
                 // Stop scanning
                 scanPage.IsScanning = false;
 
-                var www = result.Text.Split(new string[] { "::" }, StringSplitOptions.RemoveEmptyEntries);
+                var qrParts = result.Text.Split(new string[] { "::" }, StringSplitOptions.RemoveEmptyEntries);
 
-                if (www.Length != 3)
+                if (qrParts.Length != 3)
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -274,8 +274,8 @@ namespace DormeTo.Coletor.ViewModels
                     {
                         // Pop the page and log in
                         Application.Current.MainPage.Navigation.PopModalAsync();
-                        Login = $"{www[1]}@{www[0]}";
-                        Password = www[2];
+                        Login = $"{qrParts[1]}@{qrParts[0]}";
+                        Password = qrParts[2];
                         UsedQRCode = true;
                         LogInMethod(Login, Password);
                     });
