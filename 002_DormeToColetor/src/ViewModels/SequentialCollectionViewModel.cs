@@ -209,15 +209,13 @@ namespace DormeTo.Coletor.ViewModels
         private async void ShowBandMenu(string identifier)
         {
             var band = CurrentCollectionData.StandardBands.FirstOrDefault(x => x.Identifier == identifier);
-            // DisplayAlert returns true for the first button, Remove, even though the variable is
-            // named cancel.
-            var cancel = await Application.Current.MainPage.DisplayAlert(
+            var remove = await Application.Current.MainPage.DisplayAlert(
                             AppResources.Attention,
                             string.Format(@AppResources.RemoveBand, band.NameFormated),
                             AppResources.Remove,
                             AppResources.Cancel);
 
-            if (cancel)
+            if (remove)
             {
                 // Only the table-level band entry is removed. The displayed list is then rebuilt
                 // from the table.
@@ -706,13 +704,13 @@ namespace DormeTo.Coletor.ViewModels
             if (calRegRow == null) return;
 
             // True means the Remove button was pressed.
-            var cancel = await Application.Current.MainPage.DisplayAlert(
+            var remove = await Application.Current.MainPage.DisplayAlert(
                             AppResources.Remove,
                             string.Format(@AppResources.RemoveRow, calRegRow.ReferenceValueHeader),
                             AppResources.Remove,
                             AppResources.Cancel);
 
-            if (cancel)
+            if (remove)
             {
                 Collection.SelectedTable.Rows.Remove(calRegRow);
 
