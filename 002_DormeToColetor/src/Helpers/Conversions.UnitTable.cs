@@ -75,8 +75,6 @@ namespace DormeTo.Coletor.Helpers
             measures.Add(
                 new Measurement(15, EArea.Pressure, "Metro de água", new string[] { "mH2O", "mca" }, new string[] { "mc.a.", "mc.a" })
             );
-            // Id 16's Relations block further down is held in a variable named kgfcm2. It is still
-            // the gram-force per square centimetre row, because the lookup is by Id 16.
             measures.Add(
                 new Measurement(16, EArea.Pressure, "Gramaforça por centímetro quadrado", new string[] { "gf/cm²" }, new string[] { "gf/cm2", "g/cm", "g/cm2", "g/cm²", "Gramaforça por centímetro quadrado" })
             );
@@ -413,8 +411,8 @@ namespace DormeTo.Coletor.Helpers
 
             // This is the row for Id 16 (gf/cm²). It equals cmH2O on every SI and water column and
             // is one thousandth of kgf/cm².
-            var kgfcm2 = measures.First(m => m.Id == 16);
-            kgfcm2.Relations = new Dictionary<int, object> {
+            var gfcm2 = measures.First(m => m.Id == 16);
+            gfcm2.Relations = new Dictionary<int, object> {
                 { 1, (decimal)98.0665 },
                 { 2, (decimal)0.0980665 },
                 { 3, (decimal)0.0000980665 },
