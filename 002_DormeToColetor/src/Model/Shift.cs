@@ -2,9 +2,6 @@ using SQLite;
 
 namespace DormeTo.Coletor.Model
 {
-    /// <summary>
-    /// Lives in OperationNumber.cs but defines Shift.
-    /// </summary>
     public class Shift
     {
         [PrimaryKey, AutoIncrement]
