@@ -1,12 +1,12 @@
 namespace DormeTo.Coletor.Views {
+    using DormeTo.Coletor.Resources;
     using Xamarin.Forms;
-    using Xamarin.Forms.Xaml;
     
     
-    public partial class CollectionsPage : global::Xamarin.Forms.ContentPage {
+    public partial class CollectionsPage : ContentPage {
         
         private async void ConfirmClose() {
-            if (await DisplayAlert(null, DormeTo.Coletor.Resources.AppResources.CloseApp, DormeTo.Coletor.Resources.AppResources.Close, DormeTo.Coletor.Resources.AppResources.Cancel)) {
+            if (await DisplayAlert(null, AppResources.CloseApp, AppResources.Close, AppResources.Cancel)) {
                 CanClose = true;
                 base.OnBackButtonPressed();
             }

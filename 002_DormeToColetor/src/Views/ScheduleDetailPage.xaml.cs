@@ -1,24 +1,30 @@
+using DormeTo.Coletor.Model;
+using DormeTo.Coletor.Resources;
+using DormeTo.Coletor.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
 namespace DormeTo.Coletor.Views
 {
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class ScheduleDetailPage : global::Xamarin.Forms.ContentPage
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ScheduleDetailPage : ContentPage
     {
-        public DormeTo.Coletor.ViewModels.ScheduleDetailViewModel ViewModel { get; set; }
+        public ScheduleDetailViewModel ViewModel { get; set; }
 
-        public ScheduleDetailPage(DormeTo.Coletor.Model.Schedule schedule)
+        public ScheduleDetailPage(Schedule schedule)
         {
-            this.InitializeComponent();
+            InitializeComponent();
 
-            this.ViewModel = new DormeTo.Coletor.ViewModels.ScheduleDetailViewModel(schedule);
-            this.BindingContext = this.ViewModel;
+            ViewModel = new ScheduleDetailViewModel(schedule);
+            BindingContext = ViewModel;
 
-            this.lblCustomer.Text = DormeTo.Coletor.Resources.AppResources.Customer;
-            this.lblStart.Text = DormeTo.Coletor.Resources.AppResources.StartIn;
-            this.lblEnd.Text = DormeTo.Coletor.Resources.AppResources.End;
-            this.lblCall.Text = DormeTo.Coletor.Resources.AppResources.Call;
-            this.lblRoutes.Text = DormeTo.Coletor.Resources.AppResources.Routes;
-            this.lblContact.Text = DormeTo.Coletor.Resources.AppResources.Contact;
-            this.lblVehicle.Text = DormeTo.Coletor.Resources.AppResources.Vehicle;
+            lblCustomer.Text = AppResources.Customer;
+            lblStart.Text = AppResources.StartIn;
+            lblEnd.Text = AppResources.End;
+            lblCall.Text = AppResources.Call;
+            lblRoutes.Text = AppResources.Routes;
+            lblContact.Text = AppResources.Contact;
+            lblVehicle.Text = AppResources.Vehicle;
         }
     }
 }
